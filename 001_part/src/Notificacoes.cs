@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class Notificacoes : MonoBehaviour
+{	
+	void Start ()
+	{	
+		
+	}
+	
+	void Awake()
+	{
+	}
+	
+	void Update ()
+	{
+	}
+}

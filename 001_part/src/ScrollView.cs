@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class ScrollView : MonoBehaviour, IDragHandler
+{
+	void IDragHandler.OnDrag(PointerEventData eventData)
+	{
+		RectTransform currentSelectedRectTransform = transform as RectTransform;
+		// Only the vertical drag delta moves the rect; horizontal movement is ignored.
+		currentSelectedRectTransform.anchoredPosition += Vector2.up * eventData.delta.y;
+	}
+}
