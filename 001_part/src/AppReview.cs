@@ -21,6 +21,11 @@ public class AppReview : MonoBehaviour
     }
 
     public static void RequestInAppIfNeeded() {
+        if (AlreadyRequested)
+            return;
+
+        AlreadyRequested = true;
+        OpenStoreUrl();
     }
 
     /// <summary>

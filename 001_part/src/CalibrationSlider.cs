@@ -82,9 +82,7 @@ public class CalibrationSlider : MonoBehaviour {
     public void SetDelay(float delay) {
         this.delay = delay;
         UpdateSlider();
-        // Saves the raw argument before clamping, so an out-of-range value can be stored even
-        // though the field is clamped.
-        UserPreferences.SetFloat("calibration", delay);
+        UserPreferences.SetFloat("calibration", this.delay);
         LevelController.Instance.RecalculateMusicDelay();
     }
 

@@ -17,7 +17,7 @@ public static class ColorExtensions {
         return color.WithAlpha(1f);
     }
 
-    public static Color FromHex(string hex) {
+    public static Color FromHex(this string hex) {
         // The leading # is optional, so "FF0000" and "#FF0000" parse alike.
         if (!hex.StartsWith("#")) {
             hex = $"#{hex}";

@@ -6,7 +6,7 @@ public static class DateExtensions
     /// <summary>
     /// Seconds since the Unix epoch, as a UTC DateTime.
     /// </summary>
-    public static DateTime FromTimestamp(long timestamp) {
+    public static DateTime FromTimestamp(this long timestamp) {
         DateTime posixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
         DateTime dateTime = posixEpoch.AddSeconds(timestamp);
         return dateTime;

@@ -108,7 +108,8 @@ public class GameOverLose : GameOverUI
     {
         AdsManager.Instance.ShowRewarded((reward) =>
         {
-            LevelController.Instance.Continue();
+            if (reward)
+                LevelController.Instance.Continue();
         });
     }
 

@@ -200,7 +200,7 @@ public class GamePowerUpSlot : MonoBehaviour {
         OnStartEffect();
         if (powerUp.ActivatesSpecialImmediately) {
             SpecialManager.Instance.powerUpBackground.defaultTopColor = powerUp.CustomSpecialBackgroundTop;
-            SpecialManager.Instance.powerUpBackground.defaultTopColor = powerUp.CustomSpecialBackgroundBottom;
+            SpecialManager.Instance.powerUpBackground.defaultBottomColor = powerUp.CustomSpecialBackgroundBottom;
 
             SpecialManager.Instance.ActivateFromPowerUp(powerUp);
         }

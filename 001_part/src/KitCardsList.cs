@@ -38,7 +38,7 @@ public class KitCardsList : TableView, ITableViewDataSource
         this.categoryKits = new Kit[0];
         this.otherKits = kits;
         this.wantsSeparator = false;
-        ReloadData(firstAppereance: true);
+        ReloadData(clearRows: true);
     }
 
     public void SetKits(Kit[] categoryKits, Kit[] otherKits)
@@ -46,7 +46,7 @@ public class KitCardsList : TableView, ITableViewDataSource
         this.categoryKits = categoryKits;
         this.otherKits = otherKits;
         this.wantsSeparator = (categoryKits.Length > 0 && otherKits.Length > 0);
-        ReloadData(firstAppereance: true);
+        ReloadData(clearRows: true);
     }
 
     public TableViewRow CreateRow(int index)

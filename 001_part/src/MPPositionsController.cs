@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using DG.Tweening;
 
 /// <summary>
 /// Live ranking badges during a multiplayer round: the main player's badge plus one per opponent,

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -226,6 +227,22 @@ public class MainManager : MonoBehaviour {
             // this component.
             StartCoroutine("GetKitAndLoadLevelCoroutine", level);
         }
+    }
+
+    IEnumerator GetKitAndLoadLevelCoroutine(string level) {
+        yield return KitsManager.Instance.DownloadKit(CurrentKit);
+
+        AlertManager.Instance.HideLoading();
+
+        // A failed download stays on this scene, as the kits list does.
+        if (!CurrentKit.IsDownloaded) {
+            AlertManager.Instance.ShowMessage(LanguageManager.GetText("app_kits_download_failed_title"),
+                LanguageManager.GetText("app_kits_download_failed_message"),
+                LanguageManager.GetText("app_generic_close"));
+            yield break;
+        }
+
+        SceneNavigation.Push(level);
     }
     #endregion
 

@@ -71,7 +71,7 @@ public class StoreController : MonoBehaviour
 
     public void ScrollToCoins()
     {
-        scrollRect.ScrollTo(coinsContainer.transform as RectTransform, immediate: true);   
+        scrollRect.ScrollTo(coinsContainer.transform as RectTransform, animated: false);   
     }
 
     public void ShowTermsOfUse()
@@ -97,11 +97,11 @@ public class StoreController : MonoBehaviour
 
         if(target == StoreCanvas.FocusContainer.Coins)
         {
-            scrollRect.ScrollTo(coinsContainer.transform as RectTransform, immediate: true);   
+            scrollRect.ScrollTo(coinsContainer.transform as RectTransform, animated: false);   
         }
         else if(target == StoreCanvas.FocusContainer.Gems)
         {
-            scrollRect.ScrollTo(gemsContainer.transform as RectTransform, immediate: true);
+            scrollRect.ScrollTo(gemsContainer.transform as RectTransform, animated: false);
         }
     }
 

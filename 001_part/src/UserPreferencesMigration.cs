@@ -21,7 +21,9 @@ public static class UserPreferencesMigration
         MigrateFloat("calibration");
         MigrateInt("difficulty");
         MigrateBool("force_kits_list_update");
-        MigrateInt("login_method");
+        // LoginManager keeps this as a string; the old int still parses as its State.
+        if (PlayerPrefs.HasKey("login_method"))
+            UserPreferences.SetString("login_method", PlayerPrefs.GetInt("login_method").ToString());
         // This key is renamed during the copy. It is stored under user_token.
         MigrateString("appToken", "user_token");
         MigrateBool("active_subscription");

@@ -1,0 +1,87 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Downloaded pictures by url: sprites in memory for this session, the downloaded bytes on disk
+/// under the temporary cache folder for later sessions.
+/// </summary>
+public static class WebImageCache
+{
+    private static Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+
+    private static string CacheDirectory
+    {
+        get { return Application.temporaryCachePath + "/WebImages"; }
+    }
+
+    public static void Init()
+    {
+        Directory.CreateDirectory(CacheDirectory);
+    }
+
+    private static string FilePath(string url)
+    {
+        using (var md5 = MD5.Create())
+        {
+            return CacheDirectory + "/" + BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(url))).Replace("-", "");
+        }
+    }
+
+    public static Sprite Get(string url)
+    {
+        Sprite sprite;
+        return sprites.TryGetValue(url, out sprite) ? sprite : null;
+    }
+
+    /// <summary>
+    /// Forgets the picture, so the next load downloads it again.
+    /// </summary>
+    public static void Remove(string url)
+    {
+        sprites.Remove(url);
+        string path = FilePath(url);
+        if (File.Exists(path))
+            File.Delete(path);
+    }
+
+    /// <summary>
+    /// Calls back with the sprite, or null when the picture could not be loaded.
+    /// </summary>
+    public static IEnumerator Load(string url, Action<Sprite> result)
+    {
+        Sprite sprite = Get(url);
+        if (sprite != null)
+        {
+            result(sprite);
+            yield break;
+        }
+
+        string path = FilePath(url);
+        bool isCached = File.Exists(path);
+
+        WWW www = new WWW(isCached ? "file://" + path : url);
+        yield return www;
+
+        Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+        if (texture == null)
+        {
+            result(null);
+            yield break;
+        }
+
+        if (!isCached)
+        {
+            Directory.CreateDirectory(CacheDirectory);
+            File.WriteAllBytes(path, www.bytes);
+        }
+
+        sprite = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), Vector2.one * 0.5f);
+        sprites[url] = sprite;
+        result(sprite);
+    }
+}

@@ -1,0 +1,80 @@
+// Stand-in for the Facebook Unity SDK sign-in (token from the FB_STANDIN_TOKEN environment variable; none = cancelled).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Player = UnityEngine.StandIn.Player;
+
+namespace Facebook.Unity
+{
+    public delegate void InitDelegate();
+    public delegate void HideUnityDelegate(bool isUnityShown);
+    public delegate void FacebookDelegate<T>(T result) where T : IResult;
+
+    public interface IResult
+    {
+        string Error { get; }
+        bool Cancelled { get; }
+    }
+
+    public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+    public interface IAccessTokenRefreshResult : IResult { AccessToken AccessToken { get; } }
+
+    class Result : ILoginResult, IAccessTokenRefreshResult
+    {
+        public AccessToken AccessToken { get; set; }
+        public string Error { get; set; }
+        public bool Cancelled { get; set; }
+    }
+
+    public class AccessToken
+    {
+        internal AccessToken(string token, IEnumerable<string> permissions) { TokenString = token; Permissions = permissions.ToArray(); }
+        public static AccessToken CurrentAccessToken { get; internal set; }
+        public string TokenString { get; }
+        public IEnumerable<string> Permissions { get; }
+    }
+
+    public static class FB
+    {
+        public static readonly List<string> StandInCalls = new List<string>();
+        static FB() { Player.Resetting += () => { StandInCalls.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
+        public static bool IsInitialized { get; private set; }
+        public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
+
+        public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
+        {
+            StandInCalls.Add("init");
+            Player.RunOnMainThread(() => { IsInitialized = true; onInitComplete?.Invoke(); });
+        }
+
+        public static void ActivateApp() => StandInCalls.Add("activate");
+
+        public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
+        {
+            var perms = (permissions ?? Enumerable.Empty<string>()).ToArray();
+            StandInCalls.Add("login:" + string.Join(",", perms));
+            string token = Environment.GetEnvironmentVariable("FB_STANDIN_TOKEN");
+            Player.RunOnMainThread(() =>
+            {
+                if (!string.IsNullOrEmpty(token)) AccessToken.CurrentAccessToken = new AccessToken(token, perms);
+                callback?.Invoke(new Result { AccessToken = string.IsNullOrEmpty(token) ? null : AccessToken.CurrentAccessToken, Cancelled = string.IsNullOrEmpty(token) });
+            });
+        }
+
+        public static void LogOut()
+        {
+            StandInCalls.Add("logout");
+            AccessToken.CurrentAccessToken = null;
+        }
+
+        public static class Mobile
+        {
+            public static void RefreshCurrentAccessToken(FacebookDelegate<IAccessTokenRefreshResult> callback = null)
+            {
+                StandInCalls.Add("refresh");
+                Player.RunOnMainThread(() => callback?.Invoke(new Result { AccessToken = AccessToken.CurrentAccessToken, Error = IsLoggedIn ? null : "not logged in" }));
+            }
+        }
+    }
+}
