@@ -26,9 +26,12 @@ public class PrecisionText : MonoBehaviour
         animations = UniqueAnimations.Create(gameObject);
     }
 
+    /// <summary>
+    /// Also shows a wrong tap, whose negative score takes the miss colour.
+    /// </summary>
     public void ShowHit(int column, int score, Action onComplete)
     {
-        Show(column, ScoreText(score), HitColor(hitColor), 1f, onComplete);
+        Show(column, ScoreText(score), score < 0 ? missColor : HitColor(hitColor), 1f, onComplete);
     }
 
     public void ShowPerfectHit(int column, int score, Action onComplete)

@@ -116,7 +116,7 @@ namespace Amazon.S3
                     var bytes = new MemoryStream();
                     using (request.InputStream) request.InputStream.CopyTo(bytes);
                     var url = new Uri("https://" + request.BucketName + ".s3.amazonaws.com/" + request.Key);
-                    var msg = new HttpRequestMessage(HttpMethod.Put, MapHost(url)) { Content = new ByteArrayContent(bytes.ToArray()) };
+                    var msg = new HttpRequestMessage(HttpMethod.Put, UnityEngine.Networking.HostMap.Apply(url, out _)) { Content = new ByteArrayContent(bytes.ToArray()) };
                     msg.Headers.Host = url.Authority;
                     if (request.CannedACL != null) msg.Headers.Add("x-amz-acl", request.CannedACL.Value);
                     using var reply = await http.SendAsync(msg);
@@ -127,15 +127,6 @@ namespace Amazon.S3
                 UnityEngine.StandIn.Player.RunOnMainThread(() => callback?.Invoke(new AmazonServiceResult<PutObjectRequest, PutObjectResponse>(request, response, error)));
                 UnityEngine.StandIn.Player.EndWork();
             });
-        }
-
-        static Uri MapHost(Uri url)
-        {
-            var pairs = (Environment.GetEnvironmentVariable("GAME_HOST_MAP") ?? "").Split(',').Select(p => p.Split('=', 2)).Where(p => p.Length == 2)
-                .Select(p => (Host: p[0].Trim(), Addr: p[1].Trim())).ToList();
-            var hit = pairs.FirstOrDefault(p => string.Equals(p.Host, url.Host, StringComparison.OrdinalIgnoreCase));
-            if (hit.Addr == null) hit = pairs.FirstOrDefault(p => p.Host == "*");
-            return hit.Addr == null ? url : new Uri("http://" + hit.Addr + url.PathAndQuery);
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine's AssetBundle (a zip file whose entries are the assets by name: text -> TextAsset, WAV/MP3 -> AudioClip).
+// Stand-in for UnityEngine's AssetBundle (a zip file whose entries are the assets by name: text -> TextAsset, WAV/MP3 -> AudioClip;
+// the zip's comment, when set, is the name the bundle was built with, else the file name is).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -32,7 +33,7 @@ namespace UnityEngine
             return req;
         }
 
-        static Dictionary<string, byte[]> ReadZip(string path)
+        static (Dictionary<string, byte[]>, string) ReadZip(string path)
         {
             try
             {
@@ -45,14 +46,15 @@ namespace UnityEngine
                     s.CopyTo(ms);
                     d[e.FullName] = ms.ToArray();
                 }
-                return d;
+                return (d, zip.Comment);
             }
-            catch (Exception) { return null; }
+            catch (Exception) { return (null, null); }
         }
 
-        static AssetBundle Open(string path, Dictionary<string, byte[]> entries)
+        static AssetBundle Open(string path, (Dictionary<string, byte[]> entries, string comment) zip)
         {
-            string name = Path.GetFileName(path);
+            var entries = zip.entries;
+            string name = string.IsNullOrEmpty(zip.comment) ? Path.GetFileName(path) : zip.comment;
             if (entries == null) { Debug.LogError("Unable to open archive file: " + path); return null; }
             if (loaded.Any(b => b.name == name))
             {

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+[System.Serializable]
+public class StorePriceIcon
+{
+    public StorePriceType type;
+    public Sprite icon;
+}
