@@ -1,4 +1,4 @@
-// The start: runs the game headless against the stand-ins (see README.md).
+// The start: runs the game headless against the stand-ins and the server stand-in (see README.md).
 using System;
 using System.IO;
 using GameServerStandIn;
@@ -14,6 +14,13 @@ public static class Program
         Environment.SetEnvironmentVariable("GAME_HOST_MAP", server.HostMap);
         Host.Configure(Path.Combine(Host.Root, "start", "data"));
         Debug.Log("Game server stand-in on " + server.Address);
-        return 0;
+
+        SceneManager.activeSceneChanged += (from, to) => Debug.Log("Scene: " + to.name);
+        SceneManager.LoadScene("Intro");
+        bool reached = Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 60);
+        Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 30);
+        Debug.Log("Kits in the catalogue: " + (KitsManager.Instance.Kits?.Length ?? 0));
+        Debug.Log(reached ? "Main reached." : "Main was not reached.");
+        return reached ? 0 : 1;
     }
 }

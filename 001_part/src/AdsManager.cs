@@ -112,11 +112,11 @@ public class AdsManager : MonoBehaviour {
         // minInterstitialInterval seconds.
         ResetInterstitialTime();
 
-        if (forceDisableAds)
-            return;
-
         // The Android config is always used here, and iosConfig is never read in this code.
         _config = androidConfig;
+
+        if (forceDisableAds)
+            return;
 
         MoPubAndroid.InitializeSdk(new MoPubBase.SdkConfiguration
         {
@@ -261,6 +261,11 @@ public class AdsManager : MonoBehaviour {
         MoPubAndroid.LoadBannerPluginsForAdUnits(new string[] { Config.BannerId });
         MoPubManager.OnAdLoadedEvent += OnBannerLoad;
         MoPubManager.OnAdFailedEvent += OnBannerFailed;
+        CreateBanner();
+    }
+
+    private void CreateBanner()
+    {
         MoPubAndroid.CreateBanner(_config.BannerId, MoPubBase.AdPosition.BottomCenter);
     }
 
@@ -278,7 +283,7 @@ public class AdsManager : MonoBehaviour {
             onBannerShow();
         }
 
-        if (!wantsBanner)
+        if (!wantsBanner || IsTemporarillyDisabled || InAppPurchaseManager.Instance.IsSubscribed)
         {
             HideBanner();
         }
@@ -288,8 +293,6 @@ public class AdsManager : MonoBehaviour {
     {
         Debug.Log("AD: Banner failed: " + error);
         _isBannerLoaded = false;
-        // Invoke looks methods up by name, so this works only while a method called CreateBanner
-        // exists on this component.
         Invoke("CreateBanner", secondsToRetry);
     }
 

@@ -57,10 +57,7 @@ public class AndroidPayloadJson
     public string autoRenewing;
     public string packageName;
     public string productId;
-    /// <summary>
-    /// JsonUtility maps these by name; a value too large for an int does not fit this field.
-    /// </summary>
-    public int purchaseTime;
+    public long purchaseTime;
     public int purchaseState;
     public string purchaseToken;
 }
@@ -80,6 +77,6 @@ public class AndroidReceiptData
     public string packageName;
     public string productId;
     public int purchaseState;
-    public int purchaseTime;
+    public long purchaseTime;
     public string purchaseToken;
 }

@@ -58,10 +58,20 @@ public class FacebookManager : MonoBehaviour
 
     public void Login()
     {
-        // Ignored until the SDK is initialized or while already logged in, so OnStartedLogin fires
-        // only for a real attempt.
-        if (!Facebook.Unity.FB.IsInitialized || Facebook.Unity.FB.IsLoggedIn)
+        // Every path ends in OnFinishLogin, so the caller's form never stays locked.
+        if (!Facebook.Unity.FB.IsInitialized)
         {
+            if (OnFinishLogin != null)
+            {
+                OnFinishLogin(null);
+            }
+            return;
+        }
+
+        // Already signed in to the network (a failed token exchange): only the exchange is redone.
+        if (Facebook.Unity.FB.IsLoggedIn)
+        {
+            LoadInfo();
             return;
         }
 

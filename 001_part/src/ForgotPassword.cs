@@ -30,7 +30,7 @@ public class ForgotPassword : MonoBehaviour
     private void OnSendEmailFailed(APIError error)
     {
         // A 404 gets its own message; every other failure shares a generic one.
-        if (error.statusCode == 404)
+        if (error != null && error.statusCode == 404)
         {
             AlertManager.Instance.ShowMessage(LanguageManager.GetText("app_reset_pass_email_not_found_title"),
                 LanguageManager.GetText("app_reset_pass_email_not_found_message"));

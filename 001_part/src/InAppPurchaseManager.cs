@@ -3,10 +3,8 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Purchasing;
 
-/// <summary>
-/// Persistent singleton over the platform store: the week, month and year subscriptions and the
-/// gems packages. The subscription state is kept in "active_subscription" until the store answers.
-/// </summary>
+// Persistent singleton over the platform store: the week, month and year subscriptions and the
+// gems packages. The subscription state is kept in "active_subscription" until the store answers.
 public class InAppPurchaseManager : MonoBehaviour, IStoreListener
 {
     public static InAppPurchaseManager Instance;
@@ -95,9 +93,7 @@ public class InAppPurchaseManager : MonoBehaviour, IStoreListener
         controller.InitiatePurchase(productId);
     }
 
-    /// <summary>
-    /// The store gives the owned subscriptions back through ProcessPurchase.
-    /// </summary>
+    // The store gives the owned subscriptions back through ProcessPurchase.
     public void RestorePurchases()
     {
         if (extensions == null)
@@ -125,9 +121,7 @@ public class InAppPurchaseManager : MonoBehaviour, IStoreListener
         }
     }
 
-    /// <summary>
-    /// True only when the product has a receipt from the store that names it as purchased.
-    /// </summary>
+    // True only when the product has a receipt from the store that names it as purchased.
     bool HasValidReceipt(Product product)
     {
         if (product == null || !product.hasReceipt)

@@ -193,9 +193,7 @@ public class LoginManager : MonoBehaviour {
         AlertManager.Instance.ShowCancelable(LanguageManager.GetText("app_settings_alert_login_title"), LanguageManager.GetText("app_settings_alert_login_body"), LanguageManager.GetText("app_generic_yes"), LanguageManager.GetText("app_generic_no"),
 
         () => {
-            // The retry passes no callback, which replaces the stored one with null; the original
-            // caller is then never told the outcome.
-            RequestFacebookLogin();
+            RequestFacebookLogin(_facebookLoginCallback);
         },
 
         () => {
@@ -366,6 +364,8 @@ public class LoginManager : MonoBehaviour {
         APIBase.UserToken = null;
         LoginState = State.LoggedOut;
         UserId = null;
+        UserData = null;
+        Persistor.Delete("user_data");
         
         KitsManager.Instance.ClearData();
 

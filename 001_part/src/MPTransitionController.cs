@@ -182,7 +182,7 @@ public class MPTransitionController : CanvasToggler
 
 	public void ShowMePanel()
 	{
-		meImage.Url = LoginManager.Instance.UserData.imageUrl;
+		meImage.Url = LoginManager.Instance.UserData == null ? null : LoginManager.Instance.UserData.imageUrl;
 		
 		mePanel.DOPivotY(1, 0.3f).SetEase(Ease.OutQuint);
 		

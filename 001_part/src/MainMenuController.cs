@@ -11,7 +11,7 @@ public class MainMenuController : MonoBehaviour
     public static bool WantsKitsList;
     public static bool WantsMusicPreview;
 
-    public long StatsTimestamp
+    public static long StatsTimestamp
     {
         get { return UserPreferences.GetLong(statsTimestampKey, 0); }
         set { UserPreferences.SetLong(statsTimestampKey, value); }

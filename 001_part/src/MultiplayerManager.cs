@@ -5,6 +5,78 @@ using System.Linq;
 using Debug = UnityEngine.Debug;
 
 /// <summary>
+/// Persistent multiplayer entry point: opens the matchmaking overlay, fetches the two opponents of
+/// a match and keeps them for the Game scene, and sets the prizes.
+/// </summary>
+public class MultiplayerManager : MonoBehaviour
+{
+    public static MultiplayerManager Instance;
+
+    public GameObject transitionPrefab;
+
+    [NonSerialized]
+    public MultiplayerMatchData matchData;
+
+    void Awake()
+    {
+        if (Instance != null)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
+        Instance = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    /// <summary>
+    /// The overlay calls back true once the match is found and the Game scene is loading, false
+    /// after the no-match message.
+    /// </summary>
+    public void StartGame(Action<bool> completion)
+    {
+        // Each player bids the kit's multiplayer bid, the amount a rematch is checked against.
+        MainManager.Instance.multiplayerBidAmount = MainManager.Instance.CurrentKit.MultiplayerBid;
+
+        Instantiate(transitionPrefab).GetComponent<MPTransitionController>().Show(completion);
+    }
+
+    /// <summary>
+    /// matchData keeps the last match until the answer comes; a failed request clears it, so the
+    /// overlay ends with no match.
+    /// </summary>
+    public void RequestOpponents(Action<MultiplayerMatchData> completion)
+    {
+        Kit kit = MainManager.Instance.CurrentKit;
+
+        StartCoroutine(API.GetMultiplayerMatch(kit.Id, MainManager.Instance.Difficulty, data =>
+        {
+            matchData = data;
+            completion(data);
+        }, error =>
+        {
+            matchData = null;
+            completion(null);
+        }));
+    }
+
+    /// <summary>
+    /// The pot is the three players' bids: the winner takes two thirds, the second gets the last
+    /// third (the bid back) and the third nothing. A bid of 30 pays 60, 30 and 0.
+    /// </summary>
+    public static int CalculatePrize(int coinsPerPlayer, int position)
+    {
+        int pot = coinsPerPlayer * 3;
+        switch (position)
+        {
+            case 1: return pot * 2 / 3;
+            case 2: return pot - pot * 2 / 3;
+            default: return 0;
+        }
+    }
+}
+
+/// <summary>
 /// One player's score and 1-based rank in a multiplayer match.
 /// </summary>
 public class MPPlayerScore
@@ -89,6 +161,8 @@ public class MPGameController : MonoBehaviour
 
     public void OnGameOver ()
     {
+        // The prize is paid here; the podium's coin transfer only animates the wallet label.
+        WalletManager.Instance.Coins += CoinsForMainPlayer;
         MPGameOver.Instance.Show();
     }
 

@@ -72,7 +72,7 @@ public class PowerUpPassive : PowerUp {
     }
 
     /// <summary>
-    /// Full length used to draw the progress bar; it stays at 0 until something writes it.
+    /// Full length used to draw the progress bar; the store purchase writes it.
     /// </summary>
     public int Duration
     {

@@ -55,8 +55,7 @@ public class PowerUpsInventoryItemPassive : PowerUpsInventoryItem {
         var totalSeconds = PassivePowerUp.SecondsToExpire;
 
         countLabel.text = totalSeconds.GetElapsedTime(true).ToUpper();
-        // Fraction of the time left; with Duration at 0 this divides by zero and gives infinity or
-        // NaN.
+        // Fraction of the time left of the Duration written at purchase.
         progress.fillAmount = (float)totalSeconds / PassivePowerUp.Duration;
     }
 }

@@ -92,9 +92,8 @@ public class SeasonRankController : RankContentController
 
         this.page = clampedPage;
 
-        // The page parameter shadows the field, but it equals the clamped value only when it was
-        // already in range. Example: currentSeason 12 and page 3 gives season 10.
-        int pageNumber = currentSeason - page + 1;
+        // Example: currentSeason 12 and page 3 gives season 10.
+        int pageNumber = currentSeason - this.page + 1;
 
         seasonLabel.arguments = new string[] { pageNumber.ToString()};
         seasonLabel.UpdateText();
@@ -131,6 +130,7 @@ public class SeasonRankController : RankContentController
     {
         GameObject page = Instantiate(pagePrefab);
         page.transform.MoveToParentAndReset(pagesContainer);
+        page.GetComponent<SeasonRankPageIndicator>().page = pageNumber;
     }
 
     private void UpdateInterface(SeasonRankingData data)

@@ -36,7 +36,7 @@ public class SettingsLoginController : MonoBehaviour
     }
 
     public void RequestEmailLogin() {
-        SceneNavigation.Push("Login");
+        LoginCanvas.Instance.Present();
     }
 
     public void RequestFacebookLogin() {

@@ -6,9 +6,7 @@ public class StoreCanvas : CanvasToggler
 
     static StoreCanvas _instance;
 
-    /// <summary>
-    /// Built on first use by the navigation manager, like the subscription screen.
-    /// </summary>
+    // Built on first use by the navigation manager, like the subscription screen.
     public static StoreCanvas Instance
     {
         get
@@ -30,10 +28,8 @@ public class StoreCanvas : CanvasToggler
         _instance = this;
     }
 
-    /// <summary>
-    /// Opening it again while presented (e.g. from a not-enough-gems alert over the store) only
-    /// scrolls. The focus is applied after Show, which resets the scroll to the top.
-    /// </summary>
+    // Opening it again while presented (e.g. from a not-enough-gems alert over the store) only
+    // scrolls. The focus is applied after Show, which resets the scroll to the top.
     public void Present(FocusContainer focus)
     {
         if(!IsPresented)

@@ -112,7 +112,8 @@ public class StoreController : MonoBehaviour
 
     void Start()
     {
-        SetViewportOffset(false, false);
+        // Power-ups owned at launch show the strip through onCreateItem, so the viewport is lowered too.
+        SetViewportOffset(PowerUpsManager.Instance.OwnedPowerUps.Count > 0, false);
 
         UpdateContainers();
 

@@ -39,9 +39,7 @@ public class StoreManager : MonoBehaviour
         UpdatePricing();
     }
 
-    /// <summary>
-    /// Called again when the store opens while the pricing could not be loaded yet.
-    /// </summary>
+    // Called again when the store opens while the pricing could not be loaded yet.
     public void UpdatePricing()
     {
         if (isUpdatingPricing)
@@ -64,10 +62,8 @@ public class StoreManager : MonoBehaviour
         }));
     }
 
-    /// <summary>
-    /// The server's coin offers fill the coin packages in order: what they cost and how many coins
-    /// they give.
-    /// </summary>
+    // The server's coin offers fill the coin packages in order: what they cost and how many coins
+    // they give.
     void UpdateCoinsPackages()
     {
         var prices = PricingData.currencyPrices.Where(x => x.amount.type == StorePriceType.Coins).ToArray();
@@ -100,10 +96,8 @@ public class StoreManager : MonoBehaviour
         });
     }
 
-    /// <summary>
-    /// Coins are taken by the confirm alert, one per flying coin, before onPurchase runs. There is
-    /// no confirm alert for gems: they are taken at once.
-    /// </summary>
+    // Coins are taken by the confirm alert, one per flying coin, before onPurchase runs. There is
+    // no confirm alert for gems: they are taken at once.
     void Purchase(StoreItem item, string name, Action onPurchase)
     {
         int value = item.price.value;
@@ -125,10 +119,8 @@ public class StoreManager : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// An active power-up gets its purchaseCount more uses. A passive one gets purchaseSeconds more
-    /// time, and its Duration (the progress bar's full length) becomes the whole time left.
-    /// </summary>
+    // An active power-up gets its purchaseCount more uses. A passive one gets purchaseSeconds more
+    // time, and its Duration (the progress bar's full length) becomes the whole time left.
     void GrantPowerUp(PowerUp powerUp)
     {
         var activePowerUp = powerUp as PowerUpActive;

@@ -1,10 +1,8 @@
 using UnityEngine;
 using DG.Tweening;
 
-/// <summary>
-/// Demo on the subscription screen: the items pulse one after another, over and over, while the
-/// screen is shown.
-/// </summary>
+// Demo on the subscription screen: the items pulse one after another, over and over, while the
+// screen is shown.
 public class SubscriptionAnimationsController : MonoBehaviour
 {
     public RectTransform[] items;

@@ -68,6 +68,11 @@ public class SubscriptionButton : MonoBehaviour
         }
     }
 
+    public void RequestPurchase()
+    {
+        InAppPurchaseManager.Instance.RequestPurchase(ProductId);
+    }
+
     void OnDestroy()
     {
         if(InAppPurchaseManager.Instance != null)

@@ -127,7 +127,9 @@ namespace UnityEngine.StandIn
             for (float t = 0; t < timeoutSeconds; t += 1f / 60f)
             {
                 if (cond()) return true;
-                if (WorkPending()) Thread.Sleep(1);
+                // While background work is in flight a frame lasts as long as it would on a device,
+                // so simulated time keeps pace with the wall clock until the results arrive.
+                for (int ms = 0; ms < 16 && mainQueue.IsEmpty && WorkPending(); ms++) Thread.Sleep(1);
                 Tick();
             }
             return cond();

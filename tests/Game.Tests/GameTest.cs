@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+
+// The engine stand-in is one static world: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from an empty player with a data folder of its own, set up as the start does.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataRoot = Directory.CreateTempSubdirectory("game-test").FullName;
+
+    protected GameTest()
+    {
+        Player.Reset();
+        Host.Configure(DataRoot);
+    }
+
+    public virtual void Dispose()
+    {
+        Player.Reset();
+        Directory.Delete(DataRoot, true);
+    }
+
+    /// <summary>Starts the app from its Intro scene, as the start does, until Main is active.</summary>
+    protected static void StartApp()
+    {
+        SceneManager.LoadScene("Intro");
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 30), "Main was not reached");
+    }
+
+    /// <summary>Writes a file under the test's data folder and returns its path.</summary>
+    protected string WriteFile(string relativePath, string text)
+    {
+        string path = Path.Combine(DataRoot, relativePath);
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+        return path;
+    }
+}
