@@ -194,12 +194,11 @@ public class MusicPreviewCanvas : CanvasToggler
     }
 
     /// <summary>
-    /// The purchase is kept on the device at once; a signed-in player's account records it too.
-    /// Then the kit is played.
+    /// Runs after the confirm alert has taken the coins, one per flying coin. The purchase is kept
+    /// on the device at once; a signed-in player's account records it too. Then the kit is played.
     /// </summary>
     void PurchaseKit(Kit kit)
     {
-        WalletManager.Instance.Coins -= kit.Price;
         kit.IsPurchasedLocal = true;
 
         if (LoginManager.Instance.IsLoggedIn)
