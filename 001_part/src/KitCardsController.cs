@@ -228,7 +228,7 @@ public class KitCardsController : MonoBehaviour
 
         // The no-results view is only for an empty category, never for an empty search.
         KitCategoryNoResults.Instance.WantsVisibility = !isFiltering && cardsList.GetRowCount() == 0;
-        KitCategoryNoResults.Instance.UpdateVisibility(KitCategoryNoResults.Instance.WantsVisibility);
+        KitCategoryNoResults.Instance.UpdateVisibility();
     }
 
     public void FilterByQuery(string query)

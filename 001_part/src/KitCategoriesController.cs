@@ -22,10 +22,6 @@ public class KitCategoriesController : MonoBehaviour
 
     public static KitCategoriesController Instance;
 
-    // The catalogue is asked for its categories once per app open; the last answer is kept for
-    // offline starts.
-    private static bool updatedSinceAppOpen;
-
     public Transform buttonsContainer;
     public KitCategoryButton buttonPrefab;
 
@@ -48,13 +44,12 @@ public class KitCategoriesController : MonoBehaviour
 
     void Start()
     {
-        if (!updatedSinceAppOpen)
-            StartCoroutine(UpdateCategories());
+        StartCoroutine(UpdateCategories());
     }
 
     /// <summary>
     /// KitsManager keeps only the kits, so the categories and their kit lists are read from a full
-    /// catalogue fetch.
+    /// catalogue fetch each time the list is built. The last answer is kept for offline starts.
     /// </summary>
     IEnumerator UpdateCategories()
     {
@@ -63,8 +58,6 @@ public class KitCategoriesController : MonoBehaviour
 
         if (result == null)
             yield break;
-
-        updatedSinceAppOpen = true;
 
         var data = new CategoriesData { categories = result.categories, categoryKits = result.categoryKits };
         Persistor.Persist(DataPersistKey, data);
@@ -91,13 +84,14 @@ public class KitCategoriesController : MonoBehaviour
             }
         }
 
-        // Its kits are read from the disk (KitCategory.ContainsKit), and opening a kit adds one.
+        // Its kits are the ones on disk (KitCategory.ContainsKit) and nothing else, so with none
+        // downloaded the list is empty and the no-results panel shows.
         categories.Add(new KitCategory {
             Id = DownloadedCategoryId,
             Name = "Downloaded",
             Order = int.MaxValue,
             HideIfHasNoKits = false,
-            ReloadListOnSelectCard = true
+            WantsOtherCards = false
         });
 
         // The player's choice survives a rebuild while its category still exists.

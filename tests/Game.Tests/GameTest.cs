@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Player.Reset();
+        Player.SystemLanguage = UnityEngine.SystemLanguage.English;
         Host.Configure(DataRoot);
     }
 

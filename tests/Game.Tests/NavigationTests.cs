@@ -1,0 +1,112 @@
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Moving between scenes, the system-sounds setting and resetting all data, from the start.</summary>
+public class NavigationTests : GameTest, IClassFixture<ServerFixture>
+{
+    static string Active => SceneManager.GetActiveScene().name;
+
+    // The host builds the Main scene's menu only in part so far (its bookmark, settings button and
+    // badge come with the kits screens), so errors of its show animation are left out here.
+    int startErrors;
+
+    void StartCounting()
+    {
+        StartApp();
+        Player.Run(2); // the loading canvas finishes and presents the menu
+        startErrors = Player.Exceptions.Count;
+    }
+
+    void NoNewExceptions() => Assert.Equal(startErrors, Player.Exceptions.Count);
+
+    [Fact]
+    public void PushPopAndTilesTransitionChangeScenes()
+    {
+        StartCounting();
+
+        SceneNavigation.Push("Settings");
+        Assert.True(Player.RunUntil(() => Active == "Settings", 5), "Settings was not loaded");
+        SceneNavigation.Pop();
+        Assert.True(Player.RunUntil(() => Active == "Main", 5), "Pop did not return to Main");
+        Assert.NotNull(Object.FindObjectOfType<MainMenuCanvas>());
+
+        TransitionsManager.Instance.TilesTransition("X");
+        var tiles = Object.FindObjectOfType<TilesTransitionController>();
+        Assert.NotNull(tiles);
+        // The scene changes only once the tiles and logo have covered the screen (about 1.35 s).
+        Player.Run(0.5f);
+        Assert.Equal("Main", Active);
+        Assert.True(Player.RunUntil(() => Active == "X", 5), "scene X was not reached");
+        // The overlay survives the load, then leaves and destroys itself.
+        Assert.True(tiles != null);
+        Assert.True(Player.RunUntil(() => tiles == null, 5), "the transition overlay was not destroyed");
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void SystemSoundsToggleStopsAndResumesTheMusicAndStoresTheSetting()
+    {
+        StartCounting();
+        var audio = AudioManager.Instance;
+        Assert.True(Player.RunUntil(() => audio.IsPlaying(AudioManager.BACKGROUND_TRACK), 10), "music did not start");
+
+        var go = new GameObject("SystemSoundsToggle", typeof(RectTransform));
+        var toggle = go.AddComponent<Toggle>();
+        var setting = go.AddComponent<SystemSoundsSettingsToggle>();
+        setting.key = "sounds_muted";
+        Player.Tick();
+        Assert.False(toggle.isOn);
+
+        toggle.isOn = true;
+        Assert.True(UserPreferences.GetBool("sounds_muted"));
+        Assert.True(audio.IsSystemSoundMuted);
+        Assert.False(audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
+        Player.Run(1);
+        Assert.False(audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
+
+        toggle.isOn = false;
+        Assert.False(UserPreferences.GetBool("sounds_muted"));
+        Assert.True(UserPreferences.ContainsBool("sounds_muted"));
+        Assert.True(audio.IsPlaying(AudioManager.BACKGROUND_TRACK));
+
+        // A new toggle loads the stored value.
+        toggle.isOn = true;
+        UserPreferences.Save();
+        var again = new GameObject("again", typeof(RectTransform));
+        var toggle2 = again.AddComponent<Toggle>();
+        again.AddComponent<SystemSoundsSettingsToggle>().key = "sounds_muted";
+        Player.Tick();
+        Assert.True(toggle2.isOn);
+        Assert.Contains("sounds_muted", File.ReadAllText(Path.Combine(Application.persistentDataPath, "user_preferences.json")));
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void ResetAllDeletesPreferencesAndFilesAndQuits()
+    {
+        StartCounting();
+        UserPreferences.SetInt("coins_test", 42);
+        UserPreferences.Save();
+        string prefs = Path.Combine(Application.persistentDataPath, "user_preferences.json");
+        string kit = Path.Combine(Application.persistentDataPath, "kits", "1", "kit.json");
+        Directory.CreateDirectory(Path.GetDirectoryName(kit));
+        File.WriteAllText(kit, "{}");
+        Assert.True(File.Exists(prefs));
+
+        // SettingsController's reset goes through a confirmation alert whose last button calls this.
+        typeof(MainManager).GetMethod("ResetAll", BindingFlags.Instance | BindingFlags.NonPublic)
+            .Invoke(MainManager.Instance, null);
+
+        Assert.True(Player.QuitRequested);
+        Assert.False(File.Exists(kit));
+        Assert.False(Directory.Exists(Path.Combine(Player.DataRoot, "persistent", "kits")));
+        Assert.Equal(0, UserPreferences.GetInt("coins_test"));
+        Assert.False(UserPreferences.ContainsInt("difficulty"));
+        NoNewExceptions();
+    }
+}
