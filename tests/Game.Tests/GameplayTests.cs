@@ -35,11 +35,7 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         {
             // A key pressed now is read by its TrackColumn in the next frame, when the pad is on the hit line.
             foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
-                if (!pad.IsPressed && pad.TimeToPerfect <= dt / 2 && pad.TimeToPerfect > -0.1f)
-                {
-                    Player.SetKey(ColumnKeys[pad.column], true);
-                    Player.SetKey(ColumnKeys[pad.column], false);
-                }
+                if (!pad.IsPressed && pad.TimeToPerfect <= dt / 2 && pad.TimeToPerfect > -0.1f) { Player.SetKey(ColumnKeys[pad.column], true); Player.SetKey(ColumnKeys[pad.column], false); }
             Player.Tick(dt);
         }
 
@@ -48,8 +44,7 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(level.IsGameOver && level.IsGameOverSuccess, "the level was not won");
         Assert.True(level.MaxHitCount > 0 && level.HitCount == level.MaxHitCount, $"{level.HitCount} of {level.MaxHitCount} pads hit");
         Assert.Equal(5, level.ScoreStars);
-        Assert.True(points > 0);
-        Assert.True(level.IsHighestScore);
+        Assert.True(points > 0 && level.IsHighestScore, $"{points} points is not the new best");
         Assert.Equal(points, kit.HighestScore);
 
         Player.Run(2);
@@ -73,17 +68,12 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         var root = new GameObject("Game", typeof(RectTransform)).transform;
         root.gameObject.SetActive(false);
         var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
-        var cam = With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.gameObject.tag = "MainCamera"; });
-        cam.gameObject.AddComponent<CameraController>();
+        With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.gameObject.tag = "MainCamera"; c.gameObject.AddComponent<CameraController>(); });
         var levelCtl = Ui<LevelController>(root, "LevelController");
-        levelCtl.pauseMenu = Go(root, "PauseMenu");
-        levelCtl.pauseMenu.SetActive(false);
+        levelCtl.pauseMenu = With(Go(root, "PauseMenu"), g => g.SetActive(false));
 
-        var pad = Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>();
-        pad.spriteRenderer = pad.GetComponent<SpriteRenderer>();
-        pad.styleSprites = new[] { sprite, sprite, sprite, sprite };
-        pad.coinSprite = sprite;
-        pad.highlight = Go(pad, "Highlight");
+        var pad = With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p => { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); });
+        pad.styleSprites = new[] { pad.coinSprite = sprite, sprite, sprite, sprite };
         var pads = Ui<PadsManager>(root, "PadsManager");
         pads.pool = Pool(pads, pad.gameObject);
         var columns = With(Ui<GameColumns2D>(pads, "Columns"), c => c.centerChild = true);
@@ -92,16 +82,11 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         pads.precisions = new[] { Precision("perfect", 1f, 0.05f, 10), Precision("good", 0.5f, 0.1f, 5), Precision("bad", 0f, 0.15f, 1) };
         var touch = Canvas<CanvasScaler>(Go(root, "TrackCanvas"));
         pads.trackColumns = Enumerable.Range(0, 4).Select(i => With(Ui<TrackColumn>(touch, "Track" + i), c =>
-        {
-            c.gameObject.AddComponent<Image>().color = Color.white.WithAlpha(0f);
-            c.index = i;
-            c.keyCode = ColumnKeys[i];
-        })).ToArray();
+            { c.gameObject.AddComponent<Image>().color = Color.white.WithAlpha(0f); c.index = i; c.keyCode = ColumnKeys[i]; })).ToArray();
 
         Ui<BonusManager>(root, "BonusManager");
-        var text = Prefab("PrecisionText", typeof(RectTransform), typeof(PrecisionText)).GetComponent<PrecisionText>();
-        text.precisionText = Ui<TextMeshPro>(text, "Precision");
-        text.scoreText = Ui<TextMeshPro>(text, "Score");
+        var text = With(Prefab("PrecisionText", typeof(RectTransform), typeof(PrecisionText)).GetComponent<PrecisionText>(),
+            t => { t.precisionText = Ui<TextMeshPro>(t, "Precision"); t.scoreText = Ui<TextMeshPro>(t, "Score"); });
         With(Ui<FeedbackManager>(root, "FeedbackManager"), f => { f.textPool = Pool(f, text.gameObject); f.columnsContainer = columns.transform; });
 
         var hud = Canvas<CanvasScaler>(Go(root, "HudCanvas"));
@@ -109,23 +94,15 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         special.button = With(Ui<SpecialButton>(hud, "SpecialButton"), b => { b.particles = Go(b, "Particles"); b.image = Ui<Image>(b, "Image"); });
         special.background = Background(root, "SpecialBackground");
         special.powerUpBackground = Background(root, "PowerUpBackground");
-        special.progressBar = Ui<SpecialProgress>(hud, "SpecialProgress");
-        special.progressBar.foreground = Ui<RectTransform>(special.progressBar, "Foreground");
-        special.progressBar.particles = Ui<ParticleSystem>(special.progressBar, "Particles");
+        special.progressBar = With(Ui<SpecialProgress>(hud, "SpecialProgress"), b => { b.foreground = Ui<RectTransform>(b, "Foreground"); b.particles = Ui<ParticleSystem>(b, "Particles"); });
         Ui<SpecialShadow>(root, "SpecialShadow").shadow = Ui<SpriteRenderer>(root, "Shadow");
-        var combo = Ui<PerfectComboText>(root, "PerfectComboText");
-        combo.multiplier = Ui<TextMeshPro>(combo, "Multiplier").gameObject.AddComponent<ComboMultiplier>();
-        var perfects = Ui<PerfectCanvasController>(hud, "PerfectCanvas");
-        perfects.ComboAnimator = perfects.gameObject.AddComponent<Animator>();
-        perfects.NewValue = Ui<TextMeshProUGUI>(perfects, "New");
-        perfects.OldValue = Ui<TextMeshProUGUI>(perfects, "Old");
+        With(Ui<PerfectComboText>(root, "PerfectComboText"), c => c.multiplier = Ui<TextMeshPro>(c, "Multiplier").gameObject.AddComponent<ComboMultiplier>());
+        With(Ui<PerfectCanvasController>(hud, "PerfectCanvas"), p =>
+            { p.ComboAnimator = p.gameObject.AddComponent<Animator>(); p.NewValue = Ui<TextMeshProUGUI>(p, "New"); p.OldValue = Ui<TextMeshProUGUI>(p, "Old"); });
 
         Ui<GamePowerUpsController>(root, "GamePowerUpsController");
-        var slots = Ui<GamePowerUpsManager>(hud, "PowerUps");
-        slots.leftSlot = Slot(slots, PowerUpsManager.SlotPosition.Left);
-        slots.rightSlot = Slot(slots, PowerUpsManager.SlotPosition.Right);
-        var counter = Ui<PointsCounterUI>(hud, "PointsCounter");
-        counter.pointsUI = With(Ui<PointsUI>(counter, "Points"), p => p.scoreText = Ui<TextMeshProUGUI>(p, "Text"));
+        With(Ui<GamePowerUpsManager>(hud, "PowerUps"), m => { m.leftSlot = Slot(m, PowerUpsManager.SlotPosition.Left); m.rightSlot = Slot(m, PowerUpsManager.SlotPosition.Right); });
+        With(Ui<PointsCounterUI>(hud, "PointsCounter"), c => c.pointsUI = With(Ui<PointsUI>(c, "Points"), p => p.scoreText = Ui<TextMeshProUGUI>(p, "Text")));
         Ui<TransactionController>(hud, "Transactions").coinPrefab = Prefab("Coin", typeof(RectTransform), typeof(Image));
 
         var win = levelCtl.gameOverWin = GameOver<GameOverWin>(root, "GameOverWin");
@@ -134,13 +111,10 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         win.doubleCoins = Go(win, "DoubleCoins");
         win.filledStar = win.emptyStar = sprite;
         win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
-        var wallet = win.walletController = Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>();
-        wallet.coinsContainer = Go(wallet, "Coins");
-        wallet.gemsContainer = Go(wallet, "Gems");
+        var wallet = win.walletController = With(Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
+        wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
+        wallet.gemsLabel = Ui<TextMeshProUGUI>((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
         wallet.separatorContainer = Go(wallet, "Separator");
-        wallet.coinsLabel = Ui<TextMeshProUGUI>(wallet.coinsContainer.transform, "Label");
-        wallet.gemsLabel = Ui<TextMeshProUGUI>(wallet.gemsContainer.transform, "Label");
-        wallet.startsHidden = true;
         win.bestLabel = Ui<TextMeshProUGUI>(win, "Best");
         win.coinsIcon = Ui<RectTransform>(win, "CoinsIcon");
         var lose = levelCtl.gameOverLose = GameOver<GameOverLose>(root, "GameOverLose");
@@ -153,11 +127,9 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
 
     static T Persistent<T>() where T : Component => With(new GameObject(typeof(T).Name), g => g.SetActive(false)).AddComponent<T>();
 
-    static Pool Pool(Component parent, GameObject prefab) =>
-        With(Ui<Pool>(parent, prefab.name + "Pool"), p => { p.prefab = prefab; p.autoIncreaseSize = true; });
+    static Pool Pool(Component parent, GameObject prefab) => With(Ui<Pool>(parent, prefab.name + "Pool"), p => { p.prefab = prefab; p.autoIncreaseSize = true; });
 
-    static PadHitPrecision Precision(string id, float satisfaction, float threshold, int score) =>
-        new PadHitPrecision { id = id, satisfaction = satisfaction, threshold = threshold, score = score };
+    static PadHitPrecision Precision(string id, float satisfaction, float threshold, int score) => new PadHitPrecision { id = id, satisfaction = satisfaction, threshold = threshold, score = score };
 
     static SpecialBackground Background(Component parent, string name) =>
         With(Ui<SpecialBackground>(parent, name), b => { b.top = Ui<SpriteRenderer>(b, "Top"); b.bottom = Ui<SpriteRenderer>(b, "Bottom"); });
@@ -165,9 +137,8 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
     static GamePowerUpSlot Slot(Component parent, PowerUpsManager.SlotPosition position) => With(Ui<GamePowerUpSlot>(parent, position + "Slot"), s =>
     {
         s.position = position;
+        s.countLabel = Ui<TextMeshProUGUI>(s.countTag = Ui<RectTransform>(s, "CountTag"), "Count");
         s.image = Ui<Image>(s, "Image");
-        s.countTag = Ui<RectTransform>(s, "CountTag");
-        s.countLabel = Ui<TextMeshProUGUI>(s.countTag, "Count");
         s.overlay = Ui<Image>(s, "Overlay");
     });
 
@@ -178,7 +149,6 @@ public class GameplayTests : GameTest, IClassFixture<ServerFixture>
         s.backButton = Ui<RectTransform>(s, "Back");
         s.buttons = new[] { Ui<AnimatedButton>(s, "Restart"), Ui<AnimatedButton>(s, "Menu") };
         s.table = Ui<GameOverTable>(s, "Table");
-        Ui<GameOverTableRow>(s.table, "Row");
-        s.coinsRow = Go(s.table, "CoinsRow");
+        s.coinsRow = Ui<GameOverTableRow>(s.table, "CoinsRow").gameObject;
     });
 }
