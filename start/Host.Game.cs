@@ -1,0 +1,108 @@
+// The host's part for playing a level: the Game scene as the editor would hold it.
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class Host
+{
+    // The keys the scene gives the columns (Unity key codes are the ASCII letters).
+    public static readonly KeyCode[] ColumnKeys = "dfjk".Select(c => (KeyCode)c).ToArray();
+
+    // The Game scene as the editor would hold it, woken together once built.
+    public static void BuildGame()
+    {
+        var root = new GameObject("Game", typeof(RectTransform)).transform;
+        root.gameObject.SetActive(false);
+        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+        With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.gameObject.tag = "MainCamera"; c.gameObject.AddComponent<CameraController>(); });
+        var levelCtl = Ui<LevelController>(root, "LevelController");
+        levelCtl.pauseMenu = With(Go(root, "PauseMenu"), g => g.SetActive(false));
+
+        var pad = With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p => { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); });
+        pad.styleSprites = new[] { pad.coinSprite = sprite, sprite, sprite, sprite };
+        var pads = Ui<PadsManager>(root, "PadsManager");
+        pads.pool = Pool(pads, pad.gameObject);
+        var columns = With(Ui<GameColumns2D>(pads, "Columns"), c => c.centerChild = true);
+        pads.columns = Enumerable.Range(0, 4).Select(i => Go(columns, "Column" + i).transform).ToArray();
+        pads.hitLine = With(Ui<RectTransform>(pads, "HitLine"), h => h.localPosition = new Vector3(0, -3f, 0));
+        pads.precisions = new[] { Precision("perfect", 1f, 0.05f, 10), Precision("good", 0.5f, 0.1f, 5), Precision("bad", 0f, 0.15f, 1) };
+        var touch = Canvas<CanvasScaler>(Go(root, "TrackCanvas"));
+        pads.trackColumns = Enumerable.Range(0, 4).Select(i => With(Ui<TrackColumn>(touch, "Track" + i), c =>
+            { c.gameObject.AddComponent<Image>().color = Color.white.WithAlpha(0f); c.index = i; c.keyCode = ColumnKeys[i]; })).ToArray();
+
+        Ui<BonusManager>(root, "BonusManager");
+        var text = With(Prefab("PrecisionText", typeof(RectTransform), typeof(PrecisionText)).GetComponent<PrecisionText>(),
+            t => { t.precisionText = Ui<TextMeshPro>(t, "Precision"); t.scoreText = Ui<TextMeshPro>(t, "Score"); });
+        With(Ui<FeedbackManager>(root, "FeedbackManager"), f => { f.textPool = Pool(f, text.gameObject); f.columnsContainer = columns.transform; });
+
+        var hud = Canvas<CanvasScaler>(Go(root, "HudCanvas"));
+        var special = Ui<SpecialManager>(root, "SpecialManager");
+        special.button = With(Ui<SpecialButton>(hud, "SpecialButton"), b => { b.particles = Go(b, "Particles"); b.image = Ui<Image>(b, "Image"); });
+        special.background = Background(root, "SpecialBackground");
+        special.powerUpBackground = Background(root, "PowerUpBackground");
+        special.progressBar = With(Ui<SpecialProgress>(hud, "SpecialProgress"), b => { b.foreground = Ui<RectTransform>(b, "Foreground"); b.particles = Ui<ParticleSystem>(b, "Particles"); });
+        Ui<SpecialShadow>(root, "SpecialShadow").shadow = Ui<SpriteRenderer>(root, "Shadow");
+        With(Ui<PerfectComboText>(root, "PerfectComboText"), c => c.multiplier = Ui<TextMeshPro>(c, "Multiplier").gameObject.AddComponent<ComboMultiplier>());
+        With(Ui<PerfectCanvasController>(hud, "PerfectCanvas"), p =>
+            { p.ComboAnimator = p.gameObject.AddComponent<Animator>(); p.NewValue = Ui<TextMeshProUGUI>(p, "New"); p.OldValue = Ui<TextMeshProUGUI>(p, "Old"); });
+
+        Ui<GamePowerUpsController>(root, "GamePowerUpsController");
+        With(Ui<GamePowerUpsManager>(hud, "PowerUps"), m => { m.leftSlot = Slot(m, PowerUpsManager.SlotPosition.Left); m.rightSlot = Slot(m, PowerUpsManager.SlotPosition.Right); });
+        With(Ui<PointsCounterUI>(hud, "PointsCounter"), c => c.pointsUI = With(Ui<PointsUI>(c, "Points"), p => p.scoreText = Ui<TextMeshProUGUI>(p, "Text")));
+        Ui<TransactionController>(hud, "Transactions").coinPrefab = Prefab("Coin", typeof(RectTransform), typeof(Image));
+
+        var win = levelCtl.gameOverWin = GameOver<GameOverWin>(root, "GameOverWin");
+        win.multiplyCoinsText = With(Ui<TextMeshProUGUI>(win, "MultiplyCoins").gameObject.AddComponent<TranslateText>(),
+            t => { t.TranslationKey = "app_game_over_multiply_coins"; t.arguments = new string[1]; });
+        win.doubleCoins = Go(win, "DoubleCoins");
+        win.filledStar = win.emptyStar = sprite;
+        win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
+        var wallet = win.walletController = With(Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
+        wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
+        wallet.gemsLabel = Ui<TextMeshProUGUI>((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
+        wallet.separatorContainer = Go(wallet, "Separator");
+        win.bestLabel = Ui<TextMeshProUGUI>(win, "Best");
+        win.coinsIcon = Ui<RectTransform>(win, "CoinsIcon");
+        var lose = levelCtl.gameOverLose = GameOver<GameOverLose>(root, "GameOverLose");
+        lose.foregroundTiles = Enumerable.Range(0, 4).Select(i => Ui<RectTransform>(lose, "Front" + i)).ToArray();
+        lose.loseLabel = Ui<TextMeshProUGUI>(lose, "Lose");
+        lose.continueContainer = Go(lose, "Continue");
+
+        MultiplayerGameParts(root, hud);
+        root.gameObject.SetActive(true);
+    }
+
+    public static void BuildCalibration()
+    {
+    }
+
+    public static void BuildTutorial()
+    {
+    }
+
+    static Pool Pool(Component parent, GameObject prefab) => With(Ui<Pool>(parent, prefab.name + "Pool"), p => { p.prefab = prefab; p.autoIncreaseSize = true; });
+
+    static PadHitPrecision Precision(string id, float satisfaction, float threshold, int score) => new PadHitPrecision { id = id, satisfaction = satisfaction, threshold = threshold, score = score };
+
+    static SpecialBackground Background(Component parent, string name) =>
+        With(Ui<SpecialBackground>(parent, name), b => { b.top = Ui<SpriteRenderer>(b, "Top"); b.bottom = Ui<SpriteRenderer>(b, "Bottom"); });
+
+    static GamePowerUpSlot Slot(Component parent, PowerUpsManager.SlotPosition position) => With(Ui<GamePowerUpSlot>(parent, position + "Slot"), s =>
+    {
+        s.position = position;
+        s.countLabel = Ui<TextMeshProUGUI>(s.countTag = Ui<RectTransform>(s, "CountTag"), "Count");
+        s.image = Ui<Image>(s, "Image");
+        s.overlay = Ui<Image>(s, "Overlay");
+    });
+
+    static T GameOver<T>(Component parent, string name) where T : GameOverUI => With(Canvas<T>(Go(parent, name)), s =>
+    {
+        s.backgroundTiles = Enumerable.Range(0, 4).Select(i => Ui<RectTransform>(s, "Tile" + i)).ToArray();
+        foreach (var label in new[] { "hitsLabel", "coinsLabel", "scoreLabel", "kitNameLabel", "progressLabel" }) Set(s, label, Ui<TextMeshProUGUI>(s, label));
+        s.backButton = Ui<RectTransform>(s, "Back");
+        s.buttons = new[] { Ui<AnimatedButton>(s, "Restart"), Ui<AnimatedButton>(s, "Menu") };
+        s.table = Ui<GameOverTable>(s, "Table");
+        s.coinsRow = Ui<GameOverTableRow>(s.table, "CoinsRow").gameObject;
+    });
+}
