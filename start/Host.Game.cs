@@ -12,6 +12,7 @@ public static partial class Host
     // The Game scene as the editor would hold it, woken together once built.
     public static void BuildGame()
     {
+        SceneAlerts();
         var root = new GameObject("Game", typeof(RectTransform)).transform;
         root.gameObject.SetActive(false);
         var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);

@@ -20,6 +20,7 @@ public static partial class Host
 
     public static void BuildMain()
     {
+        SceneAlerts();
         var menu = Canvas<MainMenuCanvas>(new GameObject("MainMenuCanvas"));
         menu.isInitialCanvas = true;
         menu.buttons = new AnimatedButton[0];

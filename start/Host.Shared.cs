@@ -4,13 +4,19 @@ using UnityEngine;
 
 public static partial class Host
 {
-    static GameObject AlertManagerPrefab()
+    static GameObject alertManagerPrefab;
+
+    /// <summary>The AlertManager each scene holds (it is not persistent), with its alert prefabs.</summary>
+    public static AlertManager SceneAlerts()
     {
-        var go = Prefab("AlertManager");
-        var alerts = go.AddComponent<AlertManager>();
-        KitsAlerts(alerts);
-        StoreAlerts(alerts);
-        return go;
+        if (alertManagerPrefab == null)
+        {
+            alertManagerPrefab = Prefab("AlertManager");
+            var alerts = alertManagerPrefab.AddComponent<AlertManager>();
+            KitsAlerts(alerts);
+            StoreAlerts(alerts);
+        }
+        return Object.Instantiate(alertManagerPrefab).GetComponent<AlertManager>();
     }
 
     static IEnumerable<(string id, GameObject prefab)> SharedCanvases()
