@@ -74,6 +74,11 @@ public static partial class Host
         root.gameObject.SetActive(true);
     }
 
+    /// <summary>The Main scene's prepare-for-level sheet (PrepareForLevelCanvas and its controller), called by its builder.</summary>
+    static void PrepareForLevelParts(Transform mainRoot)
+    {
+    }
+
     public static void BuildCalibration()
     {
     }

@@ -25,5 +25,6 @@ public static partial class Host
         menu.isInitialCanvas = true;
         menu.buttons = new AnimatedButton[0];
         menu.itemsToAnimate = new RectTransform[0];
+        PrepareForLevelParts(menu.transform);
     }
 }
