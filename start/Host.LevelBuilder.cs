@@ -16,12 +16,11 @@ public static partial class Host
         var root = new GameObject("LevelBuilder", typeof(RectTransform)).transform;
         root.gameObject.SetActive(false);
         With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.orthographicSize = 1; c.gameObject.tag = "MainCamera"; });
-        string sounds = Path.Combine(Player.StreamingAssetsPath, "AudiosSystem");
         var builder = Ui<LevelBuilder>(root, "LevelBuilder");
-        // The scene keeps a placeholder track (bpm 0: no grid) until one is downloaded, and a tap sound.
+        // The scene keeps a placeholder track (bpm 0: no grid) until one is downloaded, and a tap sound: silent placeholders.
         builder.kitData = new KitData();
-        builder.audioClip = Player.LoadAudioClip(Path.Combine(sounds, "background_track.wav"));
-        builder.tapSource = With(Ui<AudioSource>(builder, "TapSource"), s => { s.playOnAwake = false; s.clip = Player.LoadAudioClip(Path.Combine(sounds, "btn_down.wav")); });
+        builder.audioClip = Player.AudioAsset("placeholder", SilentWav(1));
+        builder.tapSource = With(Ui<AudioSource>(builder, "TapSource"), s => { s.playOnAwake = false; s.clip = Player.AudioAsset("tap", SilentWav(0.2f)); });
         builder.trackContainer = Go(root, "TrackContainer").transform;
 
         var track = Ui<LBTrack>(builder.trackContainer, "Track");
@@ -94,6 +93,15 @@ public static partial class Host
         Ui<Button>(row, "Button");
         downloader.rowPrefab = row.gameObject;
         root.gameObject.SetActive(true);
+    }
+
+    static byte[] SilentWav(float seconds)
+    {
+        int n = (int)(22050 * seconds) * 2;
+        var w = new BinaryWriter(new MemoryStream());
+        w.Write("RIFF"u8); w.Write(36 + n); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)1);
+        w.Write(22050); w.Write(44100); w.Write((short)2); w.Write((short)16); w.Write("data"u8); w.Write(n); w.Write(new byte[n]);
+        return ((MemoryStream)w.BaseStream).ToArray();
     }
 
     /// <summary>The message, cancelable and loading alerts the level builder shows, where the shared alerts do not set them yet.</summary>

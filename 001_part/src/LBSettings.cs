@@ -33,14 +33,7 @@ public class LBSettings : MonoBehaviour {
 	/// </summary>
 	public static float Delay {
 		get {
-			// This checks PlayerPrefs while the value itself goes through UserPreferences, so the
-			// getter returns 0 whenever PlayerPrefs holds this key.
-			if (PlayerPrefs.HasKey(delayKey)) {
-				return 0;
-			}
-			else {
-				return UserPreferences.GetFloat(delayKey, 0f);
-			}
+			return UserPreferences.GetFloat(delayKey, 0f);
 		}
 		set {
 			UserPreferences.SetFloat(delayKey, value);

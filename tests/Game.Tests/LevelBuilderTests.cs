@@ -11,9 +11,10 @@ using Object = UnityEngine.Object;
 /// <summary>The level builder from Settings: picking a track, loading, moving, editing, playing, recording, settings and export.</summary>
 public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
 {
-    static Button Button(string name) => Object.FindObjectsOfType<Button>().First(b => b.name == name);
+    static Button Button(string name) => Object.FindObjectOfType<LBControls>().transform.parent.GetComponentsInChildren<Button>(true).First(b => b.name == name);
     static void Click(string name) => Button(name).OnPointerClick(new PointerEventData(EventSystem.current));
     static LBTrack Track => LBTrack.Instance;
+    static RectTransform FindRect(string name) => Object.FindObjectsOfType<RectTransform>().First(r => r.name == name).GetChild(0) as RectTransform;
     static bool Loading => AlertManager.Instance.OpenedAlerts.Any(a => a is AlertLoading);
     static Dictionary<(int, int, int), string> Tiles(IEnumerable<TileData> tiles) => tiles.GroupBy(t => (t.beat, t.position, t.column)).ToDictionary(g => g.Key, g => g.Last().color);
     static Dictionary<(int, int, int), string> Filled => Tiles(Track.Pads.Where(p => !p.IsEmpty).Select(p => p.CreateTileData()));
@@ -127,6 +128,127 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Click("Delete");
         Assert.True(pad.IsEmpty);
         Assert.Equal("empty", pad.GetComponent<SpriteRenderer>().sprite.name);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ThePreviewPlaysAndPausesWithPadSoundsOnlyWhileEnabled()
+    {
+        Open(1);
+        var builder = LevelBuilder.Instance;
+        var (tap, music, seek) = (builder.tapSource, builder.GetComponent<AudioSource>(), LBTrackSeek.Instance.slider);
+        var header = (RectTransform)LBHeader.Instance.transform;
+        Click("Play");
+        Assert.True(builder.IsPlaying && music.isPlaying);
+        Assert.True(Button("Pause").gameObject.activeSelf && !Button("Play").gameObject.activeSelf);
+        Assert.False(Button("Record").interactable || Button("Forward").interactable || seek.interactable);
+        // Kit 1's first pads are on beat 2 (0.5 s in): the tap sounds as they pass, and the track follows the music.
+        Assert.True(Player.RunUntil(() => tap.isPlaying, 1.5f), "no pad sound");
+        Player.Run(1);
+        Assert.Equal(190, header.anchoredPosition.y, 1);
+        Assert.InRange(seek.value, 1 / 8.5f, 2.5f / 8.5f);
+        Assert.Equal(seek.value, Track.TrackTime, 3);
+
+        Click("Pause");
+        Player.Run(0.5f);
+        Assert.False(builder.IsPlaying || music.isPlaying);
+        Assert.True(Button("Record").interactable && Button("Forward").interactable && seek.interactable);
+        Assert.Equal(40, header.anchoredPosition.y, 1);
+
+        // Playing again starts over, and the first pads sound again.
+        Click("Play");
+        Assert.True(Player.RunUntil(() => tap.isPlaying, 1), "no pad sound on the second play");
+        Click("Pause");
+        Player.Run(0.5f);
+        LBSettings.Instance.padEffectsToggle.isOn = false;
+        Click("Play");
+        Assert.False(Player.RunUntil(() => tap.isPlaying, 3), "a pad sounded with pad effects off");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void RecordingSetsPadsFromTheColumnKeysAndButtonsLessTheSettingsDelay()
+    {
+        Open(4);
+        var seek = LBTrackSeek.Instance.slider;
+        var panel = FindRect("RecordPanel");
+        LBSettings.Instance.delaySlider.value = 100;
+        // Without recording, a key press sets nothing.
+        Player.SetKey(Host.ColumnKeys[2], true); Player.Tick(); Player.SetKey(Host.ColumnKeys[2], false); Player.Tick();
+        Assert.Empty(Filled);
+
+        Click("Record");
+        Player.Run(1);
+        Assert.True(LevelBuilder.Instance.IsRecording && LevelBuilder.Instance.IsPlaying);
+        Assert.Equal(0, panel.pivot.y, 2);
+        Assert.Equal(1, FindRect("TrackSeek").pivot.y, 2);
+        Assert.True(Button("StopRecording").gameObject.activeInHierarchy && !Button("Play").gameObject.activeInHierarchy);
+
+        // A line of kit 4 (90 bpm) lasts 1/12 s; the pad lands on the line heard 100 ms before the press.
+        int LineHeard() => Mathf.RoundToInt((seek.value * LevelBuilder.Instance.audioClip.length - 0.1f) * 12);
+        Player.SetKey(Host.ColumnKeys[2], true); Player.Tick();
+        int keyLine = LineHeard();
+        Player.SetKey(Host.ColumnKeys[2], false); Player.Run(0.5f);
+        var button = panel.GetComponentsInChildren<LBRecordButton>()[0];
+        button.OnPointerDown(null);
+        int buttonLine = LineHeard();
+        Assert.Equal(0.5f, button.GetComponentInChildren<Image>().color.a);
+        button.OnPointerUp(null);
+        Assert.Equal(new[] { (keyLine, 2), (buttonLine, 0) }, Track.Pads.Where(p => !p.IsEmpty).Select(p => (p.line, p.column)).OrderBy(p => p.column).Reverse());
+
+        Click("StopRecording");
+        Player.Run(0.5f);
+        Assert.False(LevelBuilder.Instance.IsRecording || LevelBuilder.Instance.IsPlaying);
+        Assert.Equal(1, panel.pivot.y, 2);
+        Assert.True(Button("Play").gameObject.activeInHierarchy);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void SettingsKeepTheDelayAndPadEffectsAndClearAllPadsOrChangeTheMusic()
+    {
+        Open(1);
+        var settings = LBSettings.Instance;
+        Click("Settings");
+        Player.Run(0.5f);
+        Assert.Equal(Vector3.one, settings.window.localScale);
+        settings.delaySlider.value = 120;
+        settings.padEffectsToggle.isOn = false;
+        Assert.Equal("120ms", settings.delayLabel.text);
+        Assert.Equal(0.12f, UserPreferences.GetFloat("lb_delay"), 3);
+        Assert.True(UserPreferences.GetBool("lb_pad_effects_disabled"));
+        // The delay is read back from the preferences even where an older install left the key in PlayerPrefs.
+        PlayerPrefs.SetFloat("lb_delay", 0.3f);
+        Assert.Equal(0.12f, LBSettings.Delay, 3);
+
+        // Clearing asks first; cancelling keeps the pads.
+        Click("ClearPads");
+        var ask = (AlertCancelable)AlertManager.Instance.OpenedAlerts.Last();
+        Assert.Equal("Remover todos os pads?", ask.titleLabel.text);
+        ask.OnButtonClose();
+        Assert.NotEmpty(Filled);
+        Click("ClearPads");
+        ((AlertCancelable)AlertManager.Instance.OpenedAlerts.Last()).OnButtonSuccess();
+        Assert.Empty(Filled);
+        Player.Run(0.5f);
+        Assert.Equal(Vector3.zero, settings.window.localScale);
+
+        // Changing the music reopens the track list; another track rebuilds the grid for its length.
+        Track.SetPad(3, 1, Pad.Style.Green);
+        Click("Settings");
+        Click("ChangeMusic");
+        ((AlertCancelable)AlertManager.Instance.OpenedAlerts.Last()).OnButtonSuccess();
+        Assert.Empty(Filled);
+        Player.Run(0.5f);
+        Assert.True(Object.FindObjectOfType<LBTrackDownloader>().GetComponent<CanvasGroup>().blocksRaycasts);
+        Pick(3);
+        Assert.Equal(Mathf.CeilToInt(LevelBuilder.Instance.audioClip.length / (60 / 140f)) * 32, Track.Pads.Count);
+
+        // A new scene loads the stored settings.
+        SceneManager.LoadScene("LevelBuilder");
+        Player.Run(0.5f);
+        Assert.Equal(120, LBSettings.Instance.delaySlider.value);
+        Assert.False(LBSettings.Instance.padEffectsToggle.isOn);
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -36,8 +36,8 @@ namespace UnityEngine.StandIn
         public static List<Exception> Exceptions { get; } = new List<Exception>();
 
         public static void RegisterScene(string name, Action build) => Scenes.Builders[name] = build;
-        // An audio asset a scene holds, read from a WAV or MP3 file (the host's part).
-        public static AudioClip LoadAudioClip(string file) => AudioClip.FromBytes(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
+        // An audio asset a scene holds, from the bytes of a WAV or MP3 file (the host's part).
+        public static AudioClip AudioAsset(string name, byte[] file) => AudioClip.FromBytes(name, file);
         public static void RunOnMainThread(Action a) => mainQueue.Enqueue(a);
         // Other stand-ins mark background work (e.g. HTTP) in flight with BeginWork/EndWork.
         internal static void BeginWork() => Interlocked.Increment(ref pendingWork);
