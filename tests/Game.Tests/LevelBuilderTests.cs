@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -249,6 +251,56 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(0.5f);
         Assert.Equal(120, LBSettings.Instance.delaySlider.value);
         Assert.False(LBSettings.Instance.padEffectsToggle.isOn);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void AnExportedLevelIsUploadedWithTheTrackAudioAndFoundByTheNextLoad()
+    {
+        Open(2);
+        Track.ClearPads();
+        Track.SetPad(8, 0, Pad.Style.Orange);
+        Track.SetPad(13, 3, Pad.Style.Green);
+        Track.SetPad(40, 1, Pad.Style.Blue);
+        var made = Filled;
+
+        // With the S3 host out of reach the upload fails and says so.
+        string map = System.Environment.GetEnvironmentVariable("GAME_HOST_MAP");
+        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map + ",example-bucket.s3.amazonaws.com=127.0.0.1:9");
+        Click("Settings");
+        Click("Export");
+        Assert.True(Player.RunUntil(() => !Loading, 10), "the failed upload did not end");
+        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map);
+        var failed = (AlertMessage)AlertManager.Instance.OpenedAlerts.Last();
+        Assert.Equal("Erro ao enviar", failed.titleLabel.text);
+        failed.OnButtonClose();
+
+        Click("Settings");
+        Click("Export");
+        Assert.True(Loading);
+        Assert.True(Player.RunUntil(() => !Loading, 10), "the upload did not end");
+        var sent = Assert.IsType<AlertMessage>(AlertManager.Instance.OpenedAlerts.Last());
+        Assert.Equal("Kit enviado", sent.titleLabel.text);
+
+        // storage.example serves the uploaded zip: the level from the pads beside the track's two layers.
+        var www = new WWW("https://storage.example/LevelBuilder/2.zip");
+        Assert.True(Player.RunUntil(() => www.isDone, 10) && string.IsNullOrEmpty(www.error), www.error);
+        using (var zip = new ZipArchive(new MemoryStream(www.bytes)))
+        {
+            Assert.Equal(new[] { "back.mp3", "front.mp3", "level.json" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
+            var level = JsonUtility.FromJson<LevelData>(new StreamReader(zip.GetEntry("level.json").Open()).ReadToEnd());
+            Assert.Equal(100, level.bpm);
+            Assert.Equal(made, Tiles(level.tiles));
+            Assert.Equal(new[] { (2, 0, "orange"), (2, 5, "green"), (6, 0, "blue") }, level.tiles.Select(t => (t.beat, t.position, t.color)).OrderBy(t => t));
+        }
+
+        // Picking the track again loads the exported level.
+        sent.OnButtonClose();
+        Click("Settings");
+        Click("ChangeMusic");
+        ((AlertCancelable)AlertManager.Instance.OpenedAlerts.Last()).OnButtonSuccess();
+        Pick(2);
+        Assert.Equal(made, Filled);
         Assert.Empty(Player.Exceptions);
     }
 }
