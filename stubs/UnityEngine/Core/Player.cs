@@ -86,7 +86,7 @@ namespace UnityEngine.StandIn
             Input.BeginFrame();
 
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.started && !mb.isDestroyed && mb.isActiveAndEnabled) { mb.started = true; Messages.Send(mb, "Start"); }
+                if (!mb.started && !mb.isDestroyed && mb.isActiveAndEnabled && !Doomed(mb)) { mb.started = true; Messages.Send(mb, "Start"); }
             Phase("Update");
             foreach (Coroutine c in coroutines.ToArray()) if (c.Ready(false)) c.Step();
             Phase("LateUpdate");
@@ -107,6 +107,9 @@ namespace UnityEngine.StandIn
             Scenes.Process();
             if (QuitRequested && !quitSent) { quitSent = true; Broadcast("OnApplicationQuit"); }
         }
+
+        // A behaviour destroyed (or under an object destroyed) since it woke gets no Start, as in Unity.
+        static bool Doomed(MonoBehaviour mb) => destroyQueue.Exists(d => d.time <= Time.time && (d.obj == mb || d.obj is GameObject g && mb.transform.IsChildOf(g.transform)));
 
         static void Phase(string message)
         {
