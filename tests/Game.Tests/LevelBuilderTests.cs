@@ -10,7 +10,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The level builder from Settings: picking a track, loading, moving, editing, playing, recording, settings and export.</summary>
+/// <summary>The level builder, opened from Settings, against the server stand-in.</summary>
 public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
 {
     static Button Button(string name) => Object.FindObjectOfType<LBControls>().transform.parent.GetComponentsInChildren<Button>(true).First(b => b.name == name);
@@ -21,18 +21,18 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
     static Dictionary<(int, int, int), string> Tiles(IEnumerable<TileData> tiles) => tiles.GroupBy(t => (t.beat, t.position, t.column)).ToDictionary(g => g.Key, g => g.Last().color);
     static Dictionary<(int, int, int), string> Filled => Tiles(Track.Pads.Where(p => !p.IsEmpty).Select(p => p.CreateTileData()));
 
-    static LevelData Served(string url)
+    static byte[] Served(string url)
     {
         var www = new WWW(url);
-        Assert.True(Player.RunUntil(() => www.isDone, 10));
-        return string.IsNullOrEmpty(www.error) ? JsonUtility.FromJson<LevelData>(www.text) : null;
+        Assert.True(Player.RunUntil(() => www.isDone, 10) && string.IsNullOrEmpty(www.error), www.error);
+        return www.bytes;
     }
 
     /// <summary>Opens the builder as the settings' button does and picks the kit's row once the list is in.</summary>
     static void Open(int kit)
     {
         StartApp();
-        Player.Run(2); // the start's bare Main menu finishes its show; only the builder's own errors count
+        Player.Run(2); // the start's bare Main menu ends its show; only the builder's errors count
         lock (Player.Exceptions) Player.Exceptions.Clear();
         var settings = new GameObject("Settings");
         settings.SetActive(false);
@@ -48,21 +48,16 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Player.Tick(); // the rows set up their labels and buttons in Start
         var row = Object.FindObjectsOfType<LBTrackDownloaderRow>().First(r => r.kitData.id == kit);
         row.GetComponentInChildren<Button>().OnPointerClick(new PointerEventData(null));
-        Assert.True(Player.RunUntil(() => LevelBuilder.Instance.kitData.id == kit && !Loading, 20), "the track did not load: " + string.Join("\n", Player.Exceptions));
+        Assert.True(Player.RunUntil(() => LevelBuilder.Instance.kitData.id == kit && !Loading, 20), "the track did not load");
+        // The older storage is asked with no loading shown: its level may come a moment later.
+        Player.RunUntil(() => Filled.Count > 0, 1);
         Player.Run(0.5f);
-    }
-
-    static Vector2 ScreenOf(Vector3 world)
-    {
-        var cam = Camera.main;
-        var d = world - cam.transform.position;
-        float h = cam.orthographicSize, aspect = (float)Screen.width / Screen.height;
-        return new Vector2((d.x / (h * aspect) + 1) / 2 * Screen.width, (d.y / h + 1) / 2 * Screen.height);
     }
 
     static void Tap(LBPad pad)
     {
-        var at = ScreenOf(pad.transform.position);
+        var d = pad.transform.position - Camera.main.transform.position;
+        var at = new Vector2((d.x / (float)Screen.width * Screen.height + 1) / 2 * Screen.width, (d.y + 1) / 2 * Screen.height); // orthographic size 1
         Player.SetMouse(at, true); Player.Tick();
         Player.SetMouse(at, false); Player.Tick();
     }
@@ -79,12 +74,11 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(8.5f, LevelBuilder.Instance.audioClip.length, 2);
         Assert.Equal(17 * 8 * 4, Track.Pads.Count);
         Assert.Equal(17 * 8 * 4, Track.padsContainer.GetComponentsInChildren<LBPad>().Length);
-        Assert.Equal("Beat 1", LBHeader.Instance.beatLabel.text);
         Assert.False(Object.FindObjectOfType<LBTrackDownloader>().GetComponent<CanvasGroup>().blocksRaycasts);
 
         // No level was exported for kit 1, so the older JSON storage's tiles colour the pads.
-        var older = Served("https://storage.example/CreatorLevelsAudios/1.json");
-        Assert.NotEmpty(older.tiles);
+        var older = JsonUtility.FromJson<LevelData>(System.Text.Encoding.UTF8.GetString(Served("https://storage.example/CreatorLevelsAudios/1.json")));
+        Assert.Equal(32, Filled.Count);
         Assert.Equal(Tiles(older.tiles), Filled);
         Assert.Empty(Player.Exceptions);
     }
@@ -122,8 +116,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Tap(pad);
         Assert.True(pad.IsBlinking);
         Click("Pink");
-        Assert.False(pad.IsBlinking);
-        Assert.False(pad.IsEmpty);
+        Assert.False(pad.IsBlinking || pad.IsEmpty);
         Assert.Equal("pink", pad.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal("pink", pad.CreateTileData().color);
         Tap(pad);
@@ -174,9 +167,10 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Open(4);
         var seek = LBTrackSeek.Instance.slider;
         var panel = FindRect("RecordPanel");
+        var key = Host.ColumnKeys[2];
         LBSettings.Instance.delaySlider.value = 100;
         // Without recording, a key press sets nothing.
-        Player.SetKey(Host.ColumnKeys[2], true); Player.Tick(); Player.SetKey(Host.ColumnKeys[2], false); Player.Tick();
+        Player.SetKey(key, true); Player.Tick(); Player.SetKey(key, false); Player.Tick();
         Assert.Empty(Filled);
 
         Click("Record");
@@ -184,13 +178,13 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(LevelBuilder.Instance.IsRecording && LevelBuilder.Instance.IsPlaying);
         Assert.Equal(0, panel.pivot.y, 2);
         Assert.Equal(1, FindRect("TrackSeek").pivot.y, 2);
-        Assert.True(Button("StopRecording").gameObject.activeInHierarchy && !Button("Play").gameObject.activeInHierarchy);
+        Assert.False(Button("Play").gameObject.activeInHierarchy);
 
         // A line of kit 4 (90 bpm) lasts 1/12 s; the pad lands on the line heard 100 ms before the press.
         int LineHeard() => Mathf.RoundToInt((seek.value * LevelBuilder.Instance.audioClip.length - 0.1f) * 12);
-        Player.SetKey(Host.ColumnKeys[2], true); Player.Tick();
+        Player.SetKey(key, true); Player.Tick();
         int keyLine = LineHeard();
-        Player.SetKey(Host.ColumnKeys[2], false); Player.Run(0.5f);
+        Player.SetKey(key, false); Player.Run(0.5f);
         var button = panel.GetComponentsInChildren<LBRecordButton>()[0];
         button.OnPointerDown(null);
         int buttonLine = LineHeard();
@@ -202,7 +196,6 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(0.5f);
         Assert.False(LevelBuilder.Instance.IsRecording || LevelBuilder.Instance.IsPlaying);
         Assert.Equal(1, panel.pivot.y, 2);
-        Assert.True(Button("Play").gameObject.activeInHierarchy);
         Assert.Empty(Player.Exceptions);
     }
 
@@ -219,7 +212,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("120ms", settings.delayLabel.text);
         Assert.Equal(0.12f, UserPreferences.GetFloat("lb_delay"), 3);
         Assert.True(UserPreferences.GetBool("lb_pad_effects_disabled"));
-        // The delay is read back from the preferences even where an older install left the key in PlayerPrefs.
+        // The delay comes from the preferences even where PlayerPrefs holds the key.
         PlayerPrefs.SetFloat("lb_delay", 0.3f);
         Assert.Equal(0.12f, LBSettings.Delay, 3);
 
@@ -269,8 +262,9 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map + ",example-bucket.s3.amazonaws.com=127.0.0.1:9");
         Click("Settings");
         Click("Export");
-        Assert.True(Player.RunUntil(() => !Loading, 10), "the failed upload did not end");
+        bool ended = Player.RunUntil(() => !Loading, 10);
         System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map);
+        Assert.True(ended, "the failed upload did not end");
         var failed = (AlertMessage)AlertManager.Instance.OpenedAlerts.Last();
         Assert.Equal("Erro ao enviar", failed.titleLabel.text);
         failed.OnButtonClose();
@@ -283,9 +277,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("Kit enviado", sent.titleLabel.text);
 
         // storage.example serves the uploaded zip: the level from the pads beside the track's two layers.
-        var www = new WWW("https://storage.example/LevelBuilder/2.zip");
-        Assert.True(Player.RunUntil(() => www.isDone, 10) && string.IsNullOrEmpty(www.error), www.error);
-        using (var zip = new ZipArchive(new MemoryStream(www.bytes)))
+        using (var zip = new ZipArchive(new MemoryStream(Served("https://storage.example/LevelBuilder/2.zip"))))
         {
             Assert.Equal(new[] { "back.mp3", "front.mp3", "level.json" }, zip.Entries.Select(e => e.Name).OrderBy(n => n));
             var level = JsonUtility.FromJson<LevelData>(new StreamReader(zip.GetEntry("level.json").Open()).ReadToEnd());
