@@ -1,30 +1,260 @@
 // The host's part for the main menu and the kits screens: the Main scene, its canvases and managers.
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Linq.Expressions;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 
 public static partial class Host
 {
+    /// <summary>
+    /// A listener the editor keeps in a scene or prefab (a persistent call): on waking, the event named
+    /// `eventName` of `source` calls `method` of `target`; both references follow a copy. A method taking
+    /// one parameter the event does not pass gets `arg`.
+    /// </summary>
+    public sealed class PersistentCall : MonoBehaviour
+    {
+        public Component source, target;
+        public string eventName, method, arg;
+
+        void Awake()
+        {
+            var t = source.GetType();
+            object ev = t.GetProperty(eventName)?.GetValue(source) ?? t.GetField(eventName).GetValue(source);
+            var add = ev.GetType().GetMethod("AddListener");
+            var type = add.GetParameters()[0].ParameterType;
+            var ps = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
+            var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length != (arg != null ? 1 : ps.Length)).First();
+            var args = m.GetParameters().Length == ps.Length ? ps.Cast<Expression>()
+                : m.GetParameters().Select(p => (Expression)Expression.Constant(Convert.ChangeType(arg, p.ParameterType), p.ParameterType));
+            add.Invoke(ev, new object[] { Expression.Lambda(type, Expression.Call(Expression.Constant(target), m, args), ps).Compile() });
+        }
+    }
+
+    /// <summary>Wires `source`'s event to `target.method`, as the editor would; the object must not be awake yet.</summary>
+    public static T On<T>(T source, Component target, string method, string eventName = "onClick", string arg = null) where T : Component
+    {
+        var call = source.gameObject.AddComponent<PersistentCall>();
+        call.source = source; call.target = target; call.eventName = eventName; call.method = method; call.arg = arg;
+        return source;
+    }
+
+    static AnimatedButton KitBtn(Component parent, string name, Component target, string method, string arg = null) =>
+        On(Ui<AnimatedButton>(parent, name), target, method, arg: arg);
+
+    static TextMeshProUGUI KitTxt(Component parent, string name) => Ui<TextMeshProUGUI>(parent, name);
+
+    // A canvas's back button (also the back key) and its empty list of items to animate.
+    static void KitBack(CanvasToggler canvas)
+    {
+        canvas.itemsToAnimate = new RectTransform[0];
+        canvas.backButton = KitBtn(canvas, "Back", canvas, "Dismiss").gameObject.AddComponent<AndroidEscapeButton>().GetComponent<RectTransform>();
+    }
+
+    static Sprite filledStar, emptyStar;
+    static GameObject menuCoin;
+
+    static StarsProgress KitStars(Component parent) => With(Ui<StarsProgress>(parent, "Stars"), s =>
+    {
+        if (filledStar == null) { filledStar = KitSprite("star_filled"); emptyStar = KitSprite("star_empty"); }
+        s.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(s, "Star" + i)).ToArray();
+        s.filledSprite = filledStar;
+        s.emptySprite = emptyStar;
+    });
+
+    static Sprite KitSprite(string name) => With(Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.one * 0.5f), s => s.name = name);
+
     static IEnumerable<GameObject> KitsManagers()
     {
-        yield break;
+        yield return Prefab("AppStatsManager", typeof(AppStatsManager));
     }
 
     static IEnumerable<(string id, GameObject prefab)> KitsCanvases()
     {
-        yield break;
+        yield return ("kit_cards", KitCardsPrefab());
+        yield return ("music_preview", MusicPreviewPrefab());
     }
 
     static void KitsAlerts(AlertManager alerts)
     {
+        var difficulty = Canvas<AlertDifficultySelection>(Prefab("AlertDifficultySelection"));
+        KitAlertParts(difficulty);
+        DifficultyGroup(difficulty.window);
+        KitBtn(difficulty.window, "Close", difficulty, "OnButtonClose");
+        Set(alerts, "selectDifficultyPrefab", difficulty.gameObject);
+
+        var purchase = Canvas<AlertPurchaseWithCoins>(Prefab("AlertPurchaseWithCoins"));
+        KitAlertParts(purchase);
+        purchase.buttonLabels = new[] { KitTxt(purchase.window, "CancelLabel"), KitTxt(purchase.window, "PurchaseLabel") };
+        purchase.descriptionLabel = KitTxt(purchase.window, "Description");
+        purchase.priceLabel = KitTxt(purchase.window, "Price");
+        purchase.walletController = KitWallet(purchase.window);
+        purchase.purchaseButton = KitBtn(purchase.window, "Purchase", purchase, "Purchase");
+        purchase.cancelButton = KitBtn(purchase.window, "Cancel", purchase, "OnButtonClose");
+        Set(alerts, "purchaseWithCoinsPrefab", purchase.gameObject);
     }
 
+    static void KitAlertParts(Alert alert)
+    {
+        alert.background = Ui<Image>(alert, "Background");
+        alert.window = Ui<RectTransform>(alert, "Window");
+        alert.buttonLabels = new TextMeshProUGUI[0];
+    }
+
+    static WalletController KitWallet(Component parent)
+    {
+        var wallet = Ui<AnimatedButton>(parent, "Wallet").gameObject.AddComponent<WalletController>();
+        wallet.showStoreOnClick = false;
+        wallet.coinsLabel = KitTxt((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
+        wallet.gemsLabel = KitTxt((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
+        wallet.separatorContainer = Go(wallet, "Separator");
+        return wallet;
+    }
+
+    /// <summary>The three difficulty toggles, as the difficulty alert and sheet hold them.</summary>
+    static DifficultyToggleGroup DifficultyGroup(Component parent)
+    {
+        var group = Ui<DifficultyToggleGroup>(parent, "Difficulties");
+        group.onStateChange = new UnityEvent();
+        AnimatedToggleButton Toggle(string name) =>
+            With(Ui<AnimatedToggleButton>(group, name), b => { b.normalContent = Go(b, "Normal"); b.activeContent = Go(b, "Active"); });
+        group.easyButton = Toggle("Easy");
+        group.normalButton = Toggle("Normal");
+        group.hardButton = Toggle("Hard");
+        return group;
+    }
+
+    // The kit list: header (difficulty, search), category bar, the table of cards and the empty-category panel.
+    static GameObject KitCardsPrefab()
+    {
+        var canvas = Canvas<KitCardsCanvas>(Prefab("KitCardsCanvas"));
+        KitBack(canvas);
+
+        var list = Ui<ScrollRect>(canvas, "Cards");
+        list.horizontal = false;
+        list.viewport = With(Ui<RectTransform>(list, "Viewport"), v => v.sizeDelta = new Vector2(1080, 1500));
+        list.content = With(Ui<RectTransform>(list.viewport, "Content"), c =>
+            { c.anchorMin = c.anchorMax = c.pivot = new Vector2(0.5f, 1); c.sizeDelta = new Vector2(1080, 0); });
+        list.gameObject.AddComponent<KitCardsList>().reusableCells = new[] { new TableViewReusableCell { id = "card", prefab = KitCardPrefab() } };
+        list.gameObject.AddComponent<KitCardsController>();
+        Ui<KitCategoryNoResults>(canvas, "NoKitsInCategory");
+
+        var categories = Ui<KitCategoriesController>(canvas, "Categories");
+        categories.buttonsContainer = categories.transform;
+        categories.buttonPrefab = With(Prefab("CategoryButton", typeof(RectTransform), typeof(AnimatedButton), typeof(KitCategoryButton))
+            .GetComponent<KitCategoryButton>(), b => { b.background = Ui<Image>(b, "Background"); b.label = KitTxt(b, "Label"); });
+
+        var header = Ui<Animation>(canvas, "Header");
+        header.gameObject.AddComponent<MenuAnimationController>().scrollView = list;
+        var indicator = Ui<DifficultyIndicator>(header, "Difficulty");
+        indicator.text = KitTxt(indicator, "Label");
+        On(indicator.gameObject.AddComponent<AnimatedButton>(), indicator, "OpenDifficultyModal");
+
+        var sheet = Ui<SelectDifficultySheet>(canvas, "DifficultySheet");
+        sheet.background = Ui<Image>(sheet, "Dim");
+        sheet.sheet = Ui<Image>(sheet, "Sheet");
+        DifficultyGroup(sheet.sheet);
+        KitBtn(sheet.sheet, "Done", sheet, "Hide", "true");
+
+        var search = Ui<SearchCardsController>(header, "Search");
+        search.inputField = On(Ui<InputField>(search, "Query"), search, "OnQueryChange", "onValueChanged");
+        search.noResults = With(Ui<SearchCardsNoResults>(canvas, "NoSearchResults"), n =>
+            { n.content = Go(n, "Content"); n.image = Ui<Image>(n, "Image"); n.titleLabel = KitTxt(n, "Title"); n.messageLabel = KitTxt(n, "Message"); });
+        search.cancelSearchButton = KitBtn(search, "Cancel", search, "CancelSearch");
+        search.buttonsToHide = new[] { KitBtn(header, "SearchButton", search, "StartTyping"), KitBtn(header, "DifficultySheetButton", sheet, "Toggle") };
+        return canvas.gameObject;
+    }
+
+    static GameObject KitCardPrefab()
+    {
+        var card = Prefab("KitCard", typeof(RectTransform), typeof(KitCard)).GetComponent<KitCard>();
+        On(card.gameObject.AddComponent<AnimatedButton>(), card, "Select");
+        var content = card.content = Ui<RectTransform>(card, "Content");
+        card.background = Ui<Image>(content, "Background");
+        card.nameLabel = KitTxt(content, "Name");
+        card.artistLabel = KitTxt(content, "Artist");
+        card.songLabel = KitTxt(content, "Song");
+        card.starsProgress = KitStars(content);
+        card.lockedContainer = Go(content, "Locked");
+        card.premiumContainer = Go(content, "Premium");
+        card.priceLabel = KitTxt((card.priceContainer = Go(content, "Price")).transform, "Label");
+        card.newContainer = Go(content, "New");
+        var king = card.kingInfo = Ui<KitCardKing>(content, "King");
+        king.noKingContainer = Go(king, "NoKing");
+        king.kingContainer = Go(king, "King");
+        king.nameLabel = KitTxt(king.kingContainer.transform, "Name");
+        king.scoreLabel = KitTxt(king.kingContainer.transform, "Score");
+        king.profileImage = Ui<Image>(king.kingContainer.transform, "Picture").gameObject.AddComponent<WebImage>();
+        return card.gameObject;
+    }
+
+    // The opened kit: its details, the two-layer preview with its waveform, and the play buttons.
+    static GameObject MusicPreviewPrefab()
+    {
+        var canvas = Canvas<MusicPreviewCanvas>(Prefab("MusicPreviewCanvas"));
+        KitBack(canvas);
+        canvas.colorBackground = Ui<Image>(canvas, "Color");
+        canvas.nameLabel = KitTxt(canvas, "Name");
+        canvas.artistLabel = KitTxt(canvas, "Artist");
+        canvas.songLabel = KitTxt(canvas, "Song");
+        canvas.scoreLabel = KitTxt(canvas, "Score");
+        canvas.starsProgress = KitStars(canvas);
+        canvas.lockedContainer = Go(canvas, "Locked");
+        canvas.premiumContainer = Go(canvas, "Premium");
+        canvas.priceLabel = KitTxt((canvas.priceContainer = Go(canvas, "Price")).transform, "Label");
+
+        var slider = canvas.musicSlider = Ui<MusicPreviewSlider>(canvas, "Preview");
+        slider.playSprite = KitSprite("play");
+        slider.stopSprite = KitSprite("stop");
+        slider.previewButton = On(Ui<Button>(slider, "PlayButton"), slider, "TogglePlay");
+        slider.previewButton.image = slider.previewButton.gameObject.AddComponent<Image>();
+        slider.slider = On(Ui<Slider>(slider, "Slider"), slider, "OnSliderDrag", "onValueChanged");
+
+        var wave = canvas.clipPreview = Ui<AudioClipPreview>(canvas, "Wave");
+        wave.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 20);
+        wave.background = Ui<Image>(wave, "Background");
+        wave.foreground = Ui<Image>(wave, "Foreground");
+        wave.playButton = On(Ui<Button>(wave, "PlayButton"), wave, "TogglePlay");
+        wave.playButton.gameObject.AddComponent<Image>();
+
+        KitBtn(canvas, "Play", canvas, "Play");
+        KitBtn(canvas, "Multiplayer", canvas, "PlayMultiplayer");
+        return canvas.gameObject;
+    }
+
+    // The Main scene: the menu canvas (bookmark, settings button, the column of buttons, season labels),
+    // the coin transfers, and the prepare-for-level sheet; woken together once built.
     public static void BuildMain()
     {
         SceneAlerts();
-        var menu = Canvas<MainMenuCanvas>(new GameObject("MainMenuCanvas"));
+        var menu = Canvas<MainMenuCanvas>(With(new GameObject("MainMenuCanvas"), g => g.SetActive(false)));
         menu.isInitialCanvas = true;
-        menu.buttons = new AnimatedButton[0];
         menu.itemsToAnimate = new RectTransform[0];
+        var controller = Ui<MainMenuController>(menu, "MainMenuController");
+
+        var bookmark = menu.bookmark = Ui<SuperBookmark>(menu, "Bookmark");
+        bookmark.pinkShape = Ui<Image>(bookmark, "Pink");
+        bookmark.logo = Ui<Image>(bookmark, "Logo");
+        bookmark.shine = Ui<Image>(bookmark, "Shine");
+        menu.settingsButton = KitBtn(menu, "Settings", controller, "PresentSettings").GetComponent<RectTransform>();
+
+        var buttons = controller.buttonsParent = Ui<RectTransform>(menu, "Buttons");
+        var play = KitBtn(buttons, "Play", controller, "PlayGame");
+        Ui<NewKitsBadge>(play, "NewKitsBadge");
+        var subscription = KitBtn(buttons, "Subscription", controller, "PresentSubscription");
+        controller.signatureButton = subscription.gameObject;
+        menu.buttons = controller.buttons = new[] { play, subscription, KitBtn(buttons, "SeasonRanking", controller, "PresentSeasonRanking") };
+        controller.seasonLabel = KitTxt(menu, "Season");
+        controller.seasonDurationLabel = KitTxt(menu, "SeasonEndsIn");
+        Ui<TransactionController>(menu, "Transactions").coinPrefab =
+            menuCoin == null ? menuCoin = Prefab("MenuCoin", typeof(RectTransform), typeof(Image)) : menuCoin;
+
         PrepareForLevelParts(menu.transform);
+        menu.gameObject.SetActive(true);
     }
 }

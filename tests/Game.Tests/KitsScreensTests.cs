@@ -1,0 +1,138 @@
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The main menu and the kits screens, from the start, against the server stand-in.</summary>
+public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
+{
+    public KitsScreensTests()
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && AppStatsManager.Instance.Stats != null, 20), "catalogue or stats not fetched");
+        Player.Run(3); // the menu's show animation runs to its end
+    }
+
+    static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(x => x.name == name);
+    static string Text(string name) => Find<TextMeshProUGUI>(name).text;
+    static void Click(string name) => Find<AnimatedButton>(name).Click();
+
+    [Fact]
+    public void MainMenuShowsTheSeasonAndTheNewKitsBadgeAndPlayOpensTheKitList()
+    {
+        var stats = AppStatsManager.Instance.Stats;
+        Assert.Equal("Season " + stats.currentSeason.number, Text("Season"));
+        Assert.Equal(stats.currentSeason.endsIn.GetFormattedRankingDuration(), Text("SeasonEndsIn"));
+        Assert.True(Find<TextMeshProUGUI>("Season").gameObject.activeSelf);
+        Assert.Equal(MainMenuController.StatsTimestamp, stats.timestamp);
+
+        // The first stats tell of new kits: the badge has grown in on the Play button.
+        Assert.True(KitsManager.Instance.HasNewKits);
+        Assert.Equal(Vector3.one, NewKitsBadge.Instance.transform.localScale);
+        Assert.True(Find<AnimatedButton>("Subscription").gameObject.activeSelf);
+
+        Click("Play");
+        Player.Run(1);
+        Assert.False(KitsManager.Instance.HasNewKits);
+        Assert.Equal(Vector3.zero, NewKitsBadge.Instance.transform.localScale);
+        Assert.True(KitCardsCanvas.Instance.IsVisible);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    static KitCard[] Cards => KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>();
+
+    static void OpenList()
+    {
+        Click("Play");
+        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<KitCategoryButton>().Length == 5, 10), "the category bar was not built");
+        Player.Run(1);
+    }
+
+    static int FilledStars(KitCard card) => card.starsProgress.stars.Count(s => s.sprite.name == "star_filled");
+
+    [Fact]
+    public void TheKitListShowsTheCardsWithTheirBadgesAndKingsAndFollowsCatalogueUpdates()
+    {
+        OpenList();
+        // The first category (Popular: kits 1, 2, 3) then, past a separator, the others.
+        Assert.Equal(new[] { 1, 2, 3, 4 }, Cards.Select(c => c.kit.Id));
+        var (neon, sunset, iron) = (Cards[0], Cards[1], Cards[2]);
+        Assert.Equal(("IRON PULSE", "Cora Lind", "Forge"), (iron.nameLabel.text, iron.artistLabel.text, iron.songLabel.text));
+        Assert.Equal((true, false, true, "150"), (iron.lockedContainer.activeSelf, iron.premiumContainer.activeSelf, iron.priceContainer.activeSelf, iron.priceLabel.text));
+        Assert.Equal((true, true, false), (sunset.lockedContainer.activeSelf, sunset.premiumContainer.activeSelf, sunset.priceContainer.activeSelf));
+        Assert.False(neon.lockedContainer.activeSelf || neon.premiumContainer.activeSelf || neon.priceContainer.activeSelf);
+
+        // The best player of each kit, from the seeded bots' scores.
+        Assert.True(neon.kingInfo.kingContainer.activeSelf);
+        Assert.Contains(neon.kingInfo.nameLabel.text, new[] { "Bruna Beats", "Caio Drums", "Dani Keys" });
+        Assert.Equal(neon.kit.KingScore.ToString("N0") + " PTS", neon.kingInfo.scoreLabel.text);
+        Assert.Equal(0, FilledStars(neon));
+
+        // A level played well (best ratio 0.8) shows as four stars once the catalogue updates.
+        neon.kit.BestPerfectRatio = 0.8f;
+        bool? updated = null;
+        KitsManager.Instance.UpdateKits(ok => updated = ok);
+        Assert.True(Player.RunUntil(() => updated == true, 10));
+        Assert.Equal(4, FilledStars(Cards[0]));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ACategoryListsItsKitsFirstAndAnEmptyOneShowsTheNoResultsPanel()
+    {
+        OpenList();
+        var buttons = Object.FindObjectsOfType<KitCategoryButton>();
+        Assert.Equal(new[] { "Popular", "Electronic", "Premium", "Chill", "Downloaded" }, buttons.Select(b => b.label.text));
+        Assert.True(buttons[0].IsSelected);
+
+        buttons[1].Button.Click();
+        Player.Run(1);
+        Assert.Equal(new[] { 1, 3, 2, 4 }, Cards.Select(c => c.kit.Id));
+        Assert.True(buttons[1].IsSelected && !buttons[0].IsSelected);
+        Assert.Equal(Vector3.zero, KitCategoryNoResults.Instance.transform.localScale);
+
+        // Nothing is downloaded yet, and this category lists no other kits.
+        buttons[4].Button.Click();
+        Player.Run(1.5f);
+        Assert.Empty(Cards);
+        Assert.Equal(Vector3.one, KitCategoryNoResults.Instance.transform.localScale);
+
+        buttons[3].Button.Click();
+        Player.Run(1);
+        Assert.Equal(4, Cards[0].kit.Id);
+        Assert.Equal(Vector3.zero, KitCategoryNoResults.Instance.transform.localScale);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void SearchMatchesNameAuthorOrMusicTitleAndCancelRestoresTheCategory()
+    {
+        OpenList();
+        var query = Find<InputField>("Query");
+        var noResults = Object.FindObjectOfType<SearchCardsNoResults>();
+        Click("SearchButton");
+        Player.Run(0.5f);
+        Assert.True(Object.FindObjectsOfType<KitCategoryButton>().All(b => b.transform.localScale == Vector3.zero));
+
+        foreach (var (text, id) in new[] { ("rain", 4), ("CORA", 3), ("golden hour", 2) })
+        {
+            query.text = text;
+            Assert.Equal(new[] { id }, Cards.Select(c => c.kit.Id));
+        }
+        query.text = "nothing like it";
+        Player.Run(0.6f);
+        Assert.Empty(Cards);
+        Assert.Equal(Vector3.one, noResults.image.transform.localScale);
+        Assert.Equal(Vector3.zero, KitCategoryNoResults.Instance.transform.localScale);
+
+        Click("Cancel");
+        Player.Run(0.5f);
+        Assert.Equal("", query.text);
+        Assert.Equal(Vector3.zero, noResults.image.transform.localScale);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, Cards.Select(c => c.kit.Id));
+        Assert.True(Object.FindObjectsOfType<KitCategoryButton>().All(b => b.transform.localScale == Vector3.one));
+        Assert.Empty(Player.Exceptions);
+    }
+}
