@@ -20,6 +20,9 @@ public class TestKit : MonoBehaviour
         {
             return;
         }
+
+        MainManager.Instance.CurrentKit = kit;
+        StartCoroutine(RequestKit());
     }
 
     IEnumerator RequestKit()

@@ -17,6 +17,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 
     static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(x => x.name == name);
     static string Text(string name) => Find<TextMeshProUGUI>(name).text;
+    static string Active => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     static void Click(string name) => Find<AnimatedButton>(name).Click();
 
     [Fact]
@@ -133,6 +134,119 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(Vector3.zero, noResults.image.transform.localScale);
         Assert.Equal(new[] { 1, 2, 3, 4 }, Cards.Select(c => c.kit.Id));
         Assert.True(Object.FindObjectsOfType<KitCategoryButton>().All(b => b.transform.localScale == Vector3.one));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    /// <summary>Opens the list and the kit's preview, the kit being on disk already.</summary>
+    static KitCard OpenDownloaded(int id)
+    {
+        OpenList();
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == id);
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
+        var card = Cards.First(c => c.kit == kit);
+        card.GetComponent<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => MusicPreviewCanvas.Instance.IsVisible && MusicPreviewCanvas.Instance.musicSlider.IsInteractable, 10), "the preview did not load");
+        return card;
+    }
+
+    [Fact]
+    public void TheMusicPreviewPlaysStopsAndSeeksBothLayersOfTheOpenedKit()
+    {
+        var card = OpenDownloaded(1);
+        var preview = MusicPreviewCanvas.Instance;
+        Assert.Same(card.kit, MainManager.Instance.CurrentKit);
+        Assert.Equal(("NEON DRIVE", "Ada Ray", "Night Run"), (preview.nameLabel.text, preview.artistLabel.text, preview.songLabel.text));
+        Assert.False(preview.lockedContainer.activeSelf);
+
+        var slider = preview.musicSlider;
+        var sources = slider.GetComponents<AudioSource>();
+        Assert.All(sources, s => Assert.NotNull(s.clip));
+        slider.previewButton.onClick.Invoke();
+        Player.Run(1);
+        Assert.All(sources, s => Assert.True(s.isPlaying && s.time > 0.9f));
+        Assert.InRange(slider.slider.value, 0.9f / sources[0].clip.length, 1.1f / sources[0].clip.length);
+
+        slider.slider.value = 0.5f;
+        Assert.All(sources, s => Assert.Equal(sources[0].clip.length / 2, s.time, 2));
+
+        slider.previewButton.onClick.Invoke();
+        Assert.All(sources, s => Assert.False(s.isPlaying));
+        Assert.Equal(0, slider.slider.value);
+
+        // Leaving the preview stops the music.
+        slider.previewButton.onClick.Invoke();
+        preview.backButton.GetComponent<AnimatedButton>().Click();
+        Assert.All(sources, s => Assert.False(s.isPlaying));
+        Assert.True(KitCardsCanvas.Instance.IsVisible);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheDifficultyAlertAndSheetChangeTheDifficultyRefetchTheKitsAndTheLabelsFollow()
+    {
+        OpenList();
+        var label = Object.FindObjectOfType<DifficultyIndicator>().text;
+        Assert.Equal("NORMAL", label.text);
+        var neon = KitsManager.Instance.Kits.First(k => k.Id == 1);
+
+        Click("Difficulty");
+        Player.Run(0.5f);
+        var alert = Object.FindObjectOfType<AlertDifficultySelection>();
+        var group = alert.GetComponentInChildren<DifficultyToggleGroup>();
+        Assert.True(group.IsSelected("normal"));
+        group.hardButton.Click();
+        Assert.Equal(GameDifficulty.Hard, MainManager.Instance.Difficulty);
+        Assert.Equal("HARD", label.text);
+        Assert.Equal(new[] { "hard" }, group.ActiveIds);
+        // The catalogue is fetched again for the new difficulty: the kings are those of Hard.
+        Assert.True(Player.RunUntil(() => UserPreferences.GetInt("kits_difficulty") == (int)GameDifficulty.Hard, 10));
+        Assert.Equal(neon.KingScore.ToString("N0") + " PTS", Cards[0].kingInfo.scoreLabel.text);
+        alert.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "Close").Click();
+        Player.Run(1);
+        Assert.True(alert == null);
+
+        // The sheet opens on the current difficulty; picking one and closing it keeps it.
+        Click("DifficultySheetButton");
+        var sheet = SelectDifficultySheet.Instance;
+        var sheetGroup = sheet.GetComponentInChildren<DifficultyToggleGroup>();
+        Player.Tick();
+        Assert.True(sheetGroup.IsSelected("hard"));
+        sheetGroup.easyButton.Click();
+        Assert.Equal(GameDifficulty.Easy, MainManager.Instance.Difficulty);
+        Assert.Equal("EASY", label.text);
+        sheet.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "Done").Click();
+        Player.Run(0.5f);
+        Assert.False(sheet.gameObject.activeSelf);
+        Assert.Equal(GameDifficulty.Easy, MainManager.Instance.Difficulty);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheDebugPanelsAndTheMenuScrollAnimation()
+    {
+        OpenList();
+        // The header's clip follows the list's scroll: 90 of 180 units is half the clip.
+        KitCardsController.Instance.CardsList.ScrollRect.content.anchoredPosition = new Vector2(0, 90);
+        Player.Tick();
+        Assert.Equal(0.5f, Object.FindObjectOfType<Animation>()["MenuQuandoScrolla"].time);
+
+        // TestKit makes its kit the current one and downloads it.
+        var rain = KitsManager.Instance.Kits.First(k => k.Id == 4);
+        var panel = new GameObject("TestKit");
+        panel.SetActive(false);
+        panel.AddComponent<TestKit>().kit = rain;
+        panel.SetActive(true);
+        Assert.Same(rain, MainManager.Instance.CurrentKit);
+        Assert.True(Player.RunUntil(() => rain.IsDownloaded, 10), "the test kit was not downloaded");
+
+        var muted = new GameObject("TestMuted").AddComponent<TestMuted>();
+        muted.label = new GameObject("Label").AddComponent<TextMeshProUGUI>();
+        muted.UpdateState();
+        Assert.Equal("NOT MUTED", muted.label.text);
+        muted.StartGame();
+        Player.Tick();
+        Assert.Equal("Intro", Active);
+        Assert.True(Player.RunUntil(() => Active == "Main", 10), "Main was not reached again");
         Assert.Empty(Player.Exceptions);
     }
 }
