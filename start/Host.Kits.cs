@@ -12,11 +12,11 @@ using UnityEngine.UI;
 public static partial class Host
 {
     /// <summary>
-    /// A listener the editor keeps in a scene or prefab (a persistent call): on waking, the event named
+    /// A listener the editor keeps in a scene or prefab (a persistent call on any event, with its argument): on waking, the event named
     /// `eventName` of `source` calls `method` of `target`; both references follow a copy. A method taking
     /// one parameter the event does not pass gets `arg`.
     /// </summary>
-    public sealed class PersistentCall : MonoBehaviour
+    public sealed class EventCall : MonoBehaviour
     {
         public Component source, target;
         public string eventName, method, arg;
@@ -37,15 +37,15 @@ public static partial class Host
     }
 
     /// <summary>Wires `source`'s event to `target.method`, as the editor would; the object must not be awake yet.</summary>
-    public static T On<T>(T source, Component target, string method, string eventName = "onClick", string arg = null) where T : Component
+    public static T OnEvent<T>(T source, Component target, string method, string eventName = "onClick", string arg = null) where T : Component
     {
-        var call = source.gameObject.AddComponent<PersistentCall>();
+        var call = source.gameObject.AddComponent<EventCall>();
         call.source = source; call.target = target; call.eventName = eventName; call.method = method; call.arg = arg;
         return source;
     }
 
     static AnimatedButton KitBtn(Component parent, string name, Component target, string method, string arg = null) =>
-        On(Ui<AnimatedButton>(parent, name), target, method, arg: arg);
+        OnEvent(Ui<AnimatedButton>(parent, name), target, method, arg: arg);
 
     static TextMeshProUGUI KitTxt(Component parent, string name) => Ui<TextMeshProUGUI>(parent, name);
 
@@ -153,7 +153,7 @@ public static partial class Host
         header.gameObject.AddComponent<MenuAnimationController>().scrollView = list;
         var indicator = Ui<DifficultyIndicator>(header, "Difficulty");
         indicator.text = KitTxt(indicator, "Label");
-        On(indicator.gameObject.AddComponent<AnimatedButton>(), indicator, "OpenDifficultyModal");
+        OnEvent(indicator.gameObject.AddComponent<AnimatedButton>(), indicator, "OpenDifficultyModal");
 
         var sheet = Ui<SelectDifficultySheet>(canvas, "DifficultySheet");
         sheet.background = Ui<Image>(sheet, "Dim");
@@ -162,7 +162,7 @@ public static partial class Host
         KitBtn(sheet.sheet, "Done", sheet, "Hide", "true");
 
         var search = Ui<SearchCardsController>(header, "Search");
-        search.inputField = On(Ui<InputField>(search, "Query"), search, "OnQueryChange", "onValueChanged");
+        search.inputField = OnEvent(Ui<InputField>(search, "Query"), search, "OnQueryChange", "onValueChanged");
         search.noResults = With(Ui<SearchCardsNoResults>(canvas, "NoSearchResults"), n =>
             { n.content = Go(n, "Content"); n.image = Ui<Image>(n, "Image"); n.titleLabel = KitTxt(n, "Title"); n.messageLabel = KitTxt(n, "Message"); });
         search.cancelSearchButton = KitBtn(search, "Cancel", search, "CancelSearch");
@@ -173,7 +173,7 @@ public static partial class Host
     static GameObject KitCardPrefab()
     {
         var card = Prefab("KitCard", typeof(RectTransform), typeof(KitCard)).GetComponent<KitCard>();
-        On(card.gameObject.AddComponent<AnimatedButton>(), card, "Select");
+        OnEvent(card.gameObject.AddComponent<AnimatedButton>(), card, "Select");
         var content = card.content = Ui<RectTransform>(card, "Content");
         card.background = Ui<Image>(content, "Background");
         card.nameLabel = KitTxt(content, "Name");
@@ -211,15 +211,15 @@ public static partial class Host
         var slider = canvas.musicSlider = Ui<MusicPreviewSlider>(canvas, "Preview");
         slider.playSprite = KitSprite("play");
         slider.stopSprite = KitSprite("stop");
-        slider.previewButton = On(Ui<Button>(slider, "PlayButton"), slider, "TogglePlay");
+        slider.previewButton = OnEvent(Ui<Button>(slider, "PlayButton"), slider, "TogglePlay");
         slider.previewButton.image = slider.previewButton.gameObject.AddComponent<Image>();
-        slider.slider = On(Ui<Slider>(slider, "Slider"), slider, "OnSliderDrag", "onValueChanged");
+        slider.slider = OnEvent(Ui<Slider>(slider, "Slider"), slider, "OnSliderDrag", "onValueChanged");
 
         var wave = canvas.clipPreview = Ui<AudioClipPreview>(canvas, "Wave");
         wave.GetComponent<RectTransform>().sizeDelta = new Vector2(60, 20);
         wave.background = Ui<Image>(wave, "Background");
         wave.foreground = Ui<Image>(wave, "Foreground");
-        wave.playButton = On(Ui<Button>(wave, "PlayButton"), wave, "TogglePlay");
+        wave.playButton = OnEvent(Ui<Button>(wave, "PlayButton"), wave, "TogglePlay");
         wave.playButton.gameObject.AddComponent<Image>();
 
         KitBtn(canvas, "Play", canvas, "Play");
