@@ -56,7 +56,7 @@ namespace DG.Tweening
         internal static void Remove(Tween t) => tweens.Remove(t);
 
         internal static List<Tween> Matching(object o)
-            => tweens.FindAll(t => t.active && o != null && (Equals(o, t.id) || Equals(o, t.target)));
+            => tweens.FindAll(t => t.active && o != null && Equals(o, t.target));
 
         internal static void Update()
         {
@@ -73,13 +73,6 @@ namespace DG.Tweening
         {
             void Update() => TweenManager.Update();
         }
-
-        internal sealed class WaitFor : CustomYieldInstruction
-        {
-            readonly Tween t;
-            internal WaitFor(Tween t) { this.t = t; }
-            public override bool keepWaiting => t.active && !t.complete;
-        }
     }
 
     public static class TweenSettingsExtensions
@@ -88,25 +81,16 @@ namespace DG.Tweening
         public static T SetDelay<T>(this T t, float delay) where T : Tween { if (t != null) t.delay = delay; return t; }
         public static T SetLoops<T>(this T t, int loops) where T : Tween { if (t != null) t.loops = loops; return t; }
         public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { if (t != null) { t.loops = loops; t.loopType = loopType; } return t; }
-        public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { if (t != null) t.isRelative = isRelative; return t; }
         public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { if (t != null) t.unscaled = isIndependentUpdate; return t; }
-        public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { if (t != null) t.autoKill = autoKillOnCompletion; return t; }
-        public static T SetId<T>(this T t, object id) where T : Tween { if (t != null) t.id = id; return t; }
         public static T SetTarget<T>(this T t, object target) where T : Tween { if (t != null) t.target = target; return t; }
-        public static T From<T>(this T t, bool isRelative = false) where T : Tweener { t?.DoFrom(isRelative); return t; }
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStart = action; return t; }
-        public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onPlay = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onUpdate = action; return t; }
-        public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onStepComplete = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { if (t != null) t.onKill = action; return t; }
     }
 
     public static class TweenExtensions
     {
         public static T Play<T>(this T t) where T : Tween
         {
-            if (t != null && t.active && !t.playing && !t.complete) { t.playing = true; if (t.started) t.onPlay?.Invoke(); }
+            if (t != null && t.active && !t.playing && !t.complete) t.playing = true;
             return t;
         }
 
@@ -127,34 +111,7 @@ namespace DG.Tweening
             t.Seek(t.Full, true);
         }
 
-        public static void Goto(this Tween t, float to, bool andPlay = false)
-        {
-            if (t == null || !t.active) return;
-            t.waited = t.delay;
-            t.Begin();
-            t.Seek(to, true);
-            t.playing = andPlay && !t.complete;
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (t == null || !t.active) return;
-            t.Rewind(includeDelay);
-            t.playing = true;
-        }
-
-        public static void Rewind(this Tween t, bool includeDelay = true)
-        {
-            if (t == null || !t.active) return;
-            if (includeDelay) t.waited = 0;
-            if (t.started) t.Seek(0, false);
-            t.complete = false;
-            t.playing = false;
-        }
-
         public static bool IsActive(this Tween t) => t != null && t.active;
         public static bool IsPlaying(this Tween t) => t != null && t.active && t.playing;
-        public static bool IsComplete(this Tween t) => t != null && t.complete;
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) => new TweenManager.WaitFor(t);
     }
 }

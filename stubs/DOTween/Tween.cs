@@ -22,13 +22,13 @@ namespace DG.Tweening
 
     public abstract class Tween
     {
-        internal object id, target;
+        internal object target;
         internal float delay, waited, duration, elapsed;
         internal int loops = 1, loop;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal bool isRelative, unscaled, autoKill = true, active = true, playing = true, started, complete, nested;
-        internal TweenCallback onStart, onPlay, onUpdate, onStepComplete, onComplete, onKill;
+        internal bool unscaled, active = true, playing = true, started, complete, nested;
+        internal TweenCallback onComplete;
 
         internal abstract void Setup();
         internal abstract void Render(int l, float p, bool fire);
@@ -51,8 +51,6 @@ namespace DG.Tweening
             if (started) return;
             started = true;
             Setup();
-            onStart?.Invoke();
-            onPlay?.Invoke();
         }
 
         internal void Seek(float e, bool fire)
@@ -73,21 +71,19 @@ namespace DG.Tweening
             {
                 Render(loop, duration, fire);
                 loop++;
-                if (fire) onStepComplete?.Invoke();
                 if (!active) return;
             }
             if (nl < loop) loop = nl;
             Render(loop, p, fire);
             if (!active) return;
             elapsed = e;
-            if (fire) onUpdate?.Invoke();
             bool done = e >= full;
             if (done && !complete)
             {
                 complete = true;
                 if (!nested) playing = false;
-                if (fire) { onStepComplete?.Invoke(); onComplete?.Invoke(); }
-                if (autoKill && !nested) DoKill();
+                if (fire) onComplete?.Invoke();
+                if (!nested) DoKill();
             }
             else if (!done) complete = false;
         }
@@ -97,7 +93,6 @@ namespace DG.Tweening
             if (!active) return;
             active = false;
             if (this is Sequence s) foreach (var it in s.items) if (it.t != null) it.t.active = false;
-            onKill?.Invoke();
         }
 
         internal static float Eval(Ease e, float t)
@@ -132,10 +127,7 @@ namespace DG.Tweening
         }
     }
 
-    public abstract class Tweener : Tween
-    {
-        internal abstract void DoFrom(bool relative);
-    }
+    public abstract class Tweener : Tween { }
 
     public sealed class Sequence : Tween
     {
@@ -148,15 +140,11 @@ namespace DG.Tweening
 
         public Sequence Append(Tween t) => Insert(duration, t);
         public Sequence Join(Tween t) => Insert(lastAt, t);
-        public Sequence Prepend(Tween t) { if (t == null) return this; Shift(Span(t)); return Insert(0, t); }
         public Sequence AppendInterval(float interval) { duration += interval; return this; }
-        public Sequence PrependInterval(float interval) { Shift(interval); return this; }
-        public Sequence AppendCallback(TweenCallback cb) => InsertCallback(duration, cb);
 
-        public Sequence InsertCallback(float atPosition, TweenCallback cb)
+        public Sequence AppendCallback(TweenCallback cb)
         {
-            Add(new Item { at = atPosition, cb = cb });
-            duration = Math.Max(duration, atPosition);
+            Add(new Item { at = duration, cb = cb });
             return this;
         }
 
@@ -173,13 +161,6 @@ namespace DG.Tweening
         }
 
         static float Span(Tween t) => t.delay + t.duration * Math.Max(t.LoopCount, 1);
-
-        void Shift(float by)
-        {
-            foreach (var it in items) it.at += by;
-            duration += by;
-            lastAt += by;
-        }
 
         void Add(Item it)
         {
@@ -258,18 +239,7 @@ namespace DG.Tweening.Core
             if (captured) return;
             captured = true;
             start = getter();
-            if (isRelative) end = Mix(start, end, 1, 1);
             if (fix != null) end = fix(start, end);
-        }
-
-        internal override void DoFrom(bool relative)
-        {
-            if (started || captured) return;
-            captured = true;
-            T1 cur = getter();
-            start = relative ? Mix(cur, end, 1, 1) : end;
-            end = fix != null ? fix(start, cur) : cur;
-            setter(start);
         }
 
         internal override void Render(int l, float p, bool fire)
