@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The main menu and the kits screens, from the start, against the server stand-in.</summary>
-public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
+public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 {
     public KitsScreensTests()
     {
