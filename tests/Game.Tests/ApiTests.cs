@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using UnityEngine.StandIn;
 using UnityEngine;
 using Xunit;
 
@@ -54,5 +56,36 @@ public class ApiTests : GameTest, IClassFixture<ServerFixture>
         ServerFixture.Run(API.GetKitsList(first.timestamp, (int)GameDifficulty.Normal, r => second = r));
         Assert.Empty(second.kits);
         Assert.True(second.timestamp >= first.timestamp);
+    }
+
+    [Fact]
+    public void TheApiTestPanelPingsPausesAndCountsTheQueue()
+    {
+        var panel = new GameObject("APITest").AddComponent<APITest>();
+        panel.pauseLabel = new GameObject("pause").AddComponent<UnityEngine.UI.Text>();
+        panel.logLabel = new GameObject("log").AddComponent<UnityEngine.UI.Text>();
+        panel.queueCountLabel = new GameObject("queue").AddComponent<UnityEngine.UI.Text>();
+        Player.Tick();
+        Assert.Equal("RUNNING", panel.pauseLabel.text);
+        Assert.Equal("QUEUE SIZE = 0", panel.queueCountLabel.text);
+
+        panel.Ping();
+        Assert.Equal("PING SENT!", panel.logLabel.text);
+        Assert.True(Player.RunUntil(() => panel.logLabel.text == "PING RESULT = True", 10));
+        panel.TogglePause();
+        Player.Tick();
+        Assert.Equal("PAUSED", panel.pauseLabel.text);
+
+        string hosts = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
+        try
+        {
+            Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
+            panel.Ping();
+            Assert.True(Player.RunUntil(() => panel.logLabel.text == "PING RESULT = False", 10));
+            ServerFixture.Run(API.SendScore(1, 100, 0.5f, (int)GameDifficulty.Normal, new PerformanceData()));
+            Player.Tick();
+            Assert.Equal("QUEUE SIZE = 1", panel.queueCountLabel.text);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -53,5 +54,68 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
         RankingData ranking = null;
         ServerFixture.Run(API.GetGlobalRanking(4, (int)GameDifficulty.Normal, r => ranking = r));
         Assert.Equal(2999, ranking.userScore.score.score);
+    }
+
+    static Kit KitOf(int id) => KitsManager.Instance.Kits.First(k => k.Id == id);
+
+    [Serializable] class CachedKits { public Kit[] kits; public long timestamp; }
+
+    [Fact]
+    public void ScoresReachTheCatalogueOfTheChosenDifficultyAndKitsReleasedSinceAreMarkedNew()
+    {
+        EmailLoginResult login = null;
+        ServerFixture.Run(API.LoginWithEmail("test.user@example.com", "YOUR_PASSWORD", r => login = r));
+        APIBase.UserToken = login.id;
+        ServerFixture.Run(API.SendScore(1, 99999, 0.9f, (int)GameDifficulty.Normal, new PerformanceData()));
+        ServerFixture.Run(API.SendScore(3, 88888, 0.8f, (int)GameDifficulty.Hard, new PerformanceData()));
+
+        bool? updated = null;
+        KitsManager.Instance.UpdateKits(ok => updated = ok);
+        Assert.True(Player.RunUntil(() => updated != null, 10) && updated.Value, "the catalogue was not updated");
+        Assert.Equal(("Test User", 99999), (KitOf(1).KingName, KitOf(1).KingScore));
+        Assert.Equal((99999, 0.9f), (KitOf(1).HighestScore, KitOf(1).BestPerfectRatio));
+        Assert.NotEqual("Test User", KitOf(3).KingName);
+
+        MainManager.Instance.Difficulty = GameDifficulty.Hard;
+        Assert.True(Player.RunUntil(() => KitOf(3).KingName == "Test User", 10), "the Hard scores were not fetched");
+        Assert.Equal(88888, KitOf(3).KingScore);
+        Assert.NotEqual("Test User", KitOf(1).KingName);
+        Assert.False(KitsManager.Instance.HasNewKits);
+
+        // The cache as it was before kit 2 came out: after a restart kit 2 is new.
+        Persistor.Persist("kits_manager_data", new CachedKits { kits = KitsManager.Instance.Kits.Where(k => k.Id != 2).ToArray(), timestamp = 1 });
+        UserPreferences.Save();
+        Player.Reset();
+        Host.Configure(DataRoot);
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20));
+        Assert.True(KitsManager.Instance.HasNewKits);
+        Assert.Equal(new[] { 2 }, KitsManager.Instance.Kits.Where(k => k.IsNew).Select(k => k.Id));
+    }
+
+    [Fact]
+    public void AKitNotOnDiskIsDownloadedBehindTheLoadingAlertBeforeItsLevelOpens()
+    {
+        var kit = KitOf(3);
+        MainManager.Instance.CurrentKit = kit;
+        MainManager.Instance.GetKitAndLoadLevel("Level");
+        Assert.IsType<AlertLoading>(Assert.Single(AlertManager.Instance.OpenedAlerts));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Level", 10), "the level was not opened");
+        Assert.True(kit.IsDownloaded);
+
+        SceneNavigation.Pop();
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        string hosts = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
+        Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
+        try
+        {
+            MainManager.Instance.CurrentKit = KitOf(4);
+            MainManager.Instance.GetKitAndLoadLevel("Level");
+            Assert.True(Player.RunUntil(() => AlertManager.Instance.OpenedAlerts.FirstOrDefault() is AlertMessage, 10), "no failure message");
+            Assert.Equal("Download failed", ((AlertMessage)AlertManager.Instance.OpenedAlerts[0]).titleLabel.text);
+            Assert.Single(AlertManager.Instance.OpenedAlerts);
+            Assert.Equal("Main", SceneManager.GetActiveScene().name);
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
     }
 }

@@ -41,6 +41,33 @@ public class LocalisationTests : GameTest
         Assert.Equal(SystemLanguage.Portuguese, LanguageManager.Instance.CurrentLanguage);
         Assert.Equal("Missing", LanguageManager.GetText("nope", "Missing"));
         Assert.Equal("Translation key not found!", LanguageManager.GetText("nope"));
+
+        Player.SystemLanguage = SystemLanguage.English; // the device's language changes and the table is read again
+        LanguageManager.Instance.Setup();
+        Assert.Equal("HELLO, Ana", text.text);
+    }
+
+    [Fact]
+    public void TextListsAndCoinAmountsShowTheDeviceLanguage()
+    {
+        UseTable("key,English,Portuguese\napp_generic_coins,coins,moedas\nplay,Play,Jogar\nstore,Store,Loja\n");
+        Player.SystemLanguage = SystemLanguage.Portuguese;
+        new GameObject("language").AddComponent<LanguageManager>();
+
+        var screen = new GameObject("screen");
+        var play = new GameObject("play").AddComponent<Text>();
+        var store = new GameObject("store").AddComponent<TextMeshProUGUI>();
+        screen.AddComponent<TranslatableTextsController>().TranslatableTexts = new[] { new TranslatableText { Text = play, TranslationKey = "play" } };
+        screen.AddComponent<TranslatableTextsMeshProController>().TranslatableTextsMeshPro =
+            new[] { new TranslatableTextMeshPro { TextMesh = store, TranslationKey = "store" } };
+        var coins = new GameObject("coins");
+        var amount = coins.AddComponent<Text>();
+        coins.AddComponent<TranslateCoinAmount>().Amount = 150;
+        Player.Tick();
+
+        Assert.Equal("Jogar", play.text);
+        Assert.Equal("Loja", store.text);
+        Assert.Equal("150 moedas", amount.text);
     }
 
     [Fact]

@@ -1,5 +1,5 @@
 using System.IO;
-using System.Reflection;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -46,6 +46,49 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(tiles != null);
         Assert.True(Player.RunUntil(() => tiles == null, 5), "the transition overlay was not destroyed");
         NoNewExceptions();
+    }
+
+    static void Tap(string label) => Object.FindObjectsOfType<AnimatedButton>()
+        .First(b => b.name == label || b.GetComponentInChildren<TMPro.TextMeshProUGUI>()?.text == label).Click();
+
+    [Fact]
+    public void MenuActionsTheBackButtonAndTheFadeChangeScenes()
+    {
+        StartCounting();
+        MenuManager Menu() => new GameObject("MenuManager").AddComponent<MenuManager>();
+
+        Menu().KitsAction();
+        Assert.True(Player.RunUntil(() => Active == "Kits", 5));
+        var back = new GameObject("Back").AddComponent<AnimatedButton>();
+        back.gameObject.AddComponent<NavigationBackButton>();
+        back.onClick.AddListener(() => Assert.Fail("listeners set in the editor are replaced"));
+        Player.SetKey(KeyCode.Escape, true);
+        Assert.True(Player.RunUntil(() => Active == "Main", 5), "the back key did not return to Main");
+        Player.SetKey(KeyCode.Escape, false);
+
+        Menu().SettingsAction();
+        Assert.True(Player.RunUntil(() => Active == "Settings", 5));
+        Menu().ChangeSceneTo("Store"); // replaces Settings: back leads to Main
+        Assert.True(Player.RunUntil(() => Active == "Store", 5));
+        back = new GameObject("Back").AddComponent<AnimatedButton>();
+        back.gameObject.AddComponent<NavigationBackButton>();
+        back.Click();
+        Assert.False(back.gameObject.activeSelf);
+        Assert.True(Player.RunUntil(() => Active == "Main", 5));
+        Menu().PopScene(); // the first scene stays
+        Player.Run(0.5f);
+        Assert.Equal("Main", Active);
+        NoNewExceptions();
+
+        // The fade covers the screen before the scene changes, then uncovers it.
+        Menu().GameFadeAction();
+        var cover = Fader.Instance.GetComponentInChildren<Image>();
+        Player.Tick();
+        Assert.Equal("Main", Active);
+        Assert.True(Player.RunUntil(() => Active == "Game", 2));
+        Assert.Equal(1f, cover.color.a, 2);
+        Assert.True(Player.RunUntil(() => !Fader.Instance.gameObject.activeSelf, 2));
+        Assert.Equal(0f, cover.color.a, 2);
     }
 
     [Fact]
@@ -98,9 +141,15 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         File.WriteAllText(kit, "{}");
         Assert.True(File.Exists(prefs));
 
-        // SettingsController's reset goes through a confirmation alert whose last button calls this.
-        typeof(MainManager).GetMethod("ResetAll", BindingFlags.Instance | BindingFlags.NonPublic)
-            .Invoke(MainManager.Instance, null);
+        // Settings > Reset asks first: its main button keeps everything, the other wipes and quits.
+        SettingsCanvas.Instance.Present();
+        Tap("ResetAllData");
+        Tap("CANCELAR");
+        Player.Run(1);
+        Assert.False(Player.QuitRequested);
+        Assert.Equal(42, UserPreferences.GetInt("coins_test"));
+        Tap("ResetAllData");
+        Tap("ENCERRAR APP");
 
         Assert.True(Player.QuitRequested);
         Assert.False(File.Exists(kit));

@@ -36,4 +36,22 @@ public class StartTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(120, WalletManager.Instance.Coins);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "user_preferences.json")));
     }
+
+    [Fact]
+    public void TheUserPreferencesTestPanelsValuesSurviveARestart()
+    {
+        StartApp();
+        new GameObject("UserPreferencesTest").AddComponent<UserPreferencesTest>();
+        Player.SendFocus(false); // the app goes to the background: preferences are saved
+
+        Player.Reset();
+        Host.Configure(DataRoot);
+        StartApp();
+
+        Assert.True(UserPreferences.GetBool("is_alive"));
+        Assert.Equal("Sample Player", UserPreferences.GetString("player_name"));
+        Assert.Equal(5, UserPreferences.GetInt("kill_count"));
+        Assert.Equal(123456789, UserPreferences.GetLong("timestamp"));
+        Assert.Equal(0.23f, UserPreferences.GetFloat("progress"));
+    }
 }
