@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -19,6 +20,9 @@ public abstract class GameTest : IDisposable
         Player.Reset();
         Player.SystemLanguage = UnityEngine.SystemLanguage.English;
         Host.Configure(DataRoot);
+        // The game's static stacks outlive the objects: each test starts with empty scene and canvas stacks.
+        ((System.Collections.IList)typeof(SceneNavigation).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        CanvasNavigation.Reset();
     }
 
     public virtual void Dispose()

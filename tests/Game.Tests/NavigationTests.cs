@@ -98,11 +98,9 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         var audio = AudioManager.Instance;
         Assert.True(Player.RunUntil(() => audio.IsPlaying(AudioManager.BACKGROUND_TRACK), 10), "music did not start");
 
-        var go = new GameObject("SystemSoundsToggle", typeof(RectTransform));
-        var toggle = go.AddComponent<Toggle>();
-        var setting = go.AddComponent<SystemSoundsSettingsToggle>();
-        setting.key = "sounds_muted";
+        SettingsCanvas.Instance.Present();
         Player.Tick();
+        var toggle = SettingsCanvas.Instance.GetComponentsInChildren<Toggle>().First(t => t.name == "Sounds");
         Assert.False(toggle.isOn);
 
         toggle.isOn = true;

@@ -3,6 +3,7 @@ using System.Threading;
 using Firebase.Messaging;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -36,6 +37,12 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Player.Tick();
     }
 
+    static void TapOutside(Alert alert)
+    {
+        alert.background.GetComponent<EventTrigger>().OnPointerDown(new PointerEventData(null));
+        Player.Tick();
+    }
+
     static void PressBack()
     {
         Player.SetKey(KeyCode.Escape, true);
@@ -53,7 +60,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 
         var message = alerts.ShowMessageOK("Hi", "A message", () => chosen = "ok");
         Assert.Equal(new[] { "OK", "Hi", "A message" }, Labels(message));
-        message.TryToCancel(); // a tap outside closes a plain message
+        TapOutside(message); // a tap outside closes a plain message
         Assert.Equal("ok", chosen);
         Assert.Empty(alerts.OpenedAlerts);
         Player.Run(1);
@@ -61,7 +68,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 
         var yesNo = alerts.ShowCancelableYesNo("Q", "Like it?", () => chosen = "yes", () => chosen = "no");
         Assert.Equal(new[] { "NO", "YES" }, Labels(yesNo).Take(2));
-        yesNo.TryToCancel(); // must be answered: a tap outside only shakes it
+        TapOutside(yesNo); // must be answered: a tap outside only shakes it
         Assert.Single(alerts.OpenedAlerts);
         Tap(yesNo, "YES");
         Assert.Equal("yes", chosen);
@@ -73,7 +80,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("stop", chosen);
 
         var waiting = alerts.ShowWithoutButton("Wait", "Working");
-        waiting.TryToCancel();
+        TapOutside(waiting);
         Assert.Equal(new[] { "Wait", "Working" }, Labels(waiting));
         Assert.Single(alerts.OpenedAlerts);
         waiting.Hide();
@@ -108,7 +115,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(bar.gameObject.activeSelf);
         Assert.Equal(0.6f, bar.value);
 
-        loading.TryToCancel(); // a tap outside does not cancel
+        TapOutside(loading); // a tap outside does not cancel
         Assert.False(cancelled);
         Tap(loading, "Cancel");
         Assert.True(cancelled);
