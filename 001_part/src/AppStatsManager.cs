@@ -35,7 +35,8 @@ public class AppStatsManager : MonoBehaviour
     IEnumerator UpdateStatsCoroutine(Action<bool> onDone)
     {
         StatsData result = null;
-        yield return API.GetStats(MainMenuController.StatsTimestamp, data => result = data);
+        long since = MainMenuController.StatsTimestamp;
+        yield return API.GetStats(since, data => result = data);
 
         if (result == null)
         {
@@ -48,7 +49,8 @@ public class AppStatsManager : MonoBehaviour
         MainMenuController.StatsTimestamp = result.timestamp;
 
         // hasNewKits tells of kits added since the last stats; the flag stays until the kit list is opened.
-        if (result.hasNewKits)
+        // On the first ask every kit counts as known, as KitsManager marks none new on its first fetch.
+        if (result.hasNewKits && since != 0)
             KitsManager.Instance.HasNewKits = true;
 
         onUpdateStats.Invoke();

@@ -29,10 +29,23 @@ public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Find<TextMeshProUGUI>("Season").gameObject.activeSelf);
         Assert.Equal(MainMenuController.StatsTimestamp, stats.timestamp);
 
-        // The first stats tell of new kits: the badge has grown in on the Play button.
-        Assert.True(KitsManager.Instance.HasNewKits);
-        Assert.Equal(Vector3.one, NewKitsBadge.Instance.transform.localScale);
+        // On a first launch no kit is new; a later launch after kits came out shows the badge on Play.
+        Assert.False(KitsManager.Instance.HasNewKits);
+        Assert.Equal(Vector3.zero, NewKitsBadge.Instance.transform.localScale);
         Assert.True(Find<AnimatedButton>("Subscription").gameObject.activeSelf);
+        MainMenuController.StatsTimestamp = 1;
+        UserPreferences.Save();
+        Player.Reset();
+        Host.Configure(DataRoot);
+        StartApp();
+        Assert.True(Player.RunUntil(() => NewKitsBadge.Instance?.transform.localScale == Vector3.one, 10), "the badge did not show");
+        Assert.True(KitsManager.Instance.HasNewKits);
+
+        // Settings opens its canvas and comes back.
+        Click("Settings");
+        Assert.True(SettingsCanvas.Instance.IsVisible);
+        SettingsCanvas.Instance.Dismiss();
+        Player.Run(1);
 
         Click("Play");
         Player.Run(1);
@@ -247,6 +260,47 @@ public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Player.Tick();
         Assert.Equal("Intro", Active);
         Assert.True(Player.RunUntil(() => Active == "Main", 10), "Main was not reached again");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void OpeningAKitDownloadsItUnderTheLoadingAlertAndABrokenOrCanceledDownloadLeavesNothing()
+    {
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == 4);
+        kit.IsNew = true;
+        OpenList();
+        var card = Cards.First(c => c.kit == kit);
+        Assert.True(card.newContainer.activeSelf);
+
+        // A broken file left by an earlier download is deleted and the failure told.
+        System.IO.Directory.CreateDirectory(kit.DataPath);
+        System.IO.File.WriteAllText(kit.AssetBundlePath, "partial");
+        card.GetComponent<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => Object.FindObjectOfType<AlertMessage>() != null, 5), "no failure message");
+        Assert.Equal("Download failed", Object.FindObjectOfType<AlertMessage>().titleLabel.text);
+        Assert.False(kit.IsDownloaded);
+        Object.FindObjectOfType<AlertMessage>().OnButtonClose();
+        Player.Run(0.5f);
+
+        // Canceled under the loading alert: no download, no preview.
+        card.GetComponent<AnimatedButton>().Click();
+        var loading = Object.FindObjectOfType<AlertLoading>();
+        Assert.Equal("DOWNLOADING KIT...", loading.label.text);
+        loading.cancelButton.GetComponent<AnimatedButton>().Click();
+        Player.Run(2);
+        Assert.True(loading == null);
+        Assert.False(kit.IsDownloaded);
+        Assert.Null(Object.FindObjectOfType<MusicPreviewCanvas>());
+
+        // Downloaded to the end: the kit is no longer new and its preview opens.
+        card.GetComponent<AnimatedButton>().Click();
+        Assert.NotNull(Object.FindObjectOfType<AlertLoading>());
+        Assert.True(Player.RunUntil(() => Object.FindObjectOfType<MusicPreviewCanvas>()?.IsVisible == true, 10), "the preview did not open");
+        Assert.True(kit.IsDownloaded);
+        Assert.False(kit.IsNew);
+        Assert.False(card.newContainer.activeSelf);
+        Player.Run(1);
+        Assert.Null(Object.FindObjectOfType<AlertLoading>());
         Assert.Empty(Player.Exceptions);
     }
 }
