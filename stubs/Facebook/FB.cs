@@ -1,4 +1,5 @@
 // Stand-in for the Facebook Unity SDK sign-in (token from the FB_STANDIN_TOKEN environment variable; none = cancelled).
+// Like the SDK, it keeps the signed-in token on the device (a file in the data folder) and finds it again at Init.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,12 +40,14 @@ namespace Facebook.Unity
         public static readonly List<string> StandInCalls = new List<string>();
         static FB() { Player.Resetting += () => { StandInCalls.Clear(); IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
 
+        static string TokenFile => System.IO.Path.Combine(Player.DataRoot, "facebook-standin-token");
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn => AccessToken.CurrentAccessToken != null;
 
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
         {
             StandInCalls.Add("init");
+            if (System.IO.File.Exists(TokenFile)) AccessToken.CurrentAccessToken = new AccessToken(System.IO.File.ReadAllText(TokenFile), new string[0]);
             Player.RunOnMainThread(() => { IsInitialized = true; onInitComplete?.Invoke(); });
         }
 
@@ -57,7 +60,7 @@ namespace Facebook.Unity
             string token = Environment.GetEnvironmentVariable("FB_STANDIN_TOKEN");
             Player.RunOnMainThread(() =>
             {
-                if (!string.IsNullOrEmpty(token)) AccessToken.CurrentAccessToken = new AccessToken(token, perms);
+                if (!string.IsNullOrEmpty(token)) { AccessToken.CurrentAccessToken = new AccessToken(token, perms); System.IO.Directory.CreateDirectory(Player.DataRoot); System.IO.File.WriteAllText(TokenFile, token); }
                 callback?.Invoke(new Result { AccessToken = string.IsNullOrEmpty(token) ? null : AccessToken.CurrentAccessToken, Cancelled = string.IsNullOrEmpty(token) });
             });
         }
@@ -66,6 +69,7 @@ namespace Facebook.Unity
         {
             StandInCalls.Add("logout");
             AccessToken.CurrentAccessToken = null;
+            System.IO.File.Delete(TokenFile);
         }
 
         public static class Mobile
