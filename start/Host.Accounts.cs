@@ -63,7 +63,11 @@ public static partial class Host
         {
             c.emailInput = Ui<InputField>(c, "Email");
             c.passwordInput = Ui<InputField>(c, "Password");
-            foreach (var b in new[] { "backButton", "loginButton", "facebookButton", "forgotButton", "registerButton" }) Set(c, b, Ui<AnimatedButton>(c, b));
+            c.backButton = Button(c, "Back", login, "Dismiss");
+            c.loginButton = Button(c, "Login", c, "LoginWithEmail");
+            c.facebookButton = Button(c, "Facebook", c, "LoginWithFacebook");
+            c.forgotButton = Button(c, "Forgot", c, "ResetPassword");
+            c.registerButton = Button(c, "Register", c, "Register");
         });
         yield return ("login", login.gameObject);
 
@@ -72,13 +76,13 @@ public static partial class Host
         register.emailInput = Ui<InputField>(register, "Email");
         register.passwordInput = Ui<InputField>(register, "Password");
         register.pictureImage = Ui<Image>(register, "Picture");
-        register.registerButton = Ui<AnimatedButton>(register, "Register");
-        register.pictureButton = Ui<AnimatedButton>(register, "PickPicture");
+        register.registerButton = Button(register, "Register", register, "Register");
+        register.pictureButton = Button(register, "PickPicture", register, "PickPicture");
         yield return ("register", register.gameObject);
 
         var reset = Screen<ResetPasswordCanvas>("ResetPasswordCanvas");
         reset.emailInput = Ui<InputField>(reset, "Email");
-        reset.sendButton = Ui<AnimatedButton>(reset, "Send");
+        reset.sendButton = Button(reset, "Send", reset, "Send");
         yield return ("reset_password", reset.gameObject);
 
         yield return ("season_ranking", SeasonRanking().gameObject);
@@ -120,8 +124,9 @@ public static partial class Host
         season.pagesContainer = Ui<RectTransform>(season, "Pages");
         season.pagePrefab = Prefab("Page", typeof(RectTransform), typeof(SeasonRankPageIndicator));
         Ui<Image>(season.pagePrefab.transform, "Dot");
-        season.previousButton = Ui<AnimatedButton>(season, "Previous");
-        season.nextButton = Ui<AnimatedButton>(season, "Next");
+        season.previousButton = Button(season, "Previous", season, "PreviousSeason");
+        season.nextButton = Button(season, "Next", season, "NextSeason");
+        Button(season, "Rewards", season, "ShowRewards");
         return canvas;
     }
 
@@ -136,22 +141,22 @@ public static partial class Host
         info.successContainer = Go(info, "Success");
         info.errorContainer = With(Go(info, "Error"), g => g.SetActive(false));
         info.popup = With(Ui<LoginOptionsPopup>(panel, "Options"), p =>
-            { p.content = Ui<RectTransform>(p, "Content"); p.background = Ui<Image>(p, "Background"); p.picture = info.picture; p.changePictureOption = Ui<AnimatedButton>(p.content, "ChangePicture"); });
+            { p.content = Ui<RectTransform>(p, "Content"); p.background = Ui<Image>(p, "Background"); p.picture = info.picture; p.changePictureOption = Button(p.content, "ChangePicture", p, "ChangePicture"); Button(p.content, "Logout", p, "Logout"); });
+        Button(info.successContainer.transform, "Options", info.popup, "ToggleVisibility");
         var login = panel.gameObject.AddComponent<SettingsLoginController>();
         login.loggedInContainer = Go(panel, "LoggedIn");
         login.loggedOutContainer = Go(panel, "LoggedOut");
-        login.authenticationButtons = new[] { Ui<AnimatedButton>(login.loggedOutContainer.transform, "Email"), Ui<AnimatedButton>(login.loggedOutContainer.transform, "Facebook") };
+        login.authenticationButtons = new[] { Button(login.loggedOutContainer.transform, "Email", login, "RequestEmailLogin"), Button(login.loggedOutContainer.transform, "Facebook", login, "RequestFacebookLogin") };
         panel.gameObject.SetActive(true);
     }
 
     /// <summary>The Game scene's multiplayer parts (header, positions, results), called by its builder.</summary>
     static void MultiplayerGameParts(Transform gameRoot, Component hud)
     {
-        Ui<MPGameController>(gameRoot, "MPGameController");
         var canvas = Canvas<MPMainCanvas>(Go(gameRoot, "MPMainCanvas"));
         var header = Ui<MPHeader>(canvas, "Header");
-        header.quitButton = Ui<AnimatedButton>(header, "Quit");
-        header.quitButton.onClick.AddListener(() => MPGameController.Instance.AskForQuit());
+        var mp = Ui<MPGameController>(gameRoot, "MPGameController");
+        header.quitButton = Button(header, "Quit", mp, "AskForQuit");
         var positions = Ui<MPPositionsController>(header, "Positions");
         positions.badgePrefab = Badge(Prefab("Badge", typeof(RectTransform), typeof(PlayerPerformanceBadge)).GetComponent<PlayerPerformanceBadge>(), false).gameObject;
         Badge(Ui<PlayerPerformanceBadge>(positions, "MainBadge"), true);
@@ -163,10 +168,8 @@ public static partial class Host
         over.titleLabel = Ui<TextMeshProUGUI>(over.titleContainer, "Label");
         over.coinsLabel = Ui<TextMeshProUGUI>(over.titleContainer, "Coins");
         over.winParticles = new[] { Ui<ParticleSystem>(over, "Particles") };
-        over.restartButton = Ui<AnimatedButton>(over, "Restart");
-        over.restartButton.onClick.AddListener(over.StartNewMatch);
-        over.backButton = Ui<AnimatedButton>(over, "Back");
-        over.backButton.onClick.AddListener(over.BackToMenu);
+        over.restartButton = Button(over, "Restart", over, "StartNewMatch");
+        over.backButton = Button(over, "Back", over, "BackToMenu");
         over.restartCoinsLabel = Ui<TextMeshProUGUI>(over.restartButton, "Coins");
         var wallet = over.walletController = With(Ui<AnimatedButton>(over, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
         wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
@@ -197,10 +200,14 @@ public static partial class Host
     public static void BuildSeasonRewards()
     {
         SceneAlerts();
-        var canvas = Canvas<CanvasScaler>(new GameObject("SeasonRewardsCanvas"));
+        var go = new GameObject("SeasonRewardsCanvas");
+        go.SetActive(false); // woken once wired
+        var canvas = Canvas<CanvasScaler>(go);
         var rewards = Ui<SeasonRewardsController>(canvas, "Rewards");
+        Button(rewards, "Back", rewards, "PopScene");
         rewards.seasonLabel = Label<TextMeshProUGUI>(rewards, "Season", "app_season_name", 1).GetComponent<TranslateText>();
         rewards.seasonDurationLabel = Label<TextMeshProUGUI>(rewards, "Duration", "app_season_from_to", 2).GetComponent<TranslateText>();
         rewards.prices = Enumerable.Range(0, 3).Select(i => Ui<TextMeshProUGUI>(rewards, "Price" + i)).ToArray();
+        go.SetActive(true);
     }
 }
