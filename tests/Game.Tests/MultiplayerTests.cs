@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using Xunit;
+using static Host;
+using Object = UnityEngine.Object;
+
+/// <summary>A multiplayer match from the prepare-for-level sheet: matchmaking, the round with the opponents' badges, the podium and payout.</summary>
+public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
+{
+    static string Active => SceneManager.GetActiveScene().name;
+    static string TopTitle => AccountsTests.TopTitle;
+
+    // Signed in, kit 1 downloaded and current, multiplayer chosen, 100 coins; then the sheet's start button.
+    Kit Enter(int coins, string hostMap = null)
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20));
+        AccountsTests.SignIn("test.user@example.com", "YOUR_PASSWORD");
+        Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 10));
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == 1);
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
+        MainManager.Instance.CurrentKit = kit;
+        MainManager.Instance.isMultiplayer = true;
+        WalletManager.Instance.Coins = coins;
+        lock (Player.Exceptions) Player.Exceptions.Clear(); // the bare menu's own errors are not this job's
+        if (hostMap != null) Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap);
+        // The sheet comes with the Main scene once the game's host part lands; its start button calls StartLevel.
+        (PrepareForLevelController.Instance ?? new GameObject("PrepareForLevel").AddComponent<PrepareForLevelController>()).StartLevel();
+        Assert.NotNull(MPTransitionController.Instance);
+        return kit;
+    }
+
+    [Fact]
+    public void AMatchIsFoundPlayedRankedOnThePodiumAndPaid()
+    {
+        var kit = Enter(100);
+        var overlay = MPTransitionController.Instance;
+        Assert.True(Player.RunUntil(() => Active == "Game" && LevelController.Instance != null && !LevelController.Instance.IsInputLocked, 30), "the round did not start");
+        var match = MultiplayerManager.Instance.matchData.matches;
+        Assert.Equal(2, match.Length);
+        Assert.Equal(match[0].user.name.ToUpper(), overlay.player1Panel.details.label.text);
+        Assert.Equal(match[1].user.name.ToUpper(), overlay.player2Panel.details.label.text);
+        int bid = kit.MultiplayerBid;
+        Assert.Equal(100 - bid, WalletManager.Instance.Coins);
+        Assert.True(Player.RunUntil(() => overlay == null, 5), "the overlay stayed");
+
+        // Quitting asks first; staying keeps the round going.
+        MPHeader.Instance.quitButton.Click();
+        Assert.Equal("mp_quit_confirm_title".Text(), TopTitle);
+        AccountsTests.TopAlert.OnButtonClose();
+        var badges = MPPositionsController.Instance.GetComponentsInChildren<PlayerPerformanceBadge>();
+        Assert.Equal(3, badges.Length);
+
+        var mainX = new HashSet<float>();
+        const float dt = 1f / 60f;
+        for (int frame = 0; frame < 60 * 600 && !LevelController.Instance.IsGameOver; frame++)
+        {
+            foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
+                if (!pad.IsPressed && pad.TimeToPerfect <= dt / 2 && pad.TimeToPerfect > -0.1f) { Player.SetKey(ColumnKeys[pad.column], true); Player.SetKey(ColumnKeys[pad.column], false); }
+            // Late in the round the player pulls ahead of both opponents (as the debug harness adds points).
+            if (LevelController.Instance.Progress > 0.8f && PointsCounterUI.Instance.GetPoints() < 10000) PointsCounterUI.Instance.AddPoints(10000);
+            mainX.Add(((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
+            Player.Tick(dt);
+        }
+        // The badges moved as the scores passed each other: the player went from first to last and back to first.
+        Assert.Contains(200f, mainX);
+        Assert.Equal(-200f, ((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
+        var opponents = badges.Where(b => b != PlayerPerformanceBadge.Main).OrderByDescending(b => b.scoreData.score).ToArray();
+        Assert.True(((RectTransform)opponents[0].transform).anchoredPosition.x < ((RectTransform)opponents[1].transform).anchoredPosition.x);
+
+        // The podium ranks the three players; the winner's prize goes to the wallet.
+        int prize = MultiplayerManager.CalculatePrize(bid, 1);
+        Assert.Equal(100 - bid + prize, WalletManager.Instance.Coins);
+        Player.Run(4);
+        var podium = MPPodium.Instance;
+        Assert.Equal(new[] { 1, 2, 3 }, podium.columns.Select(c => c.position).OrderBy(p => p));
+        Assert.Equal(1, podium.columns[0].position);
+        Assert.Equal(match.OrderByDescending(m => m.score).First().user.name.ToUpper(), podium.columns.First(c => c.position == 2).nameLabel.text);
+        Assert.Equal("mp_first".Text(), MPGameOver.Instance.titleLabel.text);
+        Assert.Equal(prize.ToCoinsString(), podium.columns[0].coinsLabel.text);
+
+        // A rematch needs the bid in coins.
+        WalletManager.Instance.Coins = bid - 1;
+        MPGameOver.Instance.restartButton.Click();
+        Assert.Equal("app_alert_not_enough_coins_title".Text(), TopTitle);
+        AccountsTests.TopAlert.OnButtonClose();
+        Assert.True(MPTransitionController.Instance == null, "the overlay stayed");
+
+        MPGameOver.Instance.backButton.Click();
+        Assert.True(Player.RunUntil(() => Active == "Main", 10), "back did not return to the menu");
+        Assert.True(MainMenuController.WantsMusicPreview);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void NoMatchFoundEndsWithItsMessage()
+    {
+        var hostMap = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
+        try
+        {
+            Enter(100, RankingTests.DeadHostMap());
+            Assert.True(Player.RunUntil(() => TopTitle == "mp_no_match_title".Text(), 15), "no message");
+        }
+        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap); }
+        AccountsTests.TopAlert.OnButtonClose();
+        Player.Run(2);
+        Assert.True(MPTransitionController.Instance == null, "the overlay stayed");
+        Assert.Equal("Main", Active);
+        Assert.Equal(100, WalletManager.Instance.Coins);
+        Assert.Empty(Player.Exceptions);
+    }
+}
