@@ -11,49 +11,13 @@ using UnityEngine.UI;
 
 public static partial class Host
 {
-    /// <summary>
-    /// A listener the editor keeps in a scene or prefab (a persistent call on any event, with its argument): on waking, the event named
-    /// `eventName` of `source` calls `method` of `target`; both references follow a copy. A method taking
-    /// one parameter the event does not pass gets `arg`.
-    /// </summary>
-    public sealed class EventCall : MonoBehaviour
-    {
-        public Component source, target;
-        public string eventName, method, arg;
-
-        void Awake()
-        {
-            var t = source.GetType();
-            object ev = t.GetProperty(eventName)?.GetValue(source) ?? t.GetField(eventName).GetValue(source);
-            var add = ev.GetType().GetMethod("AddListener");
-            var type = add.GetParameters()[0].ParameterType;
-            var ps = type.GetMethod("Invoke").GetParameters().Select(p => Expression.Parameter(p.ParameterType)).ToArray();
-            var m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-                .Where(x => x.Name == method).OrderBy(x => x.GetParameters().Length != (arg != null ? 1 : ps.Length)).First();
-            var args = m.GetParameters().Length == ps.Length ? ps.Cast<Expression>()
-                : m.GetParameters().Select(p => (Expression)Expression.Constant(Convert.ChangeType(arg, p.ParameterType), p.ParameterType));
-            add.Invoke(ev, new object[] { Expression.Lambda(type, Expression.Call(Expression.Constant(target), m, args), ps).Compile() });
-        }
-    }
-
-    /// <summary>Wires `source`'s event to `target.method`, as the editor would; the object must not be awake yet.</summary>
-    public static T OnEvent<T>(T source, Component target, string method, string eventName = "onClick", string arg = null) where T : Component
-    {
-        var call = source.gameObject.AddComponent<EventCall>();
-        call.source = source; call.target = target; call.eventName = eventName; call.method = method; call.arg = arg;
-        return source;
-    }
-
-    static AnimatedButton KitBtn(Component parent, string name, Component target, string method, string arg = null) =>
-        OnEvent(Ui<AnimatedButton>(parent, name), target, method, arg: arg);
-
     static TextMeshProUGUI KitTxt(Component parent, string name) => Ui<TextMeshProUGUI>(parent, name);
 
     // A canvas's back button (also the back key) and its empty list of items to animate.
     static void KitBack(CanvasToggler canvas)
     {
         canvas.itemsToAnimate = new RectTransform[0];
-        canvas.backButton = KitBtn(canvas, "Back", canvas, "Dismiss").gameObject.AddComponent<AndroidEscapeButton>().GetComponent<RectTransform>();
+        canvas.backButton = Button(canvas, "Back", canvas, "Dismiss").gameObject.AddComponent<AndroidEscapeButton>().GetComponent<RectTransform>();
     }
 
     static Sprite filledStar, emptyStar;
@@ -85,7 +49,7 @@ public static partial class Host
         var difficulty = Canvas<AlertDifficultySelection>(Prefab("AlertDifficultySelection"));
         KitAlertParts(difficulty);
         DifficultyGroup(difficulty.window);
-        KitBtn(difficulty.window, "Close", difficulty, "OnButtonClose");
+        Button(difficulty.window, "Close", difficulty, "OnButtonClose");
         Set(alerts, "selectDifficultyPrefab", difficulty.gameObject);
 
         var purchase = Canvas<AlertPurchaseWithCoins>(Prefab("AlertPurchaseWithCoins"));
@@ -94,8 +58,8 @@ public static partial class Host
         purchase.descriptionLabel = KitTxt(purchase.window, "Description");
         purchase.priceLabel = KitTxt(purchase.window, "Price");
         purchase.walletController = KitWallet(purchase.window);
-        purchase.purchaseButton = KitBtn(purchase.window, "Purchase", purchase, "Purchase");
-        purchase.cancelButton = KitBtn(purchase.window, "Cancel", purchase, "OnButtonClose");
+        purchase.purchaseButton = Button(purchase.window, "Purchase", purchase, "Purchase");
+        purchase.cancelButton = Button(purchase.window, "Cancel", purchase, "OnButtonClose");
         Set(alerts, "purchaseWithCoinsPrefab", purchase.gameObject);
     }
 
@@ -159,14 +123,14 @@ public static partial class Host
         sheet.background = Ui<Image>(sheet, "Dim");
         sheet.sheet = Ui<Image>(sheet, "Sheet");
         DifficultyGroup(sheet.sheet);
-        KitBtn(sheet.sheet, "Done", sheet, "Hide", "true");
+        Button(sheet.sheet, "Done", sheet, "Hide", "true");
 
         var search = Ui<SearchCardsController>(header, "Search");
         search.inputField = OnEvent(Ui<InputField>(search, "Query"), search, "OnQueryChange", "onValueChanged");
         search.noResults = With(Ui<SearchCardsNoResults>(canvas, "NoSearchResults"), n =>
             { n.content = Go(n, "Content"); n.image = Ui<Image>(n, "Image"); n.titleLabel = KitTxt(n, "Title"); n.messageLabel = KitTxt(n, "Message"); });
-        search.cancelSearchButton = KitBtn(search, "Cancel", search, "CancelSearch");
-        search.buttonsToHide = new[] { KitBtn(header, "SearchButton", search, "StartTyping"), KitBtn(header, "DifficultySheetButton", sheet, "Toggle") };
+        search.cancelSearchButton = Button(search, "Cancel", search, "CancelSearch");
+        search.buttonsToHide = new[] { Button(header, "SearchButton", search, "StartTyping"), Button(header, "DifficultySheetButton", sheet, "Toggle") };
         return canvas.gameObject;
     }
 
@@ -222,8 +186,8 @@ public static partial class Host
         wave.playButton = OnEvent(Ui<Button>(wave, "PlayButton"), wave, "TogglePlay");
         wave.playButton.gameObject.AddComponent<Image>();
 
-        KitBtn(canvas, "Play", canvas, "Play");
-        KitBtn(canvas, "Multiplayer", canvas, "PlayMultiplayer");
+        Button(canvas, "Play", canvas, "Play");
+        Button(canvas, "Multiplayer", canvas, "PlayMultiplayer");
         return canvas.gameObject;
     }
 
@@ -241,14 +205,14 @@ public static partial class Host
         bookmark.pinkShape = Ui<Image>(bookmark, "Pink");
         bookmark.logo = Ui<Image>(bookmark, "Logo");
         bookmark.shine = Ui<Image>(bookmark, "Shine");
-        menu.settingsButton = KitBtn(menu, "Settings", controller, "PresentSettings").GetComponent<RectTransform>();
+        menu.settingsButton = Button(menu, "Settings", controller, "PresentSettings").GetComponent<RectTransform>();
 
         var buttons = controller.buttonsParent = Ui<RectTransform>(menu, "Buttons");
-        var play = KitBtn(buttons, "Play", controller, "PlayGame");
+        var play = Button(buttons, "Play", controller, "PlayGame");
         Ui<NewKitsBadge>(play, "NewKitsBadge");
-        var subscription = KitBtn(buttons, "Subscription", controller, "PresentSubscription");
+        var subscription = Button(buttons, "Subscription", controller, "PresentSubscription");
         controller.signatureButton = subscription.gameObject;
-        menu.buttons = controller.buttons = new[] { play, subscription, KitBtn(buttons, "SeasonRanking", controller, "PresentSeasonRanking") };
+        menu.buttons = controller.buttons = new[] { play, subscription, Button(buttons, "SeasonRanking", controller, "PresentSeasonRanking") };
         controller.seasonLabel = KitTxt(menu, "Season");
         controller.seasonDurationLabel = KitTxt(menu, "SeasonEndsIn");
         Ui<TransactionController>(menu, "Transactions").coinPrefab =

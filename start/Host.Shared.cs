@@ -55,25 +55,6 @@ public static partial class Host
         return alert.gameObject;
     }
 
-    /// <summary>An AnimatedButton whose click calls the named method of the target, as a call set in the editor.</summary>
-    public static AnimatedButton Button(Component parent, string name, Component target, string method)
-    {
-        var button = Ui<AnimatedButton>(parent, name);
-        With(button.gameObject.AddComponent<PersistentCall>(), c => { c.button = button; c.target = target; c.method = method; });
-        return button;
-    }
-
-    /// <summary>A call kept on a button by the editor (a persistent listener): target and method name,
-    /// references remapped in a copy like any field, hooked when the copy wakes.</summary>
-    public class PersistentCall : MonoBehaviour
-    {
-        public AnimatedButton button;
-        public Component target;
-        public string method;
-
-        void Awake() => button.onClick.AddListener((UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, method));
-    }
-
     static IEnumerable<(string id, GameObject prefab)> SharedCanvases()
     {
         yield return ("settings", SettingsCanvasPrefab());
