@@ -19,6 +19,7 @@ public static partial class Host
         With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.gameObject.tag = "MainCamera"; c.gameObject.AddComponent<CameraController>(); });
         var levelCtl = Ui<LevelController>(root, "LevelController");
         levelCtl.pauseMenu = With(Go(root, "PauseMenu"), g => g.SetActive(false));
+        ButtonTo(levelCtl.pauseMenu, "Resume", levelCtl.Resume);
 
         var pad = With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p => { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); });
         pad.styleSprites = new[] { pad.coinSprite = sprite, sprite, sprite, sprite };
@@ -40,6 +41,8 @@ public static partial class Host
         var hud = Canvas<CanvasScaler>(Go(root, "HudCanvas"));
         var special = Ui<SpecialManager>(root, "SpecialManager");
         special.button = With(Ui<SpecialButton>(hud, "SpecialButton"), b => { b.particles = Go(b, "Particles"); b.image = Ui<Image>(b, "Image"); });
+        special.button.gameObject.AddComponent<AnimatedButton>().onClick.AddListener(() => special.Activate());
+        ButtonTo(hud, "Pause", levelCtl.Pause);
         special.background = Background(root, "SpecialBackground");
         special.powerUpBackground = Background(root, "PowerUpBackground");
         special.progressBar = With(Ui<SpecialProgress>(hud, "SpecialProgress"), b => { b.foreground = Ui<RectTransform>(b, "Foreground"); b.particles = Ui<ParticleSystem>(b, "Particles"); });
@@ -56,7 +59,7 @@ public static partial class Host
         var win = levelCtl.gameOverWin = GameOver<GameOverWin>(root, "GameOverWin");
         win.multiplyCoinsText = With(Ui<TextMeshProUGUI>(win, "MultiplyCoins").gameObject.AddComponent<TranslateText>(),
             t => { t.TranslationKey = "app_game_over_multiply_coins"; t.arguments = new string[1]; });
-        win.doubleCoins = Go(win, "DoubleCoins");
+        win.doubleCoins = ButtonTo(win, "DoubleCoins", win.WatchToDoubleCoins).gameObject;
         win.filledStar = win.emptyStar = sprite;
         win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
         var wallet = win.walletController = With(Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
@@ -69,6 +72,14 @@ public static partial class Host
         lose.foregroundTiles = Enumerable.Range(0, 4).Select(i => Ui<RectTransform>(lose, "Front" + i)).ToArray();
         lose.loseLabel = Ui<TextMeshProUGUI>(lose, "Lose");
         lose.continueContainer = Go(lose, "Continue");
+        ButtonTo(lose.continueContainer, "WatchAd", lose.WatchAdToContinue);
+        With(Ui<CalibrationSlider>(hud, "CalibrationSlider"), c =>
+        {
+            c.slider = Ui<Slider>(c, "Delay");
+            c.sugestionSlider = Ui<Slider>(c, "Suggestion");
+            Ui<CalibrationSliderButton>(c, "Decrease").increase = false;
+            Ui<CalibrationSliderButton>(c, "Increase");
+        });
 
         MultiplayerGameParts(root, hud);
         root.gameObject.SetActive(true);
@@ -77,15 +88,55 @@ public static partial class Host
     /// <summary>The Main scene's prepare-for-level sheet (PrepareForLevelCanvas and its controller), called by its builder.</summary>
     static void PrepareForLevelParts(Transform mainRoot)
     {
+        var canvas = Canvas<PrepareForLevelCanvas>(Go(mainRoot, "PrepareForLevelCanvas"));
+        canvas.sheet = Ui<RectTransform>(canvas, "Sheet");
+        canvas.windowContainer = Ui<RectTransform>(canvas, "Window");
+        var inventory = canvas.inventory = Ui<PowerUpsInventory>(canvas.windowContainer, "Inventory");
+        inventory.scrollRect = With(Ui<ScrollRect>(inventory, "Scroll"), r =>
+        {
+            r.viewport = Ui<RectTransform>(r, "Viewport");
+            r.content = Ui<RectTransform>(r.viewport, "Content");
+            r.gameObject.AddComponent<ScrollRectResizeable>();
+        });
+        inventory.activePrefab = InventoryItem<PowerUpsInventoryItemActive>("ActiveItem");
+        inventory.passivePrefab = InventoryItem<PowerUpsInventoryItemPassive>("PassiveItem");
+        inventory.passivePrefab.GetComponent<PowerUpsInventoryItemPassive>().progress = Ui<Image>(inventory.passivePrefab.transform, "Progress");
+        var controller = canvas.gameObject.AddComponent<PrepareForLevelController>();
+        controller.inventory = inventory.gameObject;
+        ButtonTo(canvas.sheet, "Play", controller.StartLevel);
+        ButtonTo(canvas.sheet, "ManagePowerUps", controller.ManagePowerUps);
     }
 
+    static GameObject InventoryItem<T>(string name) where T : PowerUpsInventoryItem
+    {
+        var item = Prefab(name, typeof(RectTransform), typeof(AnimatedButton), typeof(T)).GetComponent<T>();
+        item.image = Ui<Image>(item, "Image");
+        item.countLabel = Ui<TextMeshProUGUI>(item, "Count");
+        return item.gameObject;
+    }
+
+    // The Calibration scene: its intro, whose button starts the calibration level.
     public static void BuildCalibration()
     {
+        SceneAlerts();
+        var canvas = Canvas<CanvasScaler>(new GameObject("CalibrationCanvas"));
+        ButtonTo(canvas, "Start", canvas.gameObject.AddComponent<CalibrationIntroController>().StartCalibrating);
     }
 
+    // The Tutorial scene: the pulsing finger over the button that goes on to the level.
     public static void BuildTutorial()
     {
+        SceneAlerts();
+        var canvas = Canvas<CanvasScaler>(new GameObject("TutorialCanvas"));
+        Ui<TutorialFinger>(canvas, "Finger");
+        ButtonTo(canvas, "Play", canvas.gameObject.AddComponent<MenuManager>().GameAction);
     }
+
+    /// <summary>A button child whose click calls the action, as a scene's wired onClick does.</summary>
+    public static AnimatedButton ButtonTo(Component parent, string name, UnityEngine.Events.UnityAction action) =>
+        With(Ui<AnimatedButton>(parent, name), b => b.onClick.AddListener(action));
+
+    static AnimatedButton ButtonTo(GameObject parent, string name, UnityEngine.Events.UnityAction action) => ButtonTo(parent.transform, name, action);
 
     static Pool Pool(Component parent, GameObject prefab) => With(Ui<Pool>(parent, prefab.name + "Pool"), p => { p.prefab = prefab; p.autoIncreaseSize = true; });
 
@@ -96,6 +147,7 @@ public static partial class Host
 
     static GamePowerUpSlot Slot(Component parent, PowerUpsManager.SlotPosition position) => With(Ui<GamePowerUpSlot>(parent, position + "Slot"), s =>
     {
+        s.GetComponent<AnimatedButton>().onClick.AddListener(s.Use);
         s.position = position;
         s.countLabel = Ui<TextMeshProUGUI>(s.countTag = Ui<RectTransform>(s, "CountTag"), "Count");
         s.image = Ui<Image>(s, "Image");
@@ -107,7 +159,7 @@ public static partial class Host
         s.backgroundTiles = Enumerable.Range(0, 4).Select(i => Ui<RectTransform>(s, "Tile" + i)).ToArray();
         foreach (var label in new[] { "hitsLabel", "coinsLabel", "scoreLabel", "kitNameLabel", "progressLabel" }) Set(s, label, Ui<TextMeshProUGUI>(s, label));
         s.backButton = Ui<RectTransform>(s, "Back");
-        s.buttons = new[] { Ui<AnimatedButton>(s, "Restart"), Ui<AnimatedButton>(s, "Menu") };
+        s.buttons = new[] { ButtonTo(s, "Restart", s.RestartGame), ButtonTo(s, "Menu", s.BackToMenu) };
         s.table = Ui<GameOverTable>(s, "Table");
         s.coinsRow = Ui<GameOverTableRow>(s.table, "CoinsRow").gameObject;
     });

@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static Host;
+using Object = UnityEngine.Object;
+
+/// <summary>A level of kit 1 played by keys: scoring, the special, pause, the win and lose screens.</summary>
+public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
+{
+    const float Dt = 1f / 60f;
+    readonly HashSet<TileData> decided = new HashSet<TileData>();
+    static LevelController Level => LevelController.Instance;
+    static BonusManager Bonus => BonusManager.Instance;
+    static int Points => PointsCounterUI.Instance.GetPoints();
+
+    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
+    internal static Kit EnterLevel(int kitId = 1)
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == kitId);
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
+        MainManager.Instance.CurrentKit = kit;
+        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
+        lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
+        TransitionsManager.Instance.TilesTransition("Game");
+        Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 20), "the level did not start");
+        return kit;
+    }
+
+    internal static void Press(int column) { Player.SetKey(ColumnKeys[column], true); Player.SetKey(ColumnKeys[column], false); }
+
+    /// <summary>Runs frames until done; each pad reaching the hit line is pressed when hit says so.</summary>
+    internal static void Play(Func<bool> done, Func<Pad, bool> hit, HashSet<TileData> decided, float seconds = 60, float early = 0)
+    {
+        for (float t = 0; t < seconds && !done(); t += Dt)
+        {
+            foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
+                if (pad.TimeToPerfect <= Dt / 2 + early && pad.TimeToPerfect > -0.1f && decided.Add(pad.tileData) && hit(pad)) Press(pad.column);
+            Player.Tick(Dt);
+        }
+        Assert.True(done(), "the condition was not met while playing");
+    }
+
+    void Play(Func<bool> done, Func<Pad, bool> hit, float seconds = 60) => Play(done, hit, decided, seconds);
+
+    static IEnumerable<PrecisionText> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>();
+
+    [Fact]
+    public void PerfectsRaiseTheMultiplierToFourWhileWrongTapsAndMissesCostTenAndResetIt()
+    {
+        EnterLevel();
+        int coins = 0;
+        Func<Pad, bool> all = p => { if (p.tileData.isCoin) coins++; return true; };
+
+        // Four perfects at 1x, the fifth at 2x.
+        Play(() => Bonus.PerfectScore == 5, all);
+        Assert.Equal(2, Bonus.Multiplier);
+        Assert.Equal(4 * 10 + 20, Points);
+        Assert.Equal("2X", PerfectComboText.Instance.multiplier.Label.text);
+        Assert.Contains(Feedback, f => f.precisionText.text == "PERFECT" && f.scoreText.text == "+20");
+
+        // A column with no pad near the line.
+        int empty = Enumerable.Range(0, 4).First(c => !PadsManager.Instance.pool.GetActives<Pad>().Any(p => p.column == c && p.TimeToPerfect < 0.5f));
+        Press(empty);
+        Player.Tick(Dt);
+        Assert.Equal(50, Points);
+        Assert.Equal(1, Bonus.Multiplier);
+        Assert.Contains(Feedback, f => f.precisionText.text == "WRONG" && f.scoreText.text == "-10");
+
+        // 4x10 + 5x20 + 5x30 + 2x40: the multiplier stops at 4.
+        Play(() => Bonus.PerfectScore == 16, all);
+        Assert.Equal(4, Bonus.Multiplier);
+        Assert.True(Bonus.IsMultiplierMax);
+        Assert.Equal(50 + 40 + 100 + 150 + 80, Points);
+
+        // The next pad is let through.
+        Play(() => Points == 410, p => p.tileData.isCoin && all(p));
+        Assert.Equal(1, Bonus.Multiplier);
+        Assert.Contains(Feedback, f => f.precisionText.text == "MISS" && f.scoreText.text == "-10");
+        Assert.True(coins > 0 && PadsManager.Instance.CoinsHit == coins, $"{PadsManager.Instance.CoinsHit} of {coins} coins counted");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheSpecialChargesByPerfectsFiresByItsButtonDoublesThePointsPausesWithTheLevelAndEndsByItself()
+    {
+        EnterLevel();
+        var special = SpecialManager.Instance;
+        var music = Level.GetComponents<AudioSource>();
+        Play(() => special.progressBar.isCompleted, _ => true);
+        Assert.True(special.button.gameObject.activeSelf && special.button.particles.activeSelf, "the special button did not show");
+        Assert.Equal(9, Bonus.PerfectScore);
+
+        special.button.GetComponent<AnimatedButton>().Click();
+        float fired = Time.time;
+        Assert.True(special.isSpecialActivated);
+        Assert.Equal(4, Bonus.Multiplier);
+        Assert.True(AudioManager.Instance.IsPlaying(AudioManager.SPECIAL));
+        int points = Points;
+        Play(() => Bonus.PerfectScore == 10, _ => true);
+        Assert.Equal(points + 10 * 3 * 2, Points); // the tenth perfect raises 2x to 3x, doubled
+        Player.Tick(0.5f);
+        Assert.Equal(1f, special.background.top.color.a);
+        Assert.Equal(0f, SpecialShadow.Instance.shadow.color.a);
+
+        // Pause and resume by the HUD's buttons: the music, the clock and the special's burn stand still.
+        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        Assert.True(Level.IsPaused && Level.pauseMenu.activeSelf);
+        Assert.DoesNotContain(music, m => m.isPlaying);
+        float time = Level.MusicTime, burn = special.progressBar.Progress;
+        points = Points;
+        Press(0); Press(1); Press(2); Press(3);
+        Player.Run(2);
+        Assert.Equal(time, Level.MusicTime);
+        Assert.Equal(burn, special.progressBar.Progress);
+        Assert.Equal(points, Points);
+        Level.pauseMenu.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.False(Level.IsPaused || Level.pauseMenu.activeSelf);
+        Assert.All(music, m => Assert.True(m.isPlaying));
+
+        // It burns out on its own (7 s in all) and the multiplier and background go back.
+        Play(() => !special.isSpecialActivated, _ => true, 10);
+        Assert.InRange(Time.time - fired - 2f, 6.9f, 7.4f); // the last charge tween may hold the bar full a few frames
+        Assert.Equal(1, Bonus.SpecialMultiplier);
+        Player.Tick(0.5f);
+        Assert.Equal(0f, special.background.top.color.a);
+        Assert.Empty(Player.Exceptions);
+    }
+}
