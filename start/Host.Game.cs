@@ -60,7 +60,8 @@ public static partial class Host
         win.multiplyCoinsText = With(Ui<TextMeshProUGUI>(win, "MultiplyCoins").gameObject.AddComponent<TranslateText>(),
             t => { t.TranslationKey = "app_game_over_multiply_coins"; t.arguments = new string[1]; });
         win.doubleCoins = ButtonTo(win, "DoubleCoins", win.WatchToDoubleCoins).gameObject;
-        win.filledStar = win.emptyStar = sprite;
+        win.emptyStar = sprite;
+        win.filledStar = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
         win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
         var wallet = win.walletController = With(Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
         wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");

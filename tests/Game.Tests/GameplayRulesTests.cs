@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using UnityEngine.SceneManagement;
 using static Host;
 using Object = UnityEngine.Object;
 
@@ -17,7 +18,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     static int Points => PointsCounterUI.Instance.GetPoints();
 
     /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
-    internal static Kit EnterLevel(int kitId = 1)
+    internal static Kit EnterLevel(int kitId = 1, Action before = null)
     {
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
@@ -25,6 +26,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
         MainManager.Instance.CurrentKit = kit;
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
+        before?.Invoke();
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
         TransitionsManager.Instance.TilesTransition("Game");
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 20), "the level did not start");
@@ -128,6 +130,82 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(1, Bonus.SpecialMultiplier);
         Player.Tick(0.5f);
         Assert.Equal(0f, special.background.top.color.a);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void AWonLevelShowsItsStarsAndBestBadgePaysItsCoinsOffersFiveTimesThemForAnAdAndSendsTheScore()
+    {
+        var kit = EnterLevel(1, () =>
+        {
+            EmailLoginResult login = null;
+            ServerFixture.Run(API.LoginWithEmail("test.user@example.com", "YOUR_PASSWORD", r => login = r));
+            APIBase.UserToken = login.id;
+        });
+        int wallet = WalletManager.Instance.Coins;
+        Play(() => SpecialManager.Instance.progressBar.isCompleted, _ => true);
+        Player.SetKey(KeyCode.Space, true); Player.SetKey(KeyCode.Space, false); // the Jump key fires the special too
+        Player.Tick(Dt);
+        Assert.True(SpecialManager.Instance.isSpecialActivated);
+        Play(() => Level.IsGameOver, _ => true);
+
+        int points = Points, coins = PadsManager.Instance.CoinsHit;
+        var win = Level.gameOverWin;
+        Assert.True(Level.IsGameOverSuccess && Level.IsHighestScore && coins > 0);
+        Player.Run(6);
+        Assert.Equal(5, win.stars.Count(s => s.sprite == win.filledStar));
+        Assert.True(win.bestLabel.gameObject.activeSelf && win.bestLabel.alpha == 1f, "no best-score badge");
+        Assert.Equal(wallet + coins, WalletManager.Instance.Coins);
+
+        RankingData ranking = null;
+        ServerFixture.Run(API.GetGlobalRanking(kit.Id, (int)MainManager.Instance.Difficulty, r => ranking = r));
+        Assert.Equal(points, ranking.userScore.score.score);
+
+        Assert.True(win.doubleCoins.activeSelf, "no x5 offer");
+        win.doubleCoins.GetComponent<AnimatedButton>().Click();
+        Player.Run(6);
+        Assert.Equal(wallet + 5 * coins, WalletManager.Instance.Coins);
+        Assert.Equal((5 * coins).ToString(), win.coinsLabel.text);
+        Assert.False(win.doubleCoins.activeSelf);
+
+        // Back goes to the kit's preview, with no interstitial once the ad was watched.
+        int calls = MoPubManager.StandInCalls.Count;
+        win.buttons[1].Click();
+        Assert.True(MainMenuController.WantsMusicPreview);
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.DoesNotContain(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ALostLevelContinuesOnceForAnAdThenRestartsAfterAnInterstitialAndGoesBackToTheKits()
+    {
+        EnterLevel();
+        Assert.True(Player.RunUntil(() => AdsManager.Instance.IsRewardedReady, 5));
+        Play(() => Level.IsGameOver, _ => false);
+        var lose = Level.gameOverLose;
+        Assert.False(Level.IsGameOverSuccess);
+        Assert.True(lose.continueContainer.activeSelf, "no continue offer");
+
+        lose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
+        Assert.True(Level.IsContinuing && !Level.CanContinue);
+        Play(() => Level.IsGameOver, _ => false);
+        Assert.False(lose.continueContainer.activeSelf);
+
+        AdsManager.Instance.minInterstitialInterval = 0;
+        Assert.True(Player.RunUntil(() => AdsManager.Instance.IsInterstitialReady, 5));
+        int calls = MoPubManager.StandInCalls.Count;
+        var first = Level;
+        lose.buttons[0].Click();
+        Assert.Contains(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
+        Assert.True(Player.RunUntil(() => Level != null && Level != first && !Level.IsInputLocked, 20), "the level did not restart");
+
+        decided.Clear();
+        Play(() => Level.IsGameOver, _ => false);
+        Level.gameOverLose.buttons[1].Click(); // after the interstitial, if one is ready
+        Assert.True(Player.RunUntil(() => MainMenuController.WantsKitsList, 5));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
         Assert.Empty(Player.Exceptions);
     }
 }
