@@ -20,6 +20,8 @@ public static partial class Host
         var levelCtl = Ui<LevelController>(root, "LevelController");
         levelCtl.pauseMenu = With(Go(root, "PauseMenu"), g => g.SetActive(false));
         ButtonTo(levelCtl.pauseMenu, "Resume", levelCtl.Resume);
+        ButtonTo(levelCtl.pauseMenu, "Restart", levelCtl.Restart);
+        ButtonTo(levelCtl.pauseMenu, "Menu", levelCtl.BackToKitsMenu);
 
         var pad = With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p => { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); });
         pad.styleSprites = new[] { pad.coinSprite = sprite, sprite, sprite, sprite };
@@ -90,6 +92,7 @@ public static partial class Host
     static void PrepareForLevelParts(Transform mainRoot)
     {
         var canvas = Canvas<PrepareForLevelCanvas>(Go(mainRoot, "PrepareForLevelCanvas"));
+        canvas.itemsToAnimate = new RectTransform[0];
         canvas.sheet = Ui<RectTransform>(canvas, "Sheet");
         canvas.windowContainer = Ui<RectTransform>(canvas, "Window");
         var inventory = canvas.inventory = Ui<PowerUpsInventory>(canvas.windowContainer, "Inventory");

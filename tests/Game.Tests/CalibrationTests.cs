@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>The prepare-for-level sheet's ways into a level, and the calibration level.</summary>
+public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
+{
+    static string Active => SceneManager.GetActiveScene().name;
+    static LevelController Level => LevelController.Instance;
+    static void Tap(string name) => Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == name).Click();
+    static IEnumerable<string> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>().Select(t => t.precisionText.text);
+
+    static Kit InMain()
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20));
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == 1);
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
+        MainManager.Instance.CurrentKit = kit;
+        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
+        lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
+        TutorialController.WantsTutorial = false; // a static, kept from an earlier test
+        return kit;
+    }
+
+    static void PlayFromTheSheet()
+    {
+        PrepareForLevelCanvas.Instance.Present();
+        Player.Run(1);
+        Tap("Play");
+    }
+
+    [Fact]
+    public void TheSheetStartsTheLevelThroughTheTilesOnceCalibratedAndGoesToCalibrationWhenTheTutorialIsWanted()
+    {
+        InMain();
+        CalibrationController.HasCalibratedBefore = true;
+        PlayFromTheSheet();
+        Assert.NotNull(Object.FindObjectOfType<TilesTransitionController>());
+        Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the level did not start");
+        Assert.False(Level.IsCalibrating);
+
+        Tap("Pause");
+        Tap("Menu");
+        Assert.True(Player.RunUntil(() => Active == "Main" && PrepareForLevelCanvas.Instance != null, 5));
+        TutorialController.WantsTutorial = true;
+        PlayFromTheSheet();
+        Assert.True(Player.RunUntil(() => Active == "Calibration", 2), "Calibration was not shown");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheFirstLevelCalibratesWithEarlyAndLateFeedbackASuggestedDelayAndTheSavedOneThenPlaysTheKit()
+    {
+        var kit = InMain();
+        PlayFromTheSheet();
+        Assert.True(Player.RunUntil(() => Active == "Calibration", 2), "Calibration was not shown");
+        Assert.Null(kit.AssetBundle);
+
+        Tap("Start");
+        Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the calibration did not start" + string.Join("\n", Player.Exceptions));
+        var calibration = Level;
+        Assert.True(Level.IsCalibrating);
+        Assert.Equal(16, Level.MaxHitCount);
+        Assert.False(SpecialManager.Instance.button.gameObject.activeSelf);
+        Assert.All(GamePowerUpsManager.Instance.GetComponentsInChildren<GamePowerUpSlot>(true), s => Assert.False(s.gameObject.activeSelf));
+
+        // The developers' tool beside it, taking its average from three taps on.
+        var tool = new GameObject("AudioDelayCalibration", typeof(RectTransform)).AddComponent<AudioDelayCalibration>();
+        tool.titleLabel = Host.Ui<Text>(tool, "Title");
+        tool.messageLabel = Host.Ui<Text>(tool, "Message");
+        tool.finishButton = Host.Ui<Button>(tool, "Finish");
+        tool.minSamples = 3;
+
+        // Holding + for a second before the first pad adds 0.01 s to the default delay.
+        var slider = CalibrationSlider.Instance;
+        var plus = slider.GetComponentsInChildren<CalibrationSliderButton>().First(b => b.increase);
+        float musicTime = Level.MusicTime;
+        ((IPointerDownHandler)plus).OnPointerDown(null);
+        Player.Run(1);
+        ((IPointerUpHandler)plus).OnPointerUp(null);
+        Assert.Equal(0.295f, UserPreferences.GetFloat("calibration"), 3);
+        Assert.Equal(0.295f / 0.4f, slider.slider.value, 2);
+        Assert.Equal(musicTime + 1 - 0.01f, Level.MusicTime, 2);
+
+        // One tap on time, four 0.08 s early, the rest 0.07 s late: no points, only feedback.
+        var decided = new HashSet<TileData>();
+        GameplayRulesTests.Play(() => decided.Count == 1, _ => true, decided);
+        Player.Tick();
+        Assert.Contains("PERFECT", Feedback);
+        GameplayRulesTests.Play(() => decided.Count == 5, _ => true, decided, early: 0.08f);
+        Player.Tick();
+        Assert.Contains("EARLY", Feedback);
+        GameplayRulesTests.Play(() => decided.Count == 10, _ => true, decided, early: -0.07f);
+        Player.Tick();
+        Assert.Contains("LATE", Feedback);
+        Assert.Equal(0, PointsCounterUI.Instance.GetPoints());
+        // The suggestion is the delay the last five taps ask for: 0.295 + about 0.085.
+        Assert.InRange(slider.sugestionSlider.value, 0.9f, 0.99f);
+        Assert.True(tool.finishButton.gameObject.activeSelf);
+
+        GameplayRulesTests.Play(() => tool.messageLabel.text.StartsWith("Average"), _ => true, decided, early: -0.07f);
+        // Of 16 taps the two highest and lowest are left out: 9 late, 1 on time, 2 early.
+        float average = float.Parse(tool.messageLabel.text.Split(' ').Last(), CultureInfo.InvariantCulture);
+        Assert.InRange(average, -0.065f, -0.045f);
+        Assert.True(CalibrationController.HasCalibratedBefore);
+        Assert.Equal(0.295f, UserPreferences.GetFloat("calibration"), 3);
+
+        // Then the kit itself is played.
+        Assert.True(Player.RunUntil(() => Level != null && Level != calibration && !Level.IsInputLocked, 10), "the kit's level did not start");
+        Assert.False(Level.IsCalibrating || TutorialController.WantsTutorial);
+        Assert.True(SpecialManager.Instance.button.gameObject.activeSelf);
+        Assert.Empty(Player.Exceptions);
+    }
+}
