@@ -54,6 +54,7 @@ public static partial class Host
             { p.ComboAnimator = p.gameObject.AddComponent<Animator>(); p.NewValue = Ui<TextMeshProUGUI>(p, "New"); p.OldValue = Ui<TextMeshProUGUI>(p, "Old"); });
 
         Ui<GamePowerUpsController>(root, "GamePowerUpsController");
+        With(Ui<PowerUpBackgroundController>(root, "PowerUpBackground"), b => b.background = Ui<SpriteRenderer>(b, "Background"));
         With(Ui<GamePowerUpsManager>(hud, "PowerUps"), m => { m.leftSlot = Slot(m, PowerUpsManager.SlotPosition.Left); m.rightSlot = Slot(m, PowerUpsManager.SlotPosition.Right); });
         With(Ui<PointsCounterUI>(hud, "PointsCounter"), c => c.pointsUI = With(Ui<PointsUI>(c, "Points"), p => p.scoreText = Ui<TextMeshProUGUI>(p, "Text")));
         Ui<TransactionController>(hud, "Transactions").coinPrefab = Prefab("Coin", typeof(RectTransform), typeof(Image));

@@ -42,7 +42,11 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
     {
         InMain();
         CalibrationController.HasCalibratedBefore = true;
-        PlayFromTheSheet();
+        PrepareForLevelCanvas.Instance.Present();
+        Player.Run(1);
+        Tap("ManagePowerUps"); // none owned: a message says so
+        Assert.Equal("No power-ups", AlertManager.Instance.OpenedAlerts.Single().Data.title);
+        Tap("Play");
         Assert.NotNull(Object.FindObjectOfType<TilesTransitionController>());
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the level did not start");
         Assert.False(Level.IsCalibrating);

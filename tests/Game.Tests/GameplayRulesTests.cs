@@ -49,6 +49,8 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
 
     void Play(Func<bool> done, Func<Pad, bool> hit, float seconds = 60) => Play(done, hit, decided, seconds);
 
+    void PlayFor(float seconds) { float end = Time.time + seconds - Dt / 2; Play(() => Time.time >= end, _ => true); }
+
     static IEnumerable<PrecisionText> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>();
 
     [Fact]
@@ -206,6 +208,57 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Level.gameOverLose.buttons[1].Click(); // after the interstitial, if one is ready
         Assert.True(Player.RunUntil(() => MainMenuController.WantsKitsList, 5));
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ActivePowerUpsFromTheSlotsHoldTheirEffectForTheirDurationAndPassiveOnesChangeTheSpecial()
+    {
+        PowerUpSlowPads slow = null;
+        PowerUpAlwaysPerfect always = null;
+        EnterLevel(1, () =>
+        {
+            // Owned as a purchase leaves them: uses or a time left, then validated.
+            var manager = PowerUpsManager.Instance;
+            slow = manager.gameObject.AddComponent<PowerUpSlowPads>();
+            always = manager.gameObject.AddComponent<PowerUpAlwaysPerfect>();
+            var freeze = manager.gameObject.AddComponent<PowerUpFreezeSpecial>();
+            var recharge = manager.gameObject.AddComponent<PowerUpSpecialFasterRecharge>();
+            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "faster_recharge");
+            Set(manager, "activePowerUps", new PowerUpActive[] { slow, always });
+            Set(manager, "passivePowerUps", new PowerUpPassive[] { freeze, recharge });
+            slow.UseCount = 2;
+            always.UseCount = 1;
+            freeze.SecondsToExpire = recharge.SecondsToExpire = 600;
+            foreach (PowerUp p in new PowerUp[] { slow, always, freeze, recharge }) manager.ValidatePowerUp(p, true);
+        });
+        Assert.Equal(7f * 1.5f, SpecialManager.Instance.SpecialDuration);
+        Assert.Equal(0.12f * 1.5f, Bonus.SpecialIncrease, 4);
+
+        var slots = GamePowerUpsManager.Instance;
+        var music = Level.GetComponent<AudioSource>();
+        PlayFor(0.5f);
+        Assert.Equal("2X", slots.leftSlot.countLabel.text);
+        slots.leftSlot.GetComponent<AnimatedButton>().Click();
+        Assert.Equal(1, slow.UseCount);
+        float time = Level.MusicTime;
+        PlayFor(1);
+        Assert.Equal(time + 0.5f, Level.MusicTime, 1);
+        Assert.Equal(0.5f, music.pitch);
+        Assert.False(slots.rightSlot.gameObject.activeSelf && slots.rightSlot.transform.localScale.x > 0.5f, "the other slot stayed");
+        PlayFor(2.6f);
+        Assert.Equal(1f, music.pitch);
+        Assert.True(slots.rightSlot.transform.localScale.x == 1f && slots.leftSlot.transform.localScale.x == 0f);
+
+        // Always perfect: presses 0.12 s early (a bad hit otherwise) count as perfects, in its colours.
+        slots.rightSlot.GetComponent<AnimatedButton>().Click();
+        Assert.Equal(0, always.UseCount);
+        int perfects = Bonus.PerfectScore;
+        Play(() => Bonus.PerfectScore == perfects + 3, _ => true, decided, 3, 0.12f);
+        Assert.Contains(PadsManager.Instance.trackColumns, c => c.GetComponent<UnityEngine.UI.Image>().color.WithAlpha(1) == "00f9d0".FromHex().WithAlpha(1));
+        PlayFor(4);
+        Assert.Null(PowerUpsManager.Instance.GetPowerUpAt(PowerUpsManager.SlotPosition.Right));
+        Play(() => Bonus.PerfectScore == 0, _ => true, decided, 5, 0.12f); // early again: no longer perfect
         Assert.Empty(Player.Exceptions);
     }
 }
