@@ -224,7 +224,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
             always = manager.gameObject.AddComponent<PowerUpAlwaysPerfect>();
             var freeze = manager.gameObject.AddComponent<PowerUpFreezeSpecial>();
             var recharge = manager.gameObject.AddComponent<PowerUpSpecialFasterRecharge>();
-            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "faster_recharge");
+            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "special_faster_recharge");
             Set(manager, "activePowerUps", new PowerUpActive[] { slow, always });
             Set(manager, "passivePowerUps", new PowerUpPassive[] { freeze, recharge });
             slow.UseCount = 2;
