@@ -14,7 +14,8 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
 {
     static string Active => SceneManager.GetActiveScene().name;
     static LevelController Level => LevelController.Instance;
-    static void Tap(string name) => Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == name).Click();
+    static void Tap(string name, Component within = null) =>
+        (within != null ? within.GetComponentsInChildren<AnimatedButton>() : Object.FindObjectsOfType<AnimatedButton>()).First(b => b.name == name).Click();
     static IEnumerable<string> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>().Select(t => t.precisionText.text);
 
     static Kit InMain()
@@ -34,7 +35,7 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
     {
         PrepareForLevelCanvas.Instance.Present();
         Player.Run(1);
-        Tap("Play");
+        Tap("Play", PrepareForLevelCanvas.Instance);
     }
 
     [Fact]
@@ -46,7 +47,7 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Tap("ManagePowerUps"); // none owned: a message says so
         Assert.Equal("No power-ups", AlertManager.Instance.OpenedAlerts.Single().Data.title);
-        Tap("Play");
+        Tap("Play", PrepareForLevelCanvas.Instance);
         Assert.NotNull(Object.FindObjectOfType<TilesTransitionController>());
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the level did not start");
         Assert.False(Level.IsCalibrating);
