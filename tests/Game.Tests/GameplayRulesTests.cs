@@ -1,0 +1,264 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using UnityEngine.SceneManagement;
+using static Host;
+using Object = UnityEngine.Object;
+
+/// <summary>A level of kit 1 played by keys: scoring, the special, pause, the win and lose screens.</summary>
+public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
+{
+    const float Dt = 1f / 60f;
+    readonly HashSet<TileData> decided = new HashSet<TileData>();
+    static LevelController Level => LevelController.Instance;
+    static BonusManager Bonus => BonusManager.Instance;
+    static int Points => PointsCounterUI.Instance.GetPoints();
+
+    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
+    internal static Kit EnterLevel(int kitId = 1, Action before = null)
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
+        var kit = KitsManager.Instance.Kits.First(k => k.Id == kitId);
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
+        MainManager.Instance.CurrentKit = kit;
+        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
+        before?.Invoke();
+        lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
+        TransitionsManager.Instance.TilesTransition("Game");
+        Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 20), "the level did not start");
+        return kit;
+    }
+
+    internal static void Press(int column) { Player.SetKey(ColumnKeys[column], true); Player.SetKey(ColumnKeys[column], false); }
+
+    /// <summary>Runs frames until done; each pad reaching the hit line is pressed when hit says so.</summary>
+    internal static void Play(Func<bool> done, Func<Pad, bool> hit, HashSet<TileData> decided, float seconds = 60, float early = 0)
+    {
+        for (float t = 0; t < seconds && !done(); t += Dt)
+        {
+            foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
+                if (pad.TimeToPerfect <= Dt / 2 + early && pad.TimeToPerfect > -0.1f && decided.Add(pad.tileData) && hit(pad)) Press(pad.column);
+            Player.Tick(Dt);
+        }
+        Assert.True(done(), "the condition was not met while playing");
+    }
+
+    void Play(Func<bool> done, Func<Pad, bool> hit, float seconds = 60) => Play(done, hit, decided, seconds);
+
+    void PlayFor(float seconds) { float end = Time.time + seconds - Dt / 2; Play(() => Time.time >= end, _ => true); }
+
+    static IEnumerable<PrecisionText> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>();
+
+    [Fact]
+    public void PerfectsRaiseTheMultiplierToFourWhileWrongTapsAndMissesCostTenAndResetIt()
+    {
+        EnterLevel();
+        int coins = 0;
+        Func<Pad, bool> all = p => { if (p.tileData.isCoin) coins++; return true; };
+
+        // Four perfects at 1x, the fifth at 2x.
+        Play(() => Bonus.PerfectScore == 5, all);
+        Assert.Equal(2, Bonus.Multiplier);
+        Assert.Equal(4 * 10 + 20, Points);
+        Assert.Equal("2X", PerfectComboText.Instance.multiplier.Label.text);
+        Assert.Contains(Feedback, f => f.precisionText.text == "PERFECT" && f.scoreText.text == "+20");
+
+        // A column with no pad near the line.
+        int empty = Enumerable.Range(0, 4).First(c => !PadsManager.Instance.pool.GetActives<Pad>().Any(p => p.column == c && p.TimeToPerfect < 0.5f));
+        Press(empty);
+        Player.Tick(Dt);
+        Assert.Equal(50, Points);
+        Assert.Equal(1, Bonus.Multiplier);
+        Assert.Contains(Feedback, f => f.precisionText.text == "WRONG" && f.scoreText.text == "-10");
+
+        // 4x10 + 5x20 + 5x30 + 2x40: the multiplier stops at 4.
+        Play(() => Bonus.PerfectScore == 16, all);
+        Assert.Equal(4, Bonus.Multiplier);
+        Assert.True(Bonus.IsMultiplierMax);
+        Assert.Equal(50 + 40 + 100 + 150 + 80, Points);
+
+        // The next pad is let through.
+        Play(() => Points == 410, p => p.tileData.isCoin && all(p));
+        Assert.Equal(1, Bonus.Multiplier);
+        Assert.Contains(Feedback, f => f.precisionText.text == "MISS" && f.scoreText.text == "-10");
+        Assert.True(coins > 0 && PadsManager.Instance.CoinsHit == coins, $"{PadsManager.Instance.CoinsHit} of {coins} coins counted");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheSpecialChargesByPerfectsFiresByItsButtonDoublesThePointsPausesWithTheLevelAndEndsByItself()
+    {
+        EnterLevel();
+        var special = SpecialManager.Instance;
+        var music = Level.GetComponents<AudioSource>();
+        Play(() => special.progressBar.isCompleted, _ => true);
+        Assert.True(special.button.gameObject.activeSelf && special.button.particles.activeSelf, "the special button did not show");
+        Assert.Equal(9, Bonus.PerfectScore);
+
+        special.button.GetComponent<AnimatedButton>().Click();
+        float fired = Time.time;
+        Assert.True(special.isSpecialActivated);
+        Assert.Equal(4, Bonus.Multiplier);
+        Assert.True(AudioManager.Instance.IsPlaying(AudioManager.SPECIAL));
+        int points = Points;
+        Play(() => Bonus.PerfectScore == 10, _ => true);
+        Assert.Equal(points + 10 * 3 * 2, Points); // the tenth perfect raises 2x to 3x, doubled
+        Player.Tick(0.5f);
+        Assert.Equal(1f, special.background.top.color.a);
+        Assert.Equal(0f, SpecialShadow.Instance.shadow.color.a);
+
+        // Pause and resume by the HUD's buttons: the music, the clock and the special's burn stand still.
+        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        Assert.True(Level.IsPaused && Level.pauseMenu.activeSelf);
+        Assert.DoesNotContain(music, m => m.isPlaying);
+        float time = Level.MusicTime, burn = special.progressBar.Progress;
+        points = Points;
+        Press(0); Press(1); Press(2); Press(3);
+        Player.Run(2);
+        Assert.Equal(time, Level.MusicTime);
+        Assert.Equal(burn, special.progressBar.Progress);
+        Assert.Equal(points, Points);
+        Level.pauseMenu.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.False(Level.IsPaused || Level.pauseMenu.activeSelf);
+        Assert.All(music, m => Assert.True(m.isPlaying));
+
+        // It burns out on its own (7 s in all) and the multiplier and background go back.
+        Play(() => !special.isSpecialActivated, _ => true, 10);
+        Assert.InRange(Time.time - fired - 2f, 6.9f, 7.4f); // the last charge tween may hold the bar full a few frames
+        Assert.Equal(1, Bonus.SpecialMultiplier);
+        Player.Tick(0.5f);
+        Assert.Equal(0f, special.background.top.color.a);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void AWonLevelShowsItsStarsAndBestBadgePaysItsCoinsOffersFiveTimesThemForAnAdAndSendsTheScore()
+    {
+        var kit = EnterLevel(1, () =>
+        {
+            EmailLoginResult login = null;
+            ServerFixture.Run(API.LoginWithEmail("test.user@example.com", "YOUR_PASSWORD", r => login = r));
+            APIBase.UserToken = login.id;
+        });
+        int wallet = WalletManager.Instance.Coins;
+        Play(() => SpecialManager.Instance.progressBar.isCompleted, _ => true);
+        Player.SetKey(KeyCode.Space, true); Player.SetKey(KeyCode.Space, false); // the Jump key fires the special too
+        Player.Tick(Dt);
+        Assert.True(SpecialManager.Instance.isSpecialActivated);
+        Play(() => Level.IsGameOver, _ => true);
+
+        int points = Points, coins = PadsManager.Instance.CoinsHit;
+        var win = Level.gameOverWin;
+        Assert.True(Level.IsGameOverSuccess && Level.IsHighestScore && coins > 0);
+        Player.Run(6);
+        Assert.Equal(5, win.stars.Count(s => s.sprite == win.filledStar));
+        Assert.True(win.bestLabel.gameObject.activeSelf && win.bestLabel.alpha == 1f, "no best-score badge");
+        Assert.Equal(wallet + coins, WalletManager.Instance.Coins);
+
+        RankingData ranking = null;
+        ServerFixture.Run(API.GetGlobalRanking(kit.Id, (int)MainManager.Instance.Difficulty, r => ranking = r));
+        Assert.Equal(points, ranking.userScore.score.score);
+
+        Assert.True(win.doubleCoins.activeSelf, "no x5 offer");
+        win.doubleCoins.GetComponent<AnimatedButton>().Click();
+        Player.Run(6);
+        Assert.Equal(wallet + 5 * coins, WalletManager.Instance.Coins);
+        Assert.Equal((5 * coins).ToString(), win.coinsLabel.text);
+        Assert.False(win.doubleCoins.activeSelf);
+
+        // Back goes to the kit's preview, with no interstitial once the ad was watched.
+        int calls = MoPubManager.StandInCalls.Count;
+        win.buttons[1].Click();
+        Assert.True(MainMenuController.WantsMusicPreview);
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.DoesNotContain(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ALostLevelContinuesOnceForAnAdThenRestartsAfterAnInterstitialAndGoesBackToTheKits()
+    {
+        EnterLevel();
+        Assert.True(Player.RunUntil(() => AdsManager.Instance.IsRewardedReady, 5));
+        Play(() => Level.IsGameOver, _ => false);
+        var lose = Level.gameOverLose;
+        Assert.False(Level.IsGameOverSuccess);
+        Assert.True(lose.continueContainer.activeSelf, "no continue offer");
+
+        lose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
+        Assert.True(Level.IsContinuing && !Level.CanContinue);
+        Play(() => Level.IsGameOver, _ => false);
+        Assert.False(lose.continueContainer.activeSelf);
+
+        AdsManager.Instance.minInterstitialInterval = 0;
+        Assert.True(Player.RunUntil(() => AdsManager.Instance.IsInterstitialReady, 5));
+        int calls = MoPubManager.StandInCalls.Count;
+        var first = Level;
+        lose.buttons[0].Click();
+        Assert.Contains(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
+        Assert.True(Player.RunUntil(() => Level != null && Level != first && !Level.IsInputLocked, 20), "the level did not restart");
+
+        decided.Clear();
+        Play(() => Level.IsGameOver, _ => false);
+        Level.gameOverLose.buttons[1].Click(); // after the interstitial, if one is ready
+        Assert.True(Player.RunUntil(() => MainMenuController.WantsKitsList, 5));
+        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ActivePowerUpsFromTheSlotsHoldTheirEffectForTheirDurationAndPassiveOnesChangeTheSpecial()
+    {
+        PowerUpSlowPads slow = null;
+        PowerUpAlwaysPerfect always = null;
+        EnterLevel(1, () =>
+        {
+            // Owned as a purchase leaves them: uses or a time left, then validated.
+            var manager = PowerUpsManager.Instance;
+            slow = manager.gameObject.AddComponent<PowerUpSlowPads>();
+            always = manager.gameObject.AddComponent<PowerUpAlwaysPerfect>();
+            var freeze = manager.gameObject.AddComponent<PowerUpFreezeSpecial>();
+            var recharge = manager.gameObject.AddComponent<PowerUpSpecialFasterRecharge>();
+            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "special_faster_recharge");
+            Set(manager, "activePowerUps", new PowerUpActive[] { slow, always });
+            Set(manager, "passivePowerUps", new PowerUpPassive[] { freeze, recharge });
+            slow.UseCount = 2;
+            always.UseCount = 1;
+            freeze.SecondsToExpire = recharge.SecondsToExpire = 600;
+            foreach (PowerUp p in new PowerUp[] { slow, always, freeze, recharge }) manager.ValidatePowerUp(p, true);
+        });
+        Assert.Equal(7f * 1.5f, SpecialManager.Instance.SpecialDuration);
+        Assert.Equal(0.12f * 1.5f, Bonus.SpecialIncrease, 4);
+
+        var slots = GamePowerUpsManager.Instance;
+        var music = Level.GetComponent<AudioSource>();
+        PlayFor(0.5f);
+        Assert.Equal("2X", slots.leftSlot.countLabel.text);
+        slots.leftSlot.GetComponent<AnimatedButton>().Click();
+        Assert.Equal(1, slow.UseCount);
+        float time = Level.MusicTime;
+        PlayFor(1);
+        Assert.Equal(time + 0.5f, Level.MusicTime, 1);
+        Assert.Equal(0.5f, music.pitch);
+        Assert.False(slots.rightSlot.gameObject.activeSelf && slots.rightSlot.transform.localScale.x > 0.5f, "the other slot stayed");
+        PlayFor(2.6f);
+        Assert.Equal(1f, music.pitch);
+        Assert.True(slots.rightSlot.transform.localScale.x == 1f && slots.leftSlot.transform.localScale.x == 0f);
+
+        // Always perfect: presses 0.12 s early (a bad hit otherwise) count as perfects, in its colours.
+        slots.rightSlot.GetComponent<AnimatedButton>().Click();
+        Assert.Equal(0, always.UseCount);
+        int perfects = Bonus.PerfectScore;
+        Play(() => Bonus.PerfectScore == perfects + 3, _ => true, decided, 3, 0.12f);
+        Assert.Contains(PadsManager.Instance.trackColumns, c => c.GetComponent<UnityEngine.UI.Image>().color.WithAlpha(1) == "00f9d0".FromHex().WithAlpha(1));
+        PlayFor(4);
+        Assert.Null(PowerUpsManager.Instance.GetPowerUpAt(PowerUpsManager.SlotPosition.Right));
+        Play(() => Bonus.PerfectScore == 0, _ => true, decided, 5, 0.12f); // early again: no longer perfect
+        Assert.Empty(Player.Exceptions);
+    }
+}
