@@ -66,7 +66,7 @@ public static partial class Host
         canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(750, 1600);
         canvas.itemsToAnimate = new RectTransform[0];
         canvas.background = Ui<Image>(canvas, "Background");
-        canvas.backButton = Ui<RectTransform>(canvas, "Back");
+        canvas.backButton = (RectTransform)Button(canvas, "Back", canvas, "Dismiss").transform;
         var store = canvas.storeController = Stretch(Ui<StoreController>(canvas, "Store"));
         store.backgroundTopImage = Ui<Image>(store, "BackgroundTop");
         store.backgroundBottomImage = Ui<Image>(store, "BackgroundBottom");
@@ -92,6 +92,7 @@ public static partial class Host
         store.signatureContainer = Container("Signature", 805);
         store.subscriptionPriceText = With(Ui<TextMeshProUGUI>(store.signatureContainer.transform, "Price").gameObject.AddComponent<TranslateText>(),
             t => t.TranslationKey = "app_subscription_interstitial_free_after");
+        Button(store.signatureContainer.transform, "Subscribe", store, "RequestMontlySubscription");
         Container("PassivePowerUps", 700, Section.PassivePowerUps);
         Container("ActivePowerUps", 700, Section.ActivePowerUps);
         store.gemsContainer = Container("Gems", 865, Section.GemsPackages);
@@ -167,38 +168,33 @@ public static partial class Host
         canvas.animationsController = With(Ui<SubscriptionAnimationsController>(canvas.demoContainer, "Animations"),
             a => a.items = Enumerable.Range(0, 3).Select(i => Ui<RectTransform>(a, "Item" + i)).ToArray());
         foreach (var period in Enum.GetValues<SubscriptionButton.SubscriptionPeriod>())
-            With(Ui<SubscriptionButton>(canvas.pricingContainer, period.ToString()), b => { b.period = period; b.priceLabel = Ui<TextMeshProUGUI>(b, "Price"); });
-        canvas.backButton = Ui<AnimatedButton>(canvas, "Back").GetComponent<RectTransform>();
+            With(Ui<SubscriptionButton>(canvas.pricingContainer, period.ToString()), b =>
+            { b.period = period; b.priceLabel = Ui<TextMeshProUGUI>(b, "Price"); Button(b, "Buy", b, "RequestPurchase"); });
+        canvas.backButton = (RectTransform)Button(canvas, "Back", canvas, "Dismiss").transform;
         return canvas.gameObject;
     }
 
     static void StoreAlerts(AlertManager alerts)
     {
-        var manage = StoreAlert<AlertPowerUpsManagement>("AlertPowerUpsManagement", 1);
+        var manage = AlertPrefab<AlertPowerUpsManagement>("AlertPowerUpsManagement", "Done");
         var slots = With(Inventory<PowerUpsManagementInventory>(manage.window, "Slots", InventoryItem<AlertPowerUpsManagementItem>("ManagementItem")), s => s.showPassives = false);
         slots.leftSlot = Ui<CanvasGroup>(slots.scrollRect.content, "LeftSlot");
         slots.rightSlot = Ui<CanvasGroup>(slots.scrollRect.content, "RightSlot");
         Set(alerts, "managePowerUpsPrefab", manage.gameObject);
 
-        var interstitial = With(StoreAlert<AlertInterstitial>("AlertInterstitial"), a => a.window = null); // it slides its content instead
-        interstitial.ContentTransform = Ui<RectTransform>(interstitial, "Content");
+        var interstitial = AlertPrefab<AlertInterstitial>("AlertInterstitial", "Close"); // it slides its content, not a window
+        interstitial.ContentTransform = interstitial.window;
+        interstitial.window = null;
         interstitial.priceAfterLabel = Ui<TextMeshProUGUI>(interstitial.ContentTransform, "PriceAfter");
-        interstitial.purchaseButton = Ui<RectTransform>(interstitial.ContentTransform, "Purchase");
-        interstitial.infoButton = Ui<RectTransform>(interstitial.ContentTransform, "Info");
+        interstitial.purchaseButton = (RectTransform)Button(interstitial.ContentTransform, "Purchase", interstitial, "ExecutePurchase").transform;
+        interstitial.infoButton = (RectTransform)Button(interstitial.ContentTransform, "Info", interstitial, "ShowSubscriptionCanvas").transform;
         Set(alerts, "interstitialPrefab", interstitial.gameObject);
 
-        Set(alerts, "receiveCoinsPrefab", Chest(StoreAlert<AlertReceiveCoins>("AlertReceiveCoins")));
-        Set(alerts, "receiveGemsPrefab", Chest(StoreAlert<AlertReceiveGems>("AlertReceiveGems")));
-        Set(alerts, "notEnoughCoinsPrefab", NotEnough(StoreAlert<AlertNotEnoughCoins>("AlertNotEnoughCoins", 2), "app_alert_not_enough_coins_title", "app_alert_not_enough_coins_message"));
-        Set(alerts, "notEnoughGemsPrefab", NotEnough(StoreAlert<AlertNotEnoughGems>("AlertNotEnoughGems", 2), null, null));
+        Set(alerts, "receiveCoinsPrefab", Chest(AlertPrefab<AlertReceiveCoins>("AlertReceiveCoins")));
+        Set(alerts, "receiveGemsPrefab", Chest(AlertPrefab<AlertReceiveGems>("AlertReceiveGems")));
+        Set(alerts, "notEnoughCoinsPrefab", NotEnough(AlertPrefab<AlertNotEnoughCoins>("AlertNotEnoughCoins", "Cancel", "Store"), "app_alert_not_enough_coins_title", "app_alert_not_enough_coins_message"));
+        Set(alerts, "notEnoughGemsPrefab", NotEnough(AlertPrefab<AlertNotEnoughGems>("AlertNotEnoughGems", "Cancel", "Store"), null, null));
     }
-
-    static T StoreAlert<T>(string name, int buttons = 0) where T : Alert => With(Canvas<T>(Prefab(name)), a =>
-    {
-        a.background = Ui<Image>(a, "Background");
-        a.window = Ui<RectTransform>(a, "Window");
-        a.buttonLabels = Enumerable.Range(0, buttons).Select(i => Ui<TextMeshProUGUI>(a.window, "Button" + i)).ToArray();
-    });
 
     static GameObject Chest(AlertReceiveRewards alert)
     {
@@ -208,7 +204,7 @@ public static partial class Host
         alert.chestBase = Ui<Canvas>(alert.chest, "Base").GetComponent<RectTransform>();
         alert.chestOpen = Ui<RectTransform>(alert.chest, "Open");
         alert.chestClosed = Ui<RectTransform>(alert.chest, "Closed");
-        alert.skipButton = Ui<RectTransform>(alert.window, "Skip");
+        alert.skipButton = (RectTransform)Button(alert.window, "Skip", alert, "Skip").transform;
         return alert.gameObject;
     }
 
