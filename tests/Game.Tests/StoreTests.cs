@@ -116,4 +116,71 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(300, WalletManager.Instance.Gems);
         NoNewExceptions();
     }
+
+    [Fact]
+    public void ACoinsPackageIsPaidInGemsAndTheChestAndWalletShowIt()
+    {
+        var wallet = MenuWallet();
+        WalletManager.Instance.Gems = 30;
+        Assert.Equal("30", wallet.gemsLabel.text);
+        Tap(wallet);
+        Player.Run(1);
+        Tap(Card("Coins", "1.5K"));
+        Assert.Equal(5, WalletManager.Instance.Gems);
+        Assert.Equal(1500, WalletManager.Instance.Coins);
+        Assert.Equal(("1.5K", "5"), (wallet.coinsLabel.text, wallet.gemsLabel.text));
+        var chest = Open<AlertReceiveCoins>();
+        Assert.Equal(1500, chest.amount);
+        Player.Run(2.5f);
+        Assert.True(chest.chestOpen.gameObject.activeSelf && !chest.chestClosed.gameObject.activeSelf);
+        Assert.True(Player.RunUntil(() => chest == null, 10), "the chest did not close");
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void TheInventoryShowsOwnedPowerUpsTheirTimeAndExpiryAndTheSlotsAlertAssignsThem()
+    {
+        var manager = PowerUpsManager.Instance;
+        var actives = new[] { "always_perfect", "slow_pads", "super_special" }.Select(manager.GetActive).ToArray();
+        for (int i = 0; i < 3; i++) { actives[i].UseCount = i + 1; manager.ValidatePowerUp(actives[i]); }
+        Assert.Equal((actives[0], actives[1]), (manager.LeftPowerUp, manager.RightPowerUp));
+
+        // A passive one bought with gems lasts the pricing's duration, which is also its full progress.
+        WalletManager.Instance.Gems = 15;
+        Tap(MenuWallet());
+        Player.Run(1);
+        Tap(Card("PassivePowerUps", "Freeze Special"));
+        var freeze = manager.GetPassive("freeze_special");
+        Assert.Equal(86400, freeze.Duration);
+        Assert.InRange(freeze.SecondsToExpire, 86398, 86400);
+        Player.Run(1);
+        var strip = Store.storeController.inventory.GetComponentsInChildren<PowerUpsInventoryItem>();
+        Assert.Equal(new[] { "1X", "2X", "3X" }, strip.Take(3).Select(x => x.countLabel.text));
+        var item = (PowerUpsInventoryItemPassive)strip[3];
+        Assert.StartsWith("23H 59M", item.countLabel.text);
+        Assert.InRange(item.progress.fillAmount, 0.99f, 1f);
+        Tap(item);
+        Assert.Contains(". Active for 23h 59m", Open<AlertMessage>().messageLabel.text);
+        Tap(Open<AlertMessage>(), "OK");
+
+        // Its end time passes: it expires and leaves the strip.
+        freeze.ExpirationDate = System.DateTime.Now.AddSeconds(-1);
+        Player.Run(1.5f);
+        Assert.False(manager.OwnsPowerUp("passive_freeze_special"));
+        Assert.True(item == null);
+
+        // The slots alert: tapping a slotted power-up frees its slot, tapping another fills the free one.
+        var alert = AlertManager.Instance.ShowPowerUpsManagement();
+        Player.Run(1);
+        PowerUpsInventoryItem Slot(PowerUpActive p) => alert.GetComponentsInChildren<AlertPowerUpsManagementItem>().First(x => x.PowerUp == p);
+        Tap(Slot(actives[1]));
+        Assert.Null(manager.RightPowerUp);
+        Tap(Slot(actives[2]));
+        Assert.Equal(actives[2], manager.RightPowerUp);
+        Assert.Equal("super_special", UserPreferences.GetString("power_up_slot_right_id"));
+        Tap(alert, "Done");
+        Player.Run(1);
+        Assert.True(alert == null);
+        NoNewExceptions();
+    }
 }
