@@ -51,6 +51,7 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("25", Card("Coins", "1.5K").priceLabel.text);
         Assert.Equal("$0.99", Card("Gems", "300").priceLabel.text);
         Assert.Equal(3, Store.GetComponentsInChildren<StoreCard>().Count(c => c.transform.parent.parent.name == "Gems"));
+        Assert.Equal("Free trial, then $0.99 per month", Store.storeController.subscriptionPriceText.GetComponent<TMPro.TextMeshProUGUI>().text);
 
         // Short of coins: the not-enough-coins alert leads to the coins section; short of gems, to the gems section.
         Tap(Card("ActivePowerUps", "Always Perfect"));
@@ -181,6 +182,32 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Tap(alert, "Done");
         Player.Run(1);
         Assert.True(alert == null);
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void APowerUpBoughtWithCoinsLeavesTheWalletAndJoinsTheInventory()
+    {
+        var wallet = MenuWallet();
+        WalletManager.Instance.Coins = 350;
+        Tap(wallet);
+        Player.Run(1);
+        Tap(Card("ActivePowerUps", "Always Perfect"));
+        var confirm = Open<AlertPurchaseWithCoins>();
+        Assert.Equal("Buy Always Perfect for 300 coins?", confirm.descriptionLabel.text);
+        Tap(confirm, "Purchase");
+        Player.Run(1.5f);
+        Assert.InRange(WalletManager.Instance.Coins, 51, 349); // the coins fly out one by one
+        Assert.True(Player.RunUntil(() => confirm == null, 15), "the confirm alert did not close");
+        Assert.Equal(50, WalletManager.Instance.Coins);
+        Assert.Equal("50", wallet.coinsLabel.text);
+
+        var perfect = PowerUpsManager.Instance.GetActive("always_perfect");
+        Assert.Equal(1, perfect.UseCount);
+        Assert.True(PowerUpsManager.Instance.OwnsPowerUp("active_always_perfect"));
+        Assert.Equal(perfect, PowerUpsManager.Instance.LeftPowerUp);
+        Player.Run(1);
+        Assert.Equal("1X", Store.storeController.inventory.GetComponentsInChildren<PowerUpsInventoryItemActive>().Single().countLabel.text);
         NoNewExceptions();
     }
 }
