@@ -41,7 +41,6 @@ public static partial class Host
 
         var ads = Prefab("AdsManager").AddComponent<AdsManager>();
         ads.androidConfig = new AdsConfig { BannerId = "banner-unit", InterstitialId = "interstitial-unit", RewardedId = "rewarded-unit" };
-        ads.iosConfig = new AdsConfig { BannerId = "ios-banner-unit", InterstitialId = "ios-interstitial-unit", RewardedId = "ios-rewarded-unit" };
         yield return ads.gameObject;
     }
 

@@ -107,6 +107,7 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Assert.False(Store.storeController.signatureContainer.activeSelf);
         Assert.Equal(3280, Store.storeController.scrollRect.content.sizeDelta.y);
         Assert.True(settingsButton.gameObject.activeSelf);
+        Assert.False(Card("PassivePowerUps", "Remove Ads").GetComponent<AnimatedButton>().Interactable);
         Assert.Equal(new[] { "gems_300:declined", "gems_300:paid", "subscription_month:declined", "subscription_month:paid" }, StoreStandIn.Purchases);
 
         // Restoring gives the owned subscription back to a device that lost it.
@@ -209,5 +210,30 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Assert.Equal("1X", Store.storeController.inventory.GetComponentsInChildren<PowerUpsInventoryItemActive>().Single().countLabel.text);
         NoNewExceptions();
+    }
+}
+
+/// <summary>The store when the pricing could not be loaded at launch.</summary>
+public class StorePricingTests : GameTest, IClassFixture<ServerFixture>
+{
+    [Fact]
+    public void PowerUpsAreNotForSaleUntilTheStoreOpensWithThePricingLoaded()
+    {
+        string hosts = System.Environment.GetEnvironmentVariable("GAME_HOST_MAP");
+        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
+        try { StartApp(); } finally { System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
+        Player.Run(3);
+        Assert.Null(StoreManager.Instance.PricingData);
+        var perfect = PowerUpsManager.Instance.GetActive("always_perfect");
+        Assert.False(perfect.AvailableForPurchase);
+
+        // Opening the store asks again; the cards take the prices and become buyable.
+        StoreCanvas.Instance.Present(StoreCanvas.FocusContainer.None);
+        Player.Tick();
+        var card = Object.FindObjectOfType<StoreCanvas>().GetComponentsInChildren<StoreCard>().First(c => c.titleLabel.text == "Always Perfect");
+        Assert.False(card.GetComponent<AnimatedButton>().Interactable);
+        Assert.True(Player.RunUntil(() => StoreManager.Instance.PricingData != null, 10), "the pricing was not loaded");
+        Assert.True(card.GetComponent<AnimatedButton>().Interactable);
+        Assert.Equal("300", card.priceLabel.text);
     }
 }
