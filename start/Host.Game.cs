@@ -96,28 +96,12 @@ public static partial class Host
         canvas.itemsToAnimate = new RectTransform[0];
         canvas.sheet = Ui<RectTransform>(canvas, "Sheet");
         canvas.windowContainer = Ui<RectTransform>(canvas, "Window");
-        var inventory = canvas.inventory = Ui<PowerUpsInventory>(canvas.windowContainer, "Inventory");
-        inventory.scrollRect = With(Ui<ScrollRect>(inventory, "Scroll"), r =>
-        {
-            r.viewport = Ui<RectTransform>(r, "Viewport");
-            r.content = Ui<RectTransform>(r.viewport, "Content");
-            r.gameObject.AddComponent<ScrollRectResizeable>();
-        });
-        inventory.activePrefab = InventoryItem<PowerUpsInventoryItemActive>("ActiveItem");
-        inventory.passivePrefab = InventoryItem<PowerUpsInventoryItemPassive>("PassiveItem");
-        inventory.passivePrefab.GetComponent<PowerUpsInventoryItemPassive>().progress = Ui<Image>(inventory.passivePrefab.transform, "Progress");
+        var inventory = canvas.inventory = Inventory<PowerUpsInventory>(canvas.windowContainer, "Inventory", InventoryItem<PowerUpsInventoryItemActive>("ActiveItem"));
+        inventory.passivePrefab = With(InventoryItem<PowerUpsInventoryItemPassive>("PassiveItem"), p => p.progress = Ui<Image>(p, "Progress")).gameObject;
         var controller = canvas.gameObject.AddComponent<PrepareForLevelController>();
         controller.inventory = inventory.gameObject;
         ButtonTo(canvas.sheet, "Play", controller.StartLevel);
         ButtonTo(canvas.sheet, "ManagePowerUps", controller.ManagePowerUps);
-    }
-
-    static GameObject InventoryItem<T>(string name) where T : PowerUpsInventoryItem
-    {
-        var item = Prefab(name, typeof(RectTransform), typeof(AnimatedButton), typeof(T)).GetComponent<T>();
-        item.image = Ui<Image>(item, "Image");
-        item.countLabel = Ui<TextMeshProUGUI>(item, "Count");
-        return item.gameObject;
     }
 
     // The Calibration scene: its intro, whose button starts the calibration level.

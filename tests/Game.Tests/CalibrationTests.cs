@@ -27,7 +27,6 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         MainManager.Instance.CurrentKit = kit;
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
-        TutorialController.WantsTutorial = false; // a static, kept from an earlier test
         return kit;
     }
 

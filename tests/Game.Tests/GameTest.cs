@@ -23,6 +23,8 @@ public abstract class GameTest : IDisposable
         // The game's static stacks outlive the objects: each test starts with empty scene and canvas stacks.
         ((System.Collections.IList)typeof(SceneNavigation).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         CanvasNavigation.Reset();
+        // So do the flags one screen leaves for the next.
+        MainMenuController.WantsKitsList = MainMenuController.WantsMusicPreview = TutorialController.WantsTutorial = false;
     }
 
     public virtual void Dispose()
