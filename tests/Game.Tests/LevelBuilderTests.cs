@@ -32,13 +32,10 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
     static void Open(int kit)
     {
         StartApp();
-        Player.Run(2); // the start's bare Main menu ends its show; only the builder's errors count
-        lock (Player.Exceptions) Player.Exceptions.Clear();
-        var settings = new GameObject("Settings");
-        settings.SetActive(false);
-        settings.AddComponent<SettingsController>().restorePurchasesButton = new GameObject("Restore");
-        settings.SetActive(true);
-        settings.GetComponent<SettingsController>().ShowLevelBuilder();
+        Player.Run(2);
+        SettingsCanvas.Instance.Present();
+        Player.Tick();
+        SettingsCanvas.Instance.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "ShowLevelBuilder").Click();
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "LevelBuilder" && Object.FindObjectsOfType<LBTrackDownloaderRow>().Length == 4, 10), "the track list did not show");
         Pick(kit);
     }
