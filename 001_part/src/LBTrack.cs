@@ -57,8 +57,7 @@ public class LBTrack : MonoBehaviour {
 
 	public float TrackLength {
 		get {
-			// Scaled by the parent's Y scale, unlike CurrentBeat and MoveBeat, which use unscaled
-			// row heights.
+			// Scaled by the parent's Y scale, as CurrentBeat and MoveBeat are.
 			return (padSize.y + padsSpacing) * LineCount * ScreenScale;
 		}
 	}
@@ -82,9 +81,9 @@ public class LBTrack : MonoBehaviour {
 
 	public int CurrentBeat {
 		get {
-			// One beat is eight rows high. With 0.2 pads and 0.02 spacing that is 1.76 units, so
-			// an offset of 3.6 rounds to beat 2.
-			return Mathf.RoundToInt(CameraOffset / ((padSize.y + padsSpacing) * 8));
+			// One beat is eight rows high. With 0.2 pads and 0.02 spacing that is 1.76 units at
+			// scale 1, so an offset of 3.6 rounds to beat 2.
+			return Mathf.RoundToInt(CameraOffset / ((padSize.y + padsSpacing) * 8 * ScreenScale));
 		}
 	}
 
@@ -142,7 +141,7 @@ public class LBTrack : MonoBehaviour {
 		// The upper bound is BeatCount, not BeatCount - 1, so moving forward can reach the very
 		// end of the track.
 		int nextBeat = Mathf.Clamp(CurrentBeat + delta, 0, BeatCount);
-		var tween = mainCamera.transform.DOLocalMoveY(nextBeat * (padSize.y + padsSpacing) * 8, 0.3f).SetEase(Ease.OutCubic);
+		var tween = mainCamera.transform.DOLocalMoveY(nextBeat * (padSize.y + padsSpacing) * 8 * ScreenScale, 0.3f).SetEase(Ease.OutCubic);
 		// Updates the slider only after the tween, because its change handler moves the camera
 		// too.
 		tween.OnComplete(() => {

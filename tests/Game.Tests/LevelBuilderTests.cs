@@ -83,18 +83,21 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void TheTrackMovesByDragBeatButtonsAndSliderAndATappedPadTakesAColourOrIsDeleted()
     {
+        Player.ScreenHeight = 2340; // taller than the canvas's reference: the track is scaled down
         Open(4);
         var seek = LBTrackSeek.Instance.slider;
-        float beat = 0.22f * 8, length = Track.TrackLength;
-        Assert.Equal(Track.LineCount * 0.22f, length, 3);
+        float scale = Track.ScreenScale, beat = 0.22f * 8 * scale, length = Track.TrackLength;
+        Assert.Equal(1080 / (2340 * 0.5625f), scale, 3);
+        Assert.Equal(Track.LineCount * 0.22f * scale, length, 3);
 
-        // Dragging down by half the screen (one world unit) moves the camera one unit up the track.
+        // Dragging down by 960 pixels moves the camera as far up the track.
+        float drag = 2 * 960f / 2340;
         var from = new Vector2(540, 1400);
         Player.SetMouse(from, true); Player.Tick();
         Player.SetMouse(from - new Vector2(0, 960), true); Player.Tick(); Player.Tick();
         Player.SetMouse(from - new Vector2(0, 960), false); Player.Run(0.2f);
-        Assert.Equal(1f, Track.CameraOffset, 3);
-        Assert.Equal(1f / length, seek.value, 3);
+        Assert.Equal(drag, Track.CameraOffset, 3);
+        Assert.Equal(drag / length, seek.value, 3);
         Assert.Equal("Beat 2", LBHeader.Instance.beatLabel.text);
 
         Click("Forward"); Player.Run(0.5f);
@@ -103,6 +106,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("Beat 3", LBHeader.Instance.beatLabel.text);
         Click("Backward"); Player.Run(0.5f);
         Assert.Equal(beat, Track.CameraOffset, 3);
+        Assert.Equal("Beat 2", LBHeader.Instance.beatLabel.text);
 
         seek.value = 0.5f; Player.Tick();
         Assert.Equal(length / 2, Track.CameraOffset, 3);

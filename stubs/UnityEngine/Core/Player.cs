@@ -148,7 +148,7 @@ namespace UnityEngine.StandIn
             while (mainQueue.TryDequeue(out _)) { }
             Scenes.Reset(); SceneManager.ClearEvents();
             Time.Reset(); Input.Reset();
-            OpenedUrls.Clear(); QuitRequested = false; quitSent = false;
+            OpenedUrls.Clear(); QuitRequested = false; quitSent = false; ScreenWidth = 1080; ScreenHeight = 1920;
             lock (Exceptions) Exceptions.Clear();
             AsyncOperation.undone = 0;
         }
