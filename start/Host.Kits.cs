@@ -57,7 +57,7 @@ public static partial class Host
         purchase.buttonLabels = new[] { KitTxt(purchase.window, "CancelLabel"), KitTxt(purchase.window, "PurchaseLabel") };
         purchase.descriptionLabel = KitTxt(purchase.window, "Description");
         purchase.priceLabel = KitTxt(purchase.window, "Price");
-        purchase.walletController = KitWallet(purchase.window);
+        purchase.walletController = With(Wallet(purchase.window), w => w.showStoreOnClick = false);
         purchase.purchaseButton = Button(purchase.window, "Purchase", purchase, "Purchase");
         purchase.cancelButton = Button(purchase.window, "Cancel", purchase, "OnButtonClose");
         Set(alerts, "purchaseWithCoinsPrefab", purchase.gameObject);
@@ -68,16 +68,6 @@ public static partial class Host
         alert.background = Ui<Image>(alert, "Background");
         alert.window = Ui<RectTransform>(alert, "Window");
         alert.buttonLabels = new TextMeshProUGUI[0];
-    }
-
-    static WalletController KitWallet(Component parent)
-    {
-        var wallet = Ui<AnimatedButton>(parent, "Wallet").gameObject.AddComponent<WalletController>();
-        wallet.showStoreOnClick = false;
-        wallet.coinsLabel = KitTxt((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
-        wallet.gemsLabel = KitTxt((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
-        wallet.separatorContainer = Go(wallet, "Separator");
-        return wallet;
     }
 
     /// <summary>The three difficulty toggles, as the difficulty alert and sheet hold them.</summary>

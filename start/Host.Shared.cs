@@ -60,8 +60,8 @@ public static partial class Host
         yield return ("settings", SettingsCanvasPrefab());
     }
 
-    /// <summary>The settings screen: back button (also the back key), sound and notification toggles,
-    /// rate, calibrate, level builder and reset, then the account panel.</summary>
+    /// <summary>The settings screen: back button (also the back key), restore purchases and the subscribers'
+    /// subscription button, sound and notification toggles, rate, calibrate, level builder and reset, then the account panel.</summary>
     static GameObject SettingsCanvasPrefab()
     {
         var canvas = Canvas<SettingsCanvas>(Prefab("SettingsCanvas"));
@@ -71,7 +71,8 @@ public static partial class Host
         back.gameObject.AddComponent<AndroidEscapeButton>();
         canvas.backButton = (RectTransform)back.transform;
         var settings = Ui<SettingsController>(canvas, "Content");
-        settings.restorePurchasesButton = Go(settings, "RestorePurchases");
+        settings.restorePurchasesButton = Button(settings, "RestorePurchases", settings, "RestorePurchases").gameObject;
+        Button(settings, "ManageSubscription", settings, "ManageSubscription").gameObject.AddComponent<SettingsSubscriptionButton>();
         Ui<Toggle>(settings, "Sounds").gameObject.AddComponent<SystemSoundsSettingsToggle>().key = "sounds_muted";
         Ui<Toggle>(settings, "Notifications").gameObject.AddComponent<NotificationsToggle>().key = "notifications";
         foreach (var action in new[] { "RateOnAppStore", "Calibrate", "ShowLevelBuilder", "ResetAllData" })

@@ -1,12 +1,13 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing.StandIn;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
 
 /// <summary>The main menu and the kits screens, from the start, against the server stand-in.</summary>
-public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
+public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 {
     public KitsScreensTests()
     {
@@ -41,11 +42,15 @@ public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => NewKitsBadge.Instance?.transform.localScale == Vector3.one, 10), "the badge did not show");
         Assert.True(KitsManager.Instance.HasNewKits);
 
-        // Settings opens its canvas and comes back.
-        Click("Settings");
-        Assert.True(SettingsCanvas.Instance.IsVisible);
-        SettingsCanvas.Instance.Dismiss();
-        Player.Run(1);
+        // Settings, Subscription and Season ranking present their canvases and come back.
+        foreach (var (button, canvas) in new (string, System.Func<CanvasToggler>)[] { ("Settings", () => SettingsCanvas.Instance),
+            ("Subscription", () => SubscriptionCanvas.Instance), ("SeasonRanking", () => SeasonRankCanvas.Instance) })
+        {
+            Click(button);
+            Assert.True(canvas().IsVisible && canvas().IsPresented, button);
+            canvas().Dismiss();
+            Player.Run(1);
+        }
 
         Click("Play");
         Player.Run(1);
@@ -301,6 +306,75 @@ public partial class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.False(card.newContainer.activeSelf);
         Player.Run(1);
         Assert.Null(Object.FindObjectOfType<AlertLoading>());
+        Assert.Empty(Player.Exceptions);
+    }
+
+    static void Tap(Component c, string name)
+    {
+        c.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name).Click();
+        Player.Tick();
+    }
+
+    [Fact]
+    public void ALockedKitIsRefusedWhenShortThenBoughtWithCoinsAndTheLevelPrepared()
+    {
+        WalletManager.Instance.Coins = 100;
+        var card = OpenDownloaded(3);
+        var preview = MusicPreviewCanvas.Instance;
+        Assert.True(preview.lockedContainer.activeSelf && preview.priceContainer.activeSelf);
+        Assert.Equal("150", preview.priceLabel.text);
+        Tap(preview, "Play");
+        var refusal = Object.FindObjectOfType<AlertNotEnoughCoins>();
+        Assert.NotNull(refusal);
+        Assert.Null(Object.FindObjectOfType<AlertPurchaseWithCoins>());
+        Tap(refusal, "Cancel");
+        Player.Run(1);
+
+        WalletManager.Instance.Coins = 200;
+        Tap(preview, "Play");
+        var alert = Object.FindObjectOfType<AlertPurchaseWithCoins>();
+        Assert.Equal("150", alert.priceLabel.text);
+        Assert.Equal(200, WalletManager.Instance.Coins);
+        alert.purchaseButton.Click();
+        Assert.True(Player.RunUntil(() => PrepareForLevelCanvas.Instance.IsVisible, 10), "the level was not prepared");
+        Assert.Equal(50, WalletManager.Instance.Coins);
+        Assert.False(card.kit.IsLocked);
+        Assert.False(card.lockedContainer.activeSelf || card.priceContainer.activeSelf);
+        Assert.False(preview.lockedContainer.activeSelf);
+        Assert.False(MainManager.Instance.isMultiplayer);
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void APremiumKitNeedsTheSubscriptionWhichBillingLeavesUnpaidUntilItPays()
+    {
+        var menuSubscription = Find<AnimatedButton>("Subscription");
+        OpenDownloaded(2);
+        var preview = MusicPreviewCanvas.Instance;
+        Assert.True(preview.lockedContainer.activeSelf && preview.premiumContainer.activeSelf);
+        Tap(preview, "Play");
+        var subscription = SubscriptionCanvas.Instance;
+        Assert.True(subscription.IsVisible && subscription.IsPresented);
+        Player.Run(1);
+        var month = subscription.GetComponentsInChildren<SubscriptionButton>().First(b => b.period == SubscriptionButton.SubscriptionPeriod.Month);
+
+        Tap(month, "Buy");
+        var message = Object.FindObjectOfType<AlertMessage>();
+        Assert.Equal("Purchase failed", message.titleLabel.text);
+        message.OnButtonClose();
+        Assert.False(InAppPurchaseManager.Instance.IsSubscribed);
+        Assert.True(subscription.IsPresented && preview.lockedContainer.activeSelf);
+
+        // Paid: the screen closes, the kit opens, and the menu loses its Subscription button (the others close up).
+        StoreStandIn.PayNextPurchase();
+        Tap(month, "Buy");
+        Assert.False(subscription.IsPresented);
+        Assert.False(preview.lockedContainer.activeSelf || preview.premiumContainer.activeSelf);
+        Assert.False(menuSubscription.gameObject.activeSelf);
+        Assert.Equal(new[] { 68f, -68f }, MainMenuController.FindObjectOfType<MainMenuController>().buttons
+            .Where(b => b.gameObject.activeSelf).Select(b => ((RectTransform)b.transform).anchoredPosition.y));
+        Tap(preview, "Play");
+        Assert.True(Player.RunUntil(() => PrepareForLevelCanvas.Instance.IsVisible, 10), "the level was not prepared");
         Assert.Empty(Player.Exceptions);
     }
 }

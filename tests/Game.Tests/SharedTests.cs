@@ -14,18 +14,13 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 {
     static string Active => SceneManager.GetActiveScene().name;
 
-    // The Main scene's menu is built only in part so far (it comes with the kits screens), so errors
-    // of its show animation are left out: only exceptions after this point count.
-    int startErrors;
-
-    void StartCounting()
+    static void StartAtMenu()
     {
         StartApp();
         Player.Run(2);
-        startErrors = Player.Exceptions.Count;
     }
 
-    void NoNewExceptions() => Assert.Equal(startErrors, Player.Exceptions.Count);
+    static void NoNewExceptions() => Assert.Empty(Player.Exceptions);
 
     static string[] Labels(Component root) => root.GetComponentsInChildren<TextMeshProUGUI>().Select(l => l.text).ToArray();
 
@@ -54,7 +49,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void AlertsShowTheirTextsAndRunTheChosenButtonsAction()
     {
-        StartCounting();
+        StartAtMenu();
         var alerts = AlertManager.Instance;
         string chosen = null;
 
@@ -97,7 +92,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void TheLoadingAlertShowsProgressLateAndCanBeCancelled()
     {
-        StartCounting();
+        StartAtMenu();
         var alerts = AlertManager.Instance;
         bool cancelled = false;
         var loading = alerts.ShowLoading("Downloading", true, () => cancelled = true);
@@ -132,7 +127,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void TheSettingsCanvasIsPresentedAndLeftByItsBackButtonOrTheBackKeyAfterTheAlerts()
     {
-        StartCounting();
+        StartAtMenu();
         var menu = CanvasNavigation.CurrentCanvas;
         SettingsCanvas.Instance.Present(); // the main menu's settings button
         var settings = SettingsCanvas.Instance;
@@ -170,14 +165,8 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void SettingsSwitchNotificationsRateTheAppAndOpenTheLevelBuilderAndCalibration()
     {
-        StartCounting();
-        if (LoginManager.Instance == null) // until the account managers join the Intro list
-        {
-            new GameObject("FacebookManager").AddComponent<FacebookManager>();
-            new GameObject("LoginManager").AddComponent<LoginManager>();
-        }
+        StartAtMenu();
         LoginManager.Instance.UserId = "u42";
-        startErrors = Player.Exceptions.Count;
         var settings = SettingsCanvas.Instance;
         settings.Present();
         Player.Tick();

@@ -71,7 +71,7 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void GemsAndTheSubscriptionStayUnpaidUntilTheStorePays()
     {
-        var settingsButton = new GameObject("SettingsSubscriptionButton").AddComponent<SettingsSubscriptionButton>();
+        var settingsButton = SettingsCanvas.Instance.GetComponentInChildren<SettingsSubscriptionButton>();
         Tap(MenuWallet());
         Player.Run(1);
         Assert.False(settingsButton.gameObject.activeSelf);
