@@ -371,7 +371,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.False(subscription.IsPresented);
         Assert.False(preview.lockedContainer.activeSelf || preview.premiumContainer.activeSelf);
         Assert.False(menuSubscription.gameObject.activeSelf);
-        Assert.Equal(new[] { 68f, -68f }, MainMenuController.FindObjectOfType<MainMenuController>().buttons
+        Assert.Equal(new[] { 68f, -68f }, Object.FindObjectOfType<MainMenuController>().buttons
             .Where(b => b.gameObject.activeSelf).Select(b => ((RectTransform)b.transform).anchoredPosition.y));
         Tap(preview, "Play");
         Assert.True(Player.RunUntil(() => PrepareForLevelCanvas.Instance.IsVisible, 10), "the level was not prepared");

@@ -92,13 +92,9 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         subscription.Present();
         Player.Run(1);
         var month = subscription.GetComponentsInChildren<SubscriptionButton>().First(b => b.period == SubscriptionButton.SubscriptionPeriod.Month);
-        Tap(month, "Buy");
-        Tap(Open<AlertMessage>(), "OK");
-        Assert.False(InAppPurchaseManager.Instance.IsSubscribed);
-        Assert.True(subscription.IsPresented);
         Assert.True(MoPubManager.StandInBannerShown["banner-unit"]);
 
-        // Paid: subscribed, ads off, the store without its subscription section, the screen closed, the settings button shown.
+        // Paid (an unpaid one fails as the gems did: see the premium kit's test): subscribed, ads off, the store without its subscription section, the screen closed, the settings button shown.
         StoreStandIn.PayNextPurchase();
         Tap(month, "Buy");
         Assert.True(InAppPurchaseManager.Instance.IsSubscribed && UserPreferences.GetBool("active_subscription"));
@@ -108,7 +104,7 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(3280, Store.storeController.scrollRect.content.sizeDelta.y);
         Assert.True(settingsButton.gameObject.activeSelf);
         Assert.False(Card("PassivePowerUps", "Remove Ads").GetComponent<AnimatedButton>().Interactable);
-        Assert.Equal(new[] { "gems_300:declined", "gems_300:paid", "subscription_month:declined", "subscription_month:paid" }, StoreStandIn.Purchases);
+        Assert.Equal(new[] { "gems_300:declined", "gems_300:paid", "subscription_month:paid" }, StoreStandIn.Purchases);
 
         // Restoring gives the owned subscription back to a device that lost it.
         UserPreferences.SetBool("active_subscription", false);
