@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>The prepare-for-level sheet's ways into a level, and the calibration level.</summary>
+/// <summary>The prepare-for-level sheet's power-up slots and ways into a level, and the calibration level.</summary>
 public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
 {
     static string Active => SceneManager.GetActiveScene().name;
@@ -38,7 +38,7 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
     }
 
     [Fact]
-    public void TheSheetStartsTheLevelThroughTheTilesOnceCalibratedAndGoesToCalibrationWhenTheTutorialIsWanted()
+    public void TheSheetSlotsOwnedPowerUpsStartsTheLevelThroughTheTilesOnceCalibratedAndGoesToCalibrationWhenTheTutorialIsWanted()
     {
         InMain();
         CalibrationController.HasCalibratedBefore = true;
@@ -46,10 +46,43 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Tap("ManagePowerUps"); // none owned: a message says so
         Assert.Equal("No power-ups", AlertManager.Instance.OpenedAlerts.Single().Data.title);
+        Tap("OK");
+
+        // One super special owned: the management alert shows it in the left slot; a tap takes it out, another puts it back.
+        var super = PowerUpsManager.Instance.GetActive("super_special");
+        super.UseCount = 1;
+        PowerUpsManager.Instance.ValidatePowerUp(super);
+        Player.Run(1);
+        Tap("ManagePowerUps");
+        var manage = Assert.IsType<AlertPowerUpsManagement>(AlertManager.Instance.OpenedAlerts.Last());
+        Player.Run(1);
+        var item = manage.GetComponentInChildren<AlertPowerUpsManagementItem>();
+        Assert.Same(super, item.PowerUp);
+        item.GetComponent<AnimatedButton>().Click();
+        Assert.Null(PowerUpsManager.Instance.LeftPowerUp);
+        item.GetComponent<AnimatedButton>().Click();
+        Assert.Same(super, PowerUpsManager.Instance.LeftPowerUp);
+        Tap("Done", manage);
+        Player.Run(1);
+
         Tap("Play", PrepareForLevelCanvas.Instance);
         Assert.NotNull(Object.FindObjectOfType<TilesTransitionController>());
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the level did not start");
         Assert.False(Level.IsCalibrating);
+
+        // Its slot fires the special at once, up to 3x, on its own red background, until its 10 s run out.
+        Player.Run(0.5f);
+        GamePowerUpsManager.Instance.leftSlot.GetComponent<AnimatedButton>().Click();
+        Assert.True(SpecialManager.Instance.isSpecialActivated && SpecialManager.Instance.ActivatedFromPowerUp);
+        Assert.Equal(3, BonusManager.Instance.SpecialMultiplier);
+        Assert.Equal(0, super.UseCount);
+        float fired = Time.time;
+        var decided = new HashSet<TileData>();
+        GameplayRulesTests.Play(() => Time.time >= fired + 1, _ => true, decided);
+        Assert.Equal(super.CustomSpecialBackgroundTop, SpecialManager.Instance.powerUpBackground.top.color);
+        GameplayRulesTests.Play(() => !SpecialManager.Instance.isSpecialActivated, _ => true, decided, 12);
+        Assert.Equal(super.activeDuration, Time.time - fired, 1);
+        Assert.Equal(1, BonusManager.Instance.SpecialMultiplier);
 
         Tap("Pause");
         Tap("Menu");

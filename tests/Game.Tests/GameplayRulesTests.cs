@@ -214,23 +214,15 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void ActivePowerUpsFromTheSlotsHoldTheirEffectForTheirDurationAndPassiveOnesChangeTheSpecial()
     {
-        PowerUpSlowPads slow = null;
-        PowerUpAlwaysPerfect always = null;
+        PowerUpActive slow = null, always = null;
         EnterLevel(1, () =>
         {
-            // Owned as a purchase leaves them: uses or a time left, then validated.
-            var manager = PowerUpsManager.Instance;
-            slow = manager.gameObject.AddComponent<PowerUpSlowPads>();
-            always = manager.gameObject.AddComponent<PowerUpAlwaysPerfect>();
-            var freeze = manager.gameObject.AddComponent<PowerUpFreezeSpecial>();
-            var recharge = manager.gameObject.AddComponent<PowerUpSpecialFasterRecharge>();
-            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "special_faster_recharge");
-            Set(manager, "activePowerUps", new PowerUpActive[] { slow, always });
-            Set(manager, "passivePowerUps", new PowerUpPassive[] { freeze, recharge });
-            slow.UseCount = 2;
-            always.UseCount = 1;
-            freeze.SecondsToExpire = recharge.SecondsToExpire = 600;
-            foreach (PowerUp p in new PowerUp[] { slow, always, freeze, recharge }) manager.ValidatePowerUp(p, true);
+            // The start's power-ups, owned as a purchase leaves them: uses or a time left, then validated.
+            (slow, always) = (PowerUpsManager.Instance.GetActive("slow_pads"), PowerUpsManager.Instance.GetActive("always_perfect"));
+            var passives = new[] { PowerUpsManager.Instance.GetPassive("freeze_special"), PowerUpsManager.Instance.GetPassive("special_faster_recharge") };
+            (slow.UseCount, always.UseCount, passives[0].SecondsToExpire, passives[1].SecondsToExpire) = (2, 1, 600, 600);
+            (slow.activeDuration, always.activeDuration) = (3, 4); // not the server's 15 s: both fit in the short level
+            foreach (PowerUp p in passives.Prepend<PowerUp>(always).Prepend(slow)) PowerUpsManager.Instance.ValidatePowerUp(p, true);
         });
         Assert.Equal(7f * 1.5f, SpecialManager.Instance.SpecialDuration);
         Assert.Equal(0.12f * 1.5f, Bonus.SpecialIncrease, 4);
