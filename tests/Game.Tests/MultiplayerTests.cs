@@ -14,24 +14,28 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
     static string Active => SceneManager.GetActiveScene().name;
     static string TopTitle => AccountsTests.TopTitle;
 
-    // Signed in, kit 1 downloaded and current, multiplayer chosen, 100 coins; then the sheet's start button.
+    static void Tap(Component within, string name) => within.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name).Click();
+
+    // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button and the sheet's play button, as the player goes.
     Kit Enter(int coins, string hostMap = null)
     {
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20));
         AccountsTests.SignIn("test.user@example.com", "YOUR_PASSWORD");
         Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 10));
-        var kit = KitsManager.Instance.Kits.First(k => k.Id == 1);
-        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
-        MainManager.Instance.CurrentKit = kit;
-        MainManager.Instance.isMultiplayer = true;
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(KitsManager.Instance.Kits.First(k => k.Id == 1)));
         WalletManager.Instance.Coins = coins;
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the bare menu's own errors are not this job's
+        Tap(MainMenuCanvas.Instance, "Play");
+        Player.Run(1);
+        KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>().First(c => c.kit.Id == 1).GetComponent<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => MusicPreviewCanvas.Instance?.IsVisible == true, 10), "the preview did not open");
+        Tap(MusicPreviewCanvas.Instance, "Multiplayer");
+        Player.Run(1);
         if (hostMap != null) Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap);
-        // The sheet comes with the Main scene once the game's host part lands; its start button calls StartLevel.
-        (PrepareForLevelController.Instance ?? new GameObject("PrepareForLevel").AddComponent<PrepareForLevelController>()).StartLevel();
+        Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.NotNull(MPTransitionController.Instance);
-        return kit;
+        return MainManager.Instance.CurrentKit;
     }
 
     [Fact]
