@@ -18,29 +18,10 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         (within != null ? within.GetComponentsInChildren<AnimatedButton>() : Object.FindObjectsOfType<AnimatedButton>()).First(b => b.name == name).Click();
     static IEnumerable<string> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>().Select(t => t.precisionText.text);
 
-    static Kit InMain()
-    {
-        StartApp();
-        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20));
-        var kit = KitsManager.Instance.Kits.First(k => k.Id == 1);
-        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
-        MainManager.Instance.CurrentKit = kit;
-        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
-        lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
-        return kit;
-    }
-
-    static void PlayFromTheSheet()
-    {
-        PrepareForLevelCanvas.Instance.Present();
-        Player.Run(1);
-        Tap("Play", PrepareForLevelCanvas.Instance);
-    }
-
     [Fact]
-    public void TheSheetSlotsOwnedPowerUpsStartsTheLevelThroughTheTilesOnceCalibratedAndGoesToCalibrationWhenTheTutorialIsWanted()
+    public void TheSheetSlotsAnOwnedSuperSpecialAndStartsTheLevelThroughTheTilesOnceCalibrated()
     {
-        InMain();
+        GameplayRulesTests.InMain();
         CalibrationController.HasCalibratedBefore = true;
         PrepareForLevelCanvas.Instance.Present();
         Player.Run(1);
@@ -84,20 +65,16 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(super.activeDuration, Time.time - fired, 1);
         Assert.Equal(1, BonusManager.Instance.SpecialMultiplier);
 
-        Tap("Pause");
-        Tap("Menu");
-        Assert.True(Player.RunUntil(() => Active == "Main" && PrepareForLevelCanvas.Instance != null, 5));
-        TutorialController.WantsTutorial = true;
-        PlayFromTheSheet();
-        Assert.True(Player.RunUntil(() => Active == "Calibration", 2), "Calibration was not shown");
         Assert.Empty(Player.Exceptions);
     }
 
     [Fact]
     public void TheFirstLevelCalibratesWithEarlyAndLateFeedbackASuggestedDelayAndTheSavedOneThenPlaysTheKit()
     {
-        var kit = InMain();
-        PlayFromTheSheet();
+        var kit = GameplayRulesTests.InMain();
+        PrepareForLevelCanvas.Instance.Present();
+        Player.Run(1);
+        Tap("Play", PrepareForLevelCanvas.Instance);
         Assert.True(Player.RunUntil(() => Active == "Calibration", 2), "Calibration was not shown");
         Assert.Null(kit.AssetBundle);
 

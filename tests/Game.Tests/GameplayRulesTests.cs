@@ -17,8 +17,8 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     static BonusManager Bonus => BonusManager.Instance;
     static int Points => PointsCounterUI.Instance.GetPoints();
 
-    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
-    internal static Kit EnterLevel(int kitId = 1, Action before = null)
+    /// <summary>From the start to the menu with the kit downloaded and current, the loading screen gone.</summary>
+    internal static Kit InMain(int kitId = 1)
     {
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
@@ -26,8 +26,15 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
         MainManager.Instance.CurrentKit = kit;
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
-        before?.Invoke();
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
+        return kit;
+    }
+
+    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
+    internal static Kit EnterLevel(int kitId = 1, Action before = null)
+    {
+        var kit = InMain(kitId);
+        before?.Invoke();
         TransitionsManager.Instance.TilesTransition("Game");
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 20), "the level did not start");
         return kit;
@@ -154,7 +161,10 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         int points = Points, coins = PadsManager.Instance.CoinsHit;
         var win = Level.gameOverWin;
         Assert.True(Level.IsGameOverSuccess && Level.IsHighestScore && coins > 0);
+        Assert.True(Level.MaxHitCount > 0 && Level.HitCount == Level.MaxHitCount, $"{Level.HitCount} of {Level.MaxHitCount} pads hit");
+        Assert.Equal(points, kit.HighestScore);
         Player.Run(6);
+        Assert.Equal(points.ToString(), win.scoreLabel.text);
         Assert.Equal(5, win.stars.Count(s => s.sprite == win.filledStar));
         Assert.True(win.bestLabel.gameObject.activeSelf && win.bestLabel.alpha == 1f, "no best-score badge");
         Assert.Equal(wallet + coins, WalletManager.Instance.Coins);

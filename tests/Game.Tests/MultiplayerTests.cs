@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
-using static Host;
 using Object = UnityEngine.Object;
 
 /// <summary>A multiplayer match from the prepare-for-level sheet: matchmaking, the round with the opponents' badges, the podium and payout.</summary>
@@ -60,16 +59,13 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(3, badges.Length);
 
         var mainX = new HashSet<float>();
-        const float dt = 1f / 60f;
-        for (int frame = 0; frame < 60 * 600 && !LevelController.Instance.IsGameOver; frame++)
+        GameplayRulesTests.Play(() =>
         {
-            foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
-                if (!pad.IsPressed && pad.TimeToPerfect <= dt / 2 && pad.TimeToPerfect > -0.1f) { Player.SetKey(ColumnKeys[pad.column], true); Player.SetKey(ColumnKeys[pad.column], false); }
             // Late in the round the player pulls ahead of both opponents (as the debug harness adds points).
             if (LevelController.Instance.Progress > 0.8f && PointsCounterUI.Instance.GetPoints() < 10000) PointsCounterUI.Instance.AddPoints(10000);
             mainX.Add(((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
-            Player.Tick(dt);
-        }
+            return LevelController.Instance.IsGameOver;
+        }, _ => true, new HashSet<TileData>(), 600);
         // The badges moved as the scores passed each other: the player went from first to last and back to first.
         Assert.Contains(200f, mainX);
         Assert.Equal(-200f, ((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
