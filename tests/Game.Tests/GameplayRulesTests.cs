@@ -17,8 +17,8 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     static BonusManager Bonus => BonusManager.Instance;
     static int Points => PointsCounterUI.Instance.GetPoints();
 
-    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
-    internal static Kit EnterLevel(int kitId = 1, Action before = null)
+    /// <summary>From the start to the menu with the kit downloaded and current, the loading screen gone.</summary>
+    internal static Kit InMain(int kitId = 1)
     {
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
@@ -26,8 +26,15 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
         MainManager.Instance.CurrentKit = kit;
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
-        before?.Invoke();
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
+        return kit;
+    }
+
+    /// <summary>From the start to a running level of the kit, entered as its play button does.</summary>
+    internal static Kit EnterLevel(int kitId = 1, Action before = null)
+    {
+        var kit = InMain(kitId);
+        before?.Invoke();
         TransitionsManager.Instance.TilesTransition("Game");
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 20), "the level did not start");
         return kit;
@@ -154,7 +161,10 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         int points = Points, coins = PadsManager.Instance.CoinsHit;
         var win = Level.gameOverWin;
         Assert.True(Level.IsGameOverSuccess && Level.IsHighestScore && coins > 0);
+        Assert.True(Level.MaxHitCount > 0 && Level.HitCount == Level.MaxHitCount, $"{Level.HitCount} of {Level.MaxHitCount} pads hit");
+        Assert.Equal(points, kit.HighestScore);
         Player.Run(6);
+        Assert.Equal(points.ToString(), win.scoreLabel.text);
         Assert.Equal(5, win.stars.Count(s => s.sprite == win.filledStar));
         Assert.True(win.bestLabel.gameObject.activeSelf && win.bestLabel.alpha == 1f, "no best-score badge");
         Assert.Equal(wallet + coins, WalletManager.Instance.Coins);
@@ -214,23 +224,15 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void ActivePowerUpsFromTheSlotsHoldTheirEffectForTheirDurationAndPassiveOnesChangeTheSpecial()
     {
-        PowerUpSlowPads slow = null;
-        PowerUpAlwaysPerfect always = null;
+        PowerUpActive slow = null, always = null;
         EnterLevel(1, () =>
         {
-            // Owned as a purchase leaves them: uses or a time left, then validated.
-            var manager = PowerUpsManager.Instance;
-            slow = manager.gameObject.AddComponent<PowerUpSlowPads>();
-            always = manager.gameObject.AddComponent<PowerUpAlwaysPerfect>();
-            var freeze = manager.gameObject.AddComponent<PowerUpFreezeSpecial>();
-            var recharge = manager.gameObject.AddComponent<PowerUpSpecialFasterRecharge>();
-            (slow.Id, slow.activeDuration, always.Id, freeze.Id, recharge.Id) = ("slow_pads", 3, "always_perfect", "freeze_special", "special_faster_recharge");
-            Set(manager, "activePowerUps", new PowerUpActive[] { slow, always });
-            Set(manager, "passivePowerUps", new PowerUpPassive[] { freeze, recharge });
-            slow.UseCount = 2;
-            always.UseCount = 1;
-            freeze.SecondsToExpire = recharge.SecondsToExpire = 600;
-            foreach (PowerUp p in new PowerUp[] { slow, always, freeze, recharge }) manager.ValidatePowerUp(p, true);
+            // The start's power-ups, owned as a purchase leaves them: uses or a time left, then validated.
+            (slow, always) = (PowerUpsManager.Instance.GetActive("slow_pads"), PowerUpsManager.Instance.GetActive("always_perfect"));
+            var passives = new[] { PowerUpsManager.Instance.GetPassive("freeze_special"), PowerUpsManager.Instance.GetPassive("special_faster_recharge") };
+            (slow.UseCount, always.UseCount, passives[0].SecondsToExpire, passives[1].SecondsToExpire) = (2, 1, 600, 600);
+            (slow.activeDuration, always.activeDuration) = (3, 4); // not the server's 15 s: both fit in the short level
+            foreach (PowerUp p in passives.Prepend<PowerUp>(always).Prepend(slow)) PowerUpsManager.Instance.ValidatePowerUp(p, true);
         });
         Assert.Equal(7f * 1.5f, SpecialManager.Instance.SpecialDuration);
         Assert.Equal(0.12f * 1.5f, Bonus.SpecialIncrease, 4);

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
-using static Host;
 using Object = UnityEngine.Object;
 
 /// <summary>A multiplayer match from the prepare-for-level sheet: matchmaking, the round with the opponents' badges, the podium and payout.</summary>
@@ -14,24 +13,28 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
     static string Active => SceneManager.GetActiveScene().name;
     static string TopTitle => AccountsTests.TopTitle;
 
-    // Signed in, kit 1 downloaded and current, multiplayer chosen, 100 coins; then the sheet's start button.
+    static void Tap(Component within, string name) => within.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name).Click();
+
+    // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button and the sheet's play button, as the player goes.
     Kit Enter(int coins, string hostMap = null)
     {
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20));
         AccountsTests.SignIn("test.user@example.com", "YOUR_PASSWORD");
         Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 10));
-        var kit = KitsManager.Instance.Kits.First(k => k.Id == 1);
-        ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
-        MainManager.Instance.CurrentKit = kit;
-        MainManager.Instance.isMultiplayer = true;
+        ServerFixture.Run(KitsManager.Instance.DownloadKit(KitsManager.Instance.Kits.First(k => k.Id == 1)));
         WalletManager.Instance.Coins = coins;
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the bare menu's own errors are not this job's
+        Tap(MainMenuCanvas.Instance, "Play");
+        Player.Run(1);
+        KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>().First(c => c.kit.Id == 1).GetComponent<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => MusicPreviewCanvas.Instance?.IsVisible == true, 10), "the preview did not open");
+        Tap(MusicPreviewCanvas.Instance, "Multiplayer");
+        Player.Run(1);
         if (hostMap != null) Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap);
-        // The sheet comes with the Main scene once the game's host part lands; its start button calls StartLevel.
-        (PrepareForLevelController.Instance ?? new GameObject("PrepareForLevel").AddComponent<PrepareForLevelController>()).StartLevel();
+        Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.NotNull(MPTransitionController.Instance);
-        return kit;
+        return MainManager.Instance.CurrentKit;
     }
 
     [Fact]
@@ -56,16 +59,13 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(3, badges.Length);
 
         var mainX = new HashSet<float>();
-        const float dt = 1f / 60f;
-        for (int frame = 0; frame < 60 * 600 && !LevelController.Instance.IsGameOver; frame++)
+        GameplayRulesTests.Play(() =>
         {
-            foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
-                if (!pad.IsPressed && pad.TimeToPerfect <= dt / 2 && pad.TimeToPerfect > -0.1f) { Player.SetKey(ColumnKeys[pad.column], true); Player.SetKey(ColumnKeys[pad.column], false); }
             // Late in the round the player pulls ahead of both opponents (as the debug harness adds points).
             if (LevelController.Instance.Progress > 0.8f && PointsCounterUI.Instance.GetPoints() < 10000) PointsCounterUI.Instance.AddPoints(10000);
             mainX.Add(((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
-            Player.Tick(dt);
-        }
+            return LevelController.Instance.IsGameOver;
+        }, _ => true, new HashSet<TileData>(), 600);
         // The badges moved as the scores passed each other: the player went from first to last and back to first.
         Assert.Contains(200f, mainX);
         Assert.Equal(-200f, ((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
