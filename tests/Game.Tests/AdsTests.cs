@@ -7,14 +7,11 @@ using Xunit;
 /// <summary>Banner, interstitial and rewarded ads through the MoPub stand-in, the ads test panel and the subscription interstitial, from the start.</summary>
 public class AdsTests : GameTest, IClassFixture<ServerFixture>
 {
-    int errors;
-
     public AdsTests()
     {
         StartApp();
         Assert.True(Player.RunUntil(() => StoreManager.Instance.PricingData != null && AdsManager.Instance.IsRewardedReady && AdsManager.Instance.Config != null, 20), "ads or pricing did not load");
         Player.Run(2);
-        errors = Player.Exceptions.Count;
     }
 
     static bool? Banner => MoPubManager.StandInBannerShown.TryGetValue("banner-unit", out var shown) ? shown : null;
@@ -68,7 +65,7 @@ public class AdsTests : GameTest, IClassFixture<ServerFixture>
         removeAds.Expire();
         ads.ShowBanner();
         Assert.True(Banner);
-        Assert.Equal(errors, Player.Exceptions.Count);
+        Assert.Empty(Player.Exceptions);
     }
 
     [Fact]
@@ -107,7 +104,7 @@ public class AdsTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Assert.True(alert == null);
         Assert.False(subscription.IsPresented);
-        Assert.Equal(errors, Player.Exceptions.Count);
+        Assert.Empty(Player.Exceptions);
     }
 
 }

@@ -11,18 +11,13 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
 {
     static string Active => SceneManager.GetActiveScene().name;
 
-    // The host builds the Main scene's menu only in part so far (its bookmark, settings button and
-    // badge come with the kits screens), so errors of its show animation are left out here.
-    int startErrors;
-
-    void StartCounting()
+    static void StartCounting()
     {
         StartApp();
         Player.Run(2); // the loading canvas finishes and presents the menu
-        startErrors = Player.Exceptions.Count;
     }
 
-    void NoNewExceptions() => Assert.Equal(startErrors, Player.Exceptions.Count);
+    static void NoNewExceptions() => Assert.Empty(Player.Exceptions);
 
     [Fact]
     public void PushPopAndTilesTransitionChangeScenes()

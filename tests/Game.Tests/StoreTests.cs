@@ -7,17 +7,15 @@ using Xunit;
 /// <summary>The store screen, power-ups, coins and gems packages and the subscription, from the start, against the server stand-in.</summary>
 public class StoreTests : GameTest, IClassFixture<ServerFixture>
 {
-    int errors;
 
     public StoreTests()
     {
         StartApp();
         Assert.True(Player.RunUntil(() => StoreManager.Instance.PricingData != null && InAppPurchaseManager.Instance.FindProduct("subscription_month") != null, 20), "pricing or products did not load");
         Player.Run(2); // the loading canvas finishes and presents the menu
-        errors = Player.Exceptions.Count;
     }
 
-    void NoNewExceptions() => Assert.True(errors == Player.Exceptions.Count, string.Join("\n", Player.Exceptions.Skip(errors)));
+    static void NoNewExceptions() => Assert.True(Player.Exceptions.Count == 0, string.Join("\n", Player.Exceptions));
 
     static StoreCanvas Store => Object.FindObjectOfType<StoreCanvas>();
     static WalletController MenuWallet()
