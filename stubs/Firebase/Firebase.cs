@@ -124,8 +124,5 @@ namespace Firebase.Messaging
         public static Task SubscribeAsync(string topic) { StandInCalls.Add("subscribe:" + topic); return Task.CompletedTask; }
         public static Task UnsubscribeAsync(string topic) { StandInCalls.Add("unsubscribe:" + topic); return Task.CompletedTask; }
         public static Task RequestPermissionAsync() { StandInCalls.Add("permission"); return Task.CompletedTask; }
-
-        public static void StandInReceiveToken(string token) => TokenReceived?.Invoke(null, new TokenReceivedEventArgs(token));
-        public static void StandInReceiveMessage(string rawData) => MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage { RawData = Encoding.UTF8.GetBytes(rawData) }));
     }
 }

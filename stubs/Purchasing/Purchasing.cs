@@ -71,7 +71,6 @@ namespace UnityEngine.Purchasing
         }
         public decimal localizedPrice { get; }
         public string localizedPriceString { get; }
-        public string isoCurrencyCode => "USD";
     }
 
     public class Product
@@ -79,7 +78,6 @@ namespace UnityEngine.Purchasing
         internal Product(ProductDefinition d, decimal price) { definition = d; metadata = new ProductMetadata(price); }
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; }
-        public bool availableToPurchase => true;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);

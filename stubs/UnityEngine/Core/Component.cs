@@ -85,7 +85,6 @@ namespace UnityEngine
             Player.invokes.Add(new Player.Invocation { target = this, method = methodName, time = Time.time + Math.Max(0f, time), rate = repeatRate });
         public void CancelInvoke() => Player.invokes.RemoveAll(i => ReferenceEquals(i.target, this));
         public void CancelInvoke(string methodName) => Player.invokes.RemoveAll(i => ReferenceEquals(i.target, this) && i.method == methodName);
-        public bool IsInvoking(string methodName) => Player.invokes.Exists(i => ReferenceEquals(i.target, this) && i.method == methodName);
     }
 
     // Finds and calls message methods by name, whatever their access, cached per type.

@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -48,7 +47,6 @@ namespace UnityEngine
             touchList = new Touch[0]; mousePosition = Vector3.zero;
         }
 
-        public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetButtonDown(string buttonName) => buttonName == "Jump" ? GetKeyDown(KeyCode.Space) : buttonName == "Cancel" && GetKeyDown(KeyCode.Escape);
@@ -58,7 +56,6 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; internal set; }
         public static int touchCount => touchList.Length;
         public static Touch[] touches => (Touch[])touchList.Clone();
-        public static Touch GetTouch(int index) => touchList[index];
     }
 
     public static class Application

@@ -14,12 +14,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { this.handle = handle; }
         public string name => Scenes.Names.TryGetValue(handle, out string n) ? n : null;
         public bool IsValid() => handle != 0;
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> l = new List<GameObject>();
-            foreach (GameObject g in Player.objects) if (!g.isDestroyed && g.transform.parentField == null && g.sceneHandle == handle) l.Add(g);
-            return l.ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
         public bool Equals(Scene o) => handle == o.handle;

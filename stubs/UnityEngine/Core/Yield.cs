@@ -58,8 +58,6 @@ namespace UnityEngine
         internal int frame;
         internal bool done;
 
-        internal bool EndOfFrame => wait is WaitForEndOfFrame;
-
         // Whether the current wait is over (checked in the coroutine phase, or at the end of the frame).
         internal bool Ready(bool endOfFrame)
         {

@@ -56,11 +56,6 @@ namespace UnityEngine
             lock (gate) { var s = S; return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key); }
         }
 
-        public static void DeleteKey(string key)
-        {
-            lock (gate) if (Remove(S, key)) Save();
-        }
-
         static bool Remove(Store s, string key) => s.Ints.Remove(key) | s.Floats.Remove(key) | s.Strings.Remove(key);
 
         public static void DeleteAll()

@@ -31,7 +31,6 @@ namespace UnityEngine
             playing = true; paused = false;
         }
         public void Pause() { if (playing) paused = true; }
-        public void UnPause() { paused = false; }
         public void Stop() { playing = paused = false; pos = 0f; }
 
         void OnEnable() { if (m_playOnAwake && m_clip != null) Play(); }

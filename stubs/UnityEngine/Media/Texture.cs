@@ -40,13 +40,6 @@ namespace UnityEngine
             px[i] = B(c.r); px[i + 1] = B(c.g); px[i + 2] = B(c.b); px[i + 3] = B(c.a);
         }
 
-        public Color[] GetPixels()
-        {
-            var c = new Color[width * height];
-            for (int i = 0; i < c.Length; i++) c[i] = GetPixel(i % width, i / width);
-            return c;
-        }
-
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < width * height)

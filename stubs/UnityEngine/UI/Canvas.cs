@@ -32,7 +32,6 @@ namespace UnityEngine
         [SerializeField] int m_SortingOrder;
         [SerializeField] bool m_OverrideSorting;
         [SerializeField] float m_ScaleFactor = 1;
-        [SerializeField] float m_ReferencePixelsPerUnit = 100;
 
         public RenderMode renderMode { get => m_RenderMode; set { m_RenderMode = value; UpdateRoot(); } }
         public Camera worldCamera { get => m_Camera; set => m_Camera = value; }
@@ -40,7 +39,6 @@ namespace UnityEngine
         public int sortingOrder { get => m_SortingOrder; set => m_SortingOrder = Mathf.Clamp(value, -32768, 32767); }
         public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = value > 0 ? value : 1; UpdateRoot(); } }
-        public float referencePixelsPerUnit { get => m_ReferencePixelsPerUnit; set => m_ReferencePixelsPerUnit = value; }
 
         internal Canvas parentCanvas
         {
@@ -87,7 +85,6 @@ namespace UnityEngine
     {
         [NonSerialized] float alpha = 1;
         public bool cull { get; set; }
-        public float GetAlpha() => alpha;
         public void SetAlpha(float a) => alpha = a;
     }
 }
@@ -97,20 +94,11 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public enum ScreenMatchMode { MatchWidthOrHeight = 0, Expand = 1, Shrink = 2 }
-
-        [SerializeField] ScaleMode m_UiScaleMode;
         [SerializeField] float m_ScaleFactor = 1;
         [SerializeField] Vector2 m_ReferenceResolution = new Vector2(800, 600);
-        [SerializeField] ScreenMatchMode m_ScreenMatchMode;
-        [SerializeField] float m_MatchWidthOrHeight;
 
-        public ScaleMode uiScaleMode { get => m_UiScaleMode; set { m_UiScaleMode = value; Handle(); } }
         public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = Mathf.Max(0.01f, value); Handle(); } }
         public Vector2 referenceResolution { get => m_ReferenceResolution; set { m_ReferenceResolution = value; Handle(); } }
-        public ScreenMatchMode screenMatchMode { get => m_ScreenMatchMode; set { m_ScreenMatchMode = value; Handle(); } }
-        public float matchWidthOrHeight { get => m_MatchWidthOrHeight; set { m_MatchWidthOrHeight = value; Handle(); } }
 
         protected override void OnEnable() => Handle();
         protected override void OnDisable() { var c = GetComponent<Canvas>(); if (c != null) c.scaleFactor = 1; }
@@ -120,21 +108,7 @@ namespace UnityEngine.UI
         {
             var c = GetComponent<Canvas>();
             if (c == null || !enabled || !c.isRootCanvas || c.renderMode == RenderMode.WorldSpace) return;
-            c.scaleFactor = m_UiScaleMode == ScaleMode.ScaleWithScreenSize ? ScreenScale() : m_ScaleFactor;
-        }
-
-        float ScreenScale()
-        {
-            float w = Screen.width, h = Screen.height, rw = m_ReferenceResolution.x, rh = m_ReferenceResolution.y;
-            if (rw <= 0 || rh <= 0 || w <= 0 || h <= 0) return 1;
-            switch (m_ScreenMatchMode)
-            {
-                case ScreenMatchMode.Expand: return Mathf.Min(w / rw, h / rh);
-                case ScreenMatchMode.Shrink: return Mathf.Max(w / rw, h / rh);
-                default:
-                    double lw = Math.Log(w / rw, 2), lh = Math.Log(h / rh, 2);
-                    return (float)Math.Pow(2, lw + (lh - lw) * Mathf.Clamp01(m_MatchWidthOrHeight));
-            }
+            c.scaleFactor = m_ScaleFactor;
         }
     }
 
@@ -142,7 +116,6 @@ namespace UnityEngine.UI
     public class GraphicRaycaster : BaseRaycaster
     {
         internal Canvas Canvas => GetComponent<Canvas>();
-        public override Camera eventCamera { get { var c = Canvas; return c == null || c.renderMode == RenderMode.ScreenSpaceOverlay ? null : c.worldCamera; } }
 
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {

@@ -11,10 +11,7 @@ namespace UnityEngine.EventSystems
         static EventSystem() { StandIn.Player.Resetting += () => { systems.Clear(); BaseRaycaster.all.Clear(); current = null; }; }
         public static EventSystem current { get; set; }
 
-        [SerializeField] GameObject m_FirstSelected;
         [SerializeField] int m_DragThreshold = 10;
-        public GameObject firstSelectedGameObject { get => m_FirstSelected; set => m_FirstSelected = value; }
-        public int pixelDragThreshold { get => m_DragThreshold; set => m_DragThreshold = value; }
         public GameObject currentSelectedGameObject { get; private set; }
         public bool alreadySelecting { get; private set; }
 
@@ -28,7 +25,6 @@ namespace UnityEngine.EventSystems
             systems.Remove(this);
             if (current == this) current = systems.Count > 0 ? systems[0] : null;
         }
-        protected override void Start() { if (m_FirstSelected != null) SetSelectedGameObject(m_FirstSelected); }
 
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)

@@ -40,8 +40,6 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool m_Maskable = true;
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
     }
 
     public class Image : MaskableGraphic, ILayoutElement
@@ -52,29 +50,18 @@ namespace UnityEngine.UI
         [SerializeField] Sprite m_Sprite;
         [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type;
-        [SerializeField] bool m_PreserveAspect;
         [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1;
-        [SerializeField] bool m_FillClockwise = true;
         [SerializeField] int m_FillOrigin;
 
         public Sprite sprite { get => m_Sprite; set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set { m_OverrideSprite = value; SetAllDirty(); } }
         public Type type { get => m_Type; set { m_Type = value; SetVerticesDirty(); } }
-        public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
         public FillMethod fillMethod { get => m_FillMethod; set { if (m_FillMethod != value) { m_FillMethod = value; m_FillOrigin = 0; } } }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
-        public bool fillClockwise { get => m_FillClockwise; set => m_FillClockwise = value; }
         public int fillOrigin { get => m_FillOrigin; set => m_FillOrigin = value; }
 
         Vector2 NativeSize { get { var s = overrideSprite; return s == null ? Vector2.zero : new Vector2(s.rect.width, s.rect.height); } }
-        public virtual void SetNativeSize()
-        {
-            if (overrideSprite == null || rectTransform == null) return;
-            rectTransform.anchorMax = rectTransform.anchorMin;
-            rectTransform.sizeDelta = NativeSize;
-            SetAllDirty();
-        }
 
         public virtual void CalculateLayoutInputHorizontal() { }
         public virtual void CalculateLayoutInputVertical() { }
@@ -92,14 +79,12 @@ namespace UnityEngine.UI
         [SerializeField] Texture m_Texture;
         [SerializeField] Rect m_UVRect = new Rect(0, 0, 1, 1);
         public Texture texture { get => m_Texture; set { m_Texture = value; SetVerticesDirty(); } }
-        public Rect uvRect { get => m_UVRect; set => m_UVRect = value; }
     }
 
     public class Text : MaskableGraphic, ILayoutElement
     {
         [SerializeField] protected string m_Text = string.Empty;
         [SerializeField] int m_FontSize = 14;
-        [SerializeField] TextAnchor m_Alignment;
         [SerializeField] float m_LineSpacing = 1;
 
         public virtual string text
@@ -108,8 +93,6 @@ namespace UnityEngine.UI
             set { value ??= string.Empty; if (m_Text == value) return; m_Text = value; SetLayoutDirty(); SetVerticesDirty(); }
         }
         public int fontSize { get => m_FontSize; set { m_FontSize = value; SetLayoutDirty(); } }
-        public TextAnchor alignment { get => m_Alignment; set => m_Alignment = value; }
-        public float lineSpacing { get => m_LineSpacing; set { m_LineSpacing = value; SetLayoutDirty(); } }
 
         // Plain estimate: half an em per character, 1.15 em per line.
         public virtual void CalculateLayoutInputHorizontal() { }

@@ -75,7 +75,6 @@ namespace UnityEngine.UI
         [NonSerialized] Vector2 totalMin, totalPreferred, totalFlexible;
 
         public RectOffset padding { get => m_Padding; set { m_Padding = value; SetDirty(); } }
-        public TextAnchor childAlignment { get => m_ChildAlignment; set { m_ChildAlignment = value; SetDirty(); } }
         protected RectTransform rectTransform => transform as RectTransform;
         protected List<RectTransform> rectChildren => m_RectChildren;
 
@@ -150,10 +149,6 @@ namespace UnityEngine.UI
         [SerializeField] protected bool m_ChildControlWidth = true, m_ChildControlHeight = true;
 
         public float spacing { get => m_Spacing; set { m_Spacing = value; SetDirty(); } }
-        public bool childForceExpandWidth { get => m_ChildForceExpandWidth; set { m_ChildForceExpandWidth = value; SetDirty(); } }
-        public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set { m_ChildForceExpandHeight = value; SetDirty(); } }
-        public bool childControlWidth { get => m_ChildControlWidth; set { m_ChildControlWidth = value; SetDirty(); } }
-        public bool childControlHeight { get => m_ChildControlHeight; set { m_ChildControlHeight = value; SetDirty(); } }
 
         void Sizes(RectTransform c, int axis, out float min, out float pref, out float flex)
         {
@@ -226,14 +221,6 @@ namespace UnityEngine.UI
         public override void SetLayoutVertical() => SetChildrenAlongAxis(1, false);
     }
 
-    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-        public override void CalculateLayoutInputHorizontal() { base.CalculateLayoutInputHorizontal(); CalcAlongAxis(0, true); }
-        public override void CalculateLayoutInputVertical() => CalcAlongAxis(1, true);
-        public override void SetLayoutHorizontal() => SetChildrenAlongAxis(0, true);
-        public override void SetLayoutVertical() => SetChildrenAlongAxis(1, true);
-    }
-
     public class GridLayoutGroup : LayoutGroup
     {
         public enum Corner { UpperLeft = 0, UpperRight = 1, LowerLeft = 2, LowerRight = 3 }
@@ -247,12 +234,8 @@ namespace UnityEngine.UI
         [SerializeField] protected Constraint m_Constraint;
         [SerializeField] protected int m_ConstraintCount = 2;
 
-        public Corner startCorner { get => m_StartCorner; set { m_StartCorner = value; SetDirty(); } }
-        public Axis startAxis { get => m_StartAxis; set { m_StartAxis = value; SetDirty(); } }
         public Vector2 cellSize { get => m_CellSize; set { m_CellSize = value; SetDirty(); } }
         public Vector2 spacing { get => m_Spacing; set { m_Spacing = value; SetDirty(); } }
-        public Constraint constraint { get => m_Constraint; set { m_Constraint = value; SetDirty(); } }
-        public int constraintCount { get => m_ConstraintCount; set { m_ConstraintCount = Math.Max(1, value); SetDirty(); } }
 
         static int Ceil(int n, int d) => d <= 0 ? 0 : (n + d - 1) / d;
         int Fit(int axis)
@@ -317,8 +300,6 @@ namespace UnityEngine.UI
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
         [SerializeField] protected FitMode m_HorizontalFit;
         [SerializeField] protected FitMode m_VerticalFit;
-        public FitMode horizontalFit { get => m_HorizontalFit; set { m_HorizontalFit = value; layoutDirty = true; } }
-        public FitMode verticalFit { get => m_VerticalFit; set { m_VerticalFit = value; layoutDirty = true; } }
 
         void Fit(int axis)
         {

@@ -33,11 +33,7 @@ namespace UnityEngine.UI
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-        public float elasticity { get => m_Elasticity; set => m_Elasticity = value; }
         public bool inertia { get => m_Inertia; set => m_Inertia = value; }
-        public float decelerationRate { get => m_DecelerationRate; set => m_DecelerationRate = value; }
-        public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
         public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
         public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
@@ -96,8 +92,6 @@ namespace UnityEngine.UI
             float r = cMin > vMin ? vMin - cMin : (cMin + cSize < vMin + vSize ? vMin + vSize - cMin - cSize : 0);
             return Math.Abs(r) < 0.001f ? 0 : r;
         }
-
-        public void StopMovement() => m_Velocity = Vector2.zero;
 
         public virtual void OnBeginDrag(PointerEventData eventData)
         {
