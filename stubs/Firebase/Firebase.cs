@@ -19,10 +19,7 @@ namespace Firebase.Analytics
 
     public static class FirebaseAnalytics
     {
-        public static readonly List<(string Name, Parameter[] Parameters)> StandInEvents = new List<(string, Parameter[])>();
-        static FirebaseAnalytics() { Player.Resetting += () => { lock (StandInEvents) StandInEvents.Clear(); }; }
-
-        public static void LogEvent(string name, params Parameter[] parameters) { lock (StandInEvents) StandInEvents.Add((name, parameters ?? new Parameter[0])); }
+        public static void LogEvent(string name, params Parameter[] parameters) { }
     }
 }
 
@@ -47,12 +44,10 @@ namespace Firebase.RemoteConfig
         static readonly object gate = new object();
         static readonly Dictionary<string, string> defaults = new Dictionary<string, string>(), active = new Dictionary<string, string>();
         static Dictionary<string, string> fetched;
-        public static readonly Dictionary<string, object> StandInServerValues = new Dictionary<string, object>();
-        public static int StandInFetches;
 
         static FirebaseRemoteConfig()
         {
-            Player.Resetting += () => { lock (gate) { defaults.Clear(); active.Clear(); fetched = null; StandInServerValues.Clear(); StandInFetches = 0; Settings = default; } };
+            Player.Resetting += () => { lock (gate) { defaults.Clear(); active.Clear(); fetched = null; Settings = default; } };
         }
 
         public static ConfigSettings Settings { get; set; }
@@ -66,12 +61,7 @@ namespace Firebase.RemoteConfig
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            lock (gate)
-            {
-                StandInFetches++;
-                fetched = new Dictionary<string, string>();
-                foreach (var kv in StandInServerValues) fetched[kv.Key] = Text(kv.Value);
-            }
+            lock (gate) fetched = new Dictionary<string, string>();
             return Task.CompletedTask;
         }
 

@@ -10,10 +10,10 @@ using Player = UnityEngine.StandIn.Player;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
+    public enum ProductType { Consumable, Subscription }
     public enum PurchaseProcessingResult { Complete, Pending }
-    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-    public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, UserCancelled, PaymentDeclined }
+    public enum InitializationFailureReason { NoProductsAvailable }
 
     public interface IStoreListener
     {
@@ -28,15 +28,12 @@ namespace UnityEngine.Purchasing
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
-    public interface IStoreExtension { }
-    public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
-    public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
-    public interface IPurchasingModule { }
+    public interface IExtensionProvider { T GetExtension<T>(); }
+    public interface IAppleExtensions { void RestoreTransactions(Action<bool> callback); }
 
-    public class StandardPurchasingModule : IPurchasingModule
+    public class StandardPurchasingModule
     {
         public static StandardPurchasingModule Instance() => new StandardPurchasingModule();
     }
@@ -44,7 +41,7 @@ namespace UnityEngine.Purchasing
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> definitions = new List<ProductDefinition>();
-        public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest) => new ConfigurationBuilder();
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module) => new ConfigurationBuilder();
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
@@ -56,20 +53,14 @@ namespace UnityEngine.Purchasing
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, ProductType type) { this.id = id; storeSpecificId = id; this.type = type; }
+        public ProductDefinition(string id, ProductType type) { this.id = id; this.type = type; }
         public string id { get; }
-        public string storeSpecificId { get; }
         public ProductType type { get; }
     }
 
     public class ProductMetadata
     {
-        internal ProductMetadata(decimal price)
-        {
-            localizedPrice = price;
-            localizedPriceString = price.ToString("C", CultureInfo.GetCultureInfo("en-US"));
-        }
-        public decimal localizedPrice { get; }
+        internal ProductMetadata(decimal price) { localizedPriceString = price.ToString("C", CultureInfo.GetCultureInfo("en-US")); }
         public string localizedPriceString { get; }
     }
 
@@ -100,7 +91,7 @@ namespace UnityEngine.Purchasing
     {
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
-            var store = new Store(listener, new ProductCollection(builder.definitions.Select(d => new Product(d, StoreStandIn.PriceOf(d.id))).ToArray()));
+            var store = new Store(listener, new ProductCollection(builder.definitions.Select(d => new Product(d, 0.99m)).ToArray()));
             foreach (var p in store.products.all.Where(p => StoreStandIn.owned.Contains(p.definition.id))) store.GiveReceipt(p);
             Player.RunOnMainThread(() =>
             {
@@ -155,12 +146,7 @@ namespace UnityEngine.Purchasing
             p.receipt = JsonSerializer.Serialize(new { Store = "GooglePlay", TransactionID = p.transactionID, Payload = JsonSerializer.Serialize(new { json, signature = "" }, relaxed) }, relaxed);
         }
 
-        public void ConfirmPendingPurchase(Product product)
-        {
-            if (product != null) pending.Remove(product.definition.id);
-        }
-
-        public T GetExtension<T>() where T : IStoreExtension => this is T t ? t : default;
+        public T GetExtension<T>() => this is T t ? t : default;
 
         public void RestoreTransactions(Action<bool> callback) => Player.RunOnMainThread(() =>
         {
@@ -176,14 +162,12 @@ namespace UnityEngine.Purchasing.StandIn
     {
         static bool payNext;
         internal static readonly HashSet<string> owned = new HashSet<string>();
-        public static readonly Dictionary<string, decimal> Prices = new Dictionary<string, decimal>();
         public static readonly List<string> Purchases = new List<string>();
 
-        static StoreStandIn() { Player.Resetting += () => { payNext = false; owned.Clear(); Prices.Clear(); Purchases.Clear(); }; }
+        static StoreStandIn() { Player.Resetting += () => { payNext = false; owned.Clear(); Purchases.Clear(); }; }
 
         public static void PayNextPurchase() => payNext = true;
 
         internal static bool TakePayment() { bool p = payNext; payNext = false; return p; }
-        internal static decimal PriceOf(string id) => Prices.TryGetValue(id, out var p) ? p : 0.99m;
     }
 }

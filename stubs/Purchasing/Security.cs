@@ -10,19 +10,10 @@ namespace UnityEngine.Purchasing.Security
     public class AppleInAppPurchaseReceipt
     {
         public string productID { get; internal set; }
-        public string transactionID { get; internal set; }
-        public string originalTransactionIdentifier { get; internal set; }
-        public int quantity { get; internal set; }
-        public DateTime purchaseDate { get; internal set; }
-        public DateTime originalPurchaseDate { get; internal set; }
-        public DateTime subscriptionExpirationDate { get; internal set; }
-        public DateTime cancellationDate { get; internal set; }
     }
 
     public class AppleReceipt
     {
-        public string bundleID { get; internal set; }
-        public string appVersion { get; internal set; }
         public AppleInAppPurchaseReceipt[] inAppPurchaseReceipts { get; internal set; }
     }
 
@@ -43,25 +34,10 @@ namespace UnityEngine.Purchasing.Security
             var items = new List<AppleInAppPurchaseReceipt>();
             Attributes(payload, (type, value) =>
             {
-                if (type == 2) receipt.bundleID = Text(value);
-                else if (type == 3) receipt.appVersion = Text(value);
-                else if (type == 17)
+                if (type == 17)
                 {
                     var r = new AppleInAppPurchaseReceipt();
-                    Attributes(value, (t, v) =>
-                    {
-                        switch (t)
-                        {
-                            case 1701: r.quantity = (int)new AsnReader(v, AsnEncodingRules.BER).ReadInteger(); break;
-                            case 1702: r.productID = Text(v); break;
-                            case 1703: r.transactionID = Text(v); break;
-                            case 1705: r.originalTransactionIdentifier = Text(v); break;
-                            case 1704: r.purchaseDate = Date(v); break;
-                            case 1706: r.originalPurchaseDate = Date(v); break;
-                            case 1708: r.subscriptionExpirationDate = Date(v); break;
-                            case 1712: r.cancellationDate = Date(v); break;
-                        }
-                    });
+                    Attributes(value, (t, v) => { if (t == 1702) r.productID = Text(v); });
                     items.Add(r);
                 }
             });
@@ -87,10 +63,5 @@ namespace UnityEngine.Purchasing.Security
             return r.ReadCharacterString(r.PeekTag().TagValue == (int)UniversalTagNumber.IA5String ? UniversalTagNumber.IA5String : UniversalTagNumber.UTF8String);
         }
 
-        static DateTime Date(byte[] v)
-        {
-            string s = Text(v);
-            return string.IsNullOrEmpty(s) ? DateTime.MinValue : DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal);
-        }
     }
 }

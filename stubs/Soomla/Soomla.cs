@@ -1,15 +1,11 @@
 // Stand-in for SOOMLA Traceback (records Initialize; integration descriptors are plain classes) and its empty SoomlaContentEditor.AssetBundles namespace.
 using System;
-using System.Collections.Generic;
 
 namespace Soomla.Traceback
 {
     public static class SoomlaTraceback
     {
-        public static readonly List<string> StandInInitializations = new List<string>();
-        static SoomlaTraceback() { UnityEngine.StandIn.Player.Resetting += StandInInitializations.Clear; }
-
-        public static void Initialize(string appSecret) => StandInInitializations.Add(appSecret);
+        public static void Initialize(string appSecret) { }
     }
 
     public abstract class NativeTracebackIntegration
