@@ -14,14 +14,12 @@ namespace Amazon
 {
     public static class UnityInitializer
     {
-        public static readonly List<GameObject> StandInAttached = new List<GameObject>();
-        static UnityInitializer() { UnityEngine.StandIn.Player.Resetting += StandInAttached.Clear; }
-        public static void AttachToGameObject(GameObject gameObject) => StandInAttached.Add(gameObject);
+        public static void AttachToGameObject(GameObject gameObject) { }
     }
 
     public static class AWSConfigs
     {
-        public enum HttpClientOption { UnityWWW, UnityWebRequest }
+        public enum HttpClientOption { UnityWebRequest }
         public static HttpClientOption HttpClient { get; set; }
     }
 
@@ -40,22 +38,11 @@ namespace Amazon.Runtime
     public abstract class AWSCredentials { }
     public abstract class AmazonWebServiceRequest { }
 
-    public abstract class AmazonWebServiceResponse
-    {
-        public HttpStatusCode HttpStatusCode { get; set; }
-    }
-
-    public class AmazonServiceException : Exception
-    {
-        public AmazonServiceException(string message, HttpStatusCode status) : base(message) { StatusCode = status; }
-        public HttpStatusCode StatusCode { get; }
-    }
+    public abstract class AmazonWebServiceResponse { }
 
     public class AmazonServiceResult<TRequest, TResponse>
     {
-        public AmazonServiceResult(TRequest request, TResponse response, Exception exception) { Request = request; Response = response; Exception = exception; }
-        public TRequest Request { get; }
-        public TResponse Response { get; }
+        public AmazonServiceResult(Exception exception) { Exception = exception; }
         public Exception Exception { get; }
     }
 
@@ -66,9 +53,7 @@ namespace Amazon.CognitoIdentity
 {
     public class CognitoAWSCredentials : AWSCredentials
     {
-        public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region) { IdentityPoolId = identityPoolId; Region = region; }
-        public string IdentityPoolId { get; }
-        public RegionEndpoint Region { get; }
+        public CognitoAWSCredentials(string identityPoolId, RegionEndpoint region) { }
     }
 }
 
@@ -82,10 +67,7 @@ namespace Amazon.S3.Model
         public S3CannedACL CannedACL { get; set; }
     }
 
-    public class PutObjectResponse : AmazonWebServiceResponse
-    {
-        public string ETag { get; set; }
-    }
+    public class PutObjectResponse : AmazonWebServiceResponse { }
 }
 
 namespace Amazon.S3
@@ -100,16 +82,13 @@ namespace Amazon.S3
     public class AmazonS3Client
     {
         static readonly HttpClient http = new HttpClient();
-        public AmazonS3Client(AWSCredentials credentials, RegionEndpoint region) { Credentials = credentials; Region = region; }
-        public AWSCredentials Credentials { get; }
-        public RegionEndpoint Region { get; }
+        public AmazonS3Client(AWSCredentials credentials, RegionEndpoint region) { }
 
         public void PutObjectAsync(PutObjectRequest request, AmazonServiceCallback<PutObjectRequest, PutObjectResponse> callback)
         {
             UnityEngine.StandIn.Player.BeginWork();
             Task.Run(async () =>
             {
-                PutObjectResponse response = null;
                 Exception error = null;
                 try
                 {
@@ -120,11 +99,10 @@ namespace Amazon.S3
                     msg.Headers.Host = url.Authority;
                     if (request.CannedACL != null) msg.Headers.Add("x-amz-acl", request.CannedACL.Value);
                     using var reply = await http.SendAsync(msg);
-                    if (!reply.IsSuccessStatusCode) throw new AmazonServiceException(await reply.Content.ReadAsStringAsync(), reply.StatusCode);
-                    response = new PutObjectResponse { HttpStatusCode = reply.StatusCode, ETag = reply.Headers.ETag?.Tag };
+                    if (!reply.IsSuccessStatusCode) throw new Exception(await reply.Content.ReadAsStringAsync());
                 }
                 catch (Exception e) { error = e; }
-                UnityEngine.StandIn.Player.RunOnMainThread(() => callback?.Invoke(new AmazonServiceResult<PutObjectRequest, PutObjectResponse>(request, response, error)));
+                UnityEngine.StandIn.Player.RunOnMainThread(() => callback?.Invoke(new AmazonServiceResult<PutObjectRequest, PutObjectResponse>(error)));
                 UnityEngine.StandIn.Player.EndWork();
             });
         }

@@ -14,7 +14,6 @@ namespace Facebook.Unity
     public interface IResult
     {
         string Error { get; }
-        bool Cancelled { get; }
     }
 
     public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
@@ -24,15 +23,13 @@ namespace Facebook.Unity
     {
         public AccessToken AccessToken { get; set; }
         public string Error { get; set; }
-        public bool Cancelled { get; set; }
     }
 
     public class AccessToken
     {
-        internal AccessToken(string token, IEnumerable<string> permissions) { TokenString = token; Permissions = permissions.ToArray(); }
+        internal AccessToken(string token) { TokenString = token; }
         public static AccessToken CurrentAccessToken { get; internal set; }
         public string TokenString { get; }
-        public IEnumerable<string> Permissions { get; }
     }
 
     public static class FB
@@ -47,7 +44,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null)
         {
             StandInCalls.Add("init");
-            if (System.IO.File.Exists(TokenFile)) AccessToken.CurrentAccessToken = new AccessToken(System.IO.File.ReadAllText(TokenFile), new string[0]);
+            if (System.IO.File.Exists(TokenFile)) AccessToken.CurrentAccessToken = new AccessToken(System.IO.File.ReadAllText(TokenFile));
             Player.RunOnMainThread(() => { IsInitialized = true; onInitComplete?.Invoke(); });
         }
 
@@ -60,8 +57,8 @@ namespace Facebook.Unity
             string token = Environment.GetEnvironmentVariable("FB_STANDIN_TOKEN");
             Player.RunOnMainThread(() =>
             {
-                if (!string.IsNullOrEmpty(token)) { AccessToken.CurrentAccessToken = new AccessToken(token, perms); System.IO.Directory.CreateDirectory(Player.DataRoot); System.IO.File.WriteAllText(TokenFile, token); }
-                callback?.Invoke(new Result { AccessToken = string.IsNullOrEmpty(token) ? null : AccessToken.CurrentAccessToken, Cancelled = string.IsNullOrEmpty(token) });
+                if (!string.IsNullOrEmpty(token)) { AccessToken.CurrentAccessToken = new AccessToken(token); System.IO.Directory.CreateDirectory(Player.DataRoot); System.IO.File.WriteAllText(TokenFile, token); }
+                callback?.Invoke(new Result { AccessToken = string.IsNullOrEmpty(token) ? null : AccessToken.CurrentAccessToken });
             });
         }
 

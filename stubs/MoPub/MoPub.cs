@@ -5,8 +5,8 @@ using Player = UnityEngine.StandIn.Player;
 
 public class MoPubBase
 {
-    public enum LogLevel { Debug, Info, None }
-    public enum AdPosition { TopLeft, TopCenter, TopRight, Centered, BottomLeft, BottomCenter, BottomRight }
+    public enum LogLevel { Debug, None }
+    public enum AdPosition { BottomCenter }
 
     public class SdkConfiguration
     {
@@ -30,7 +30,6 @@ public static class MoPubManager
     public static event Action<string> OnRewardedVideoClosedEvent;
 
     public static readonly List<string> StandInCalls = new List<string>();
-    public static bool StandInNoFill;
     internal static readonly HashSet<string> ready = new HashSet<string>();
     public static readonly Dictionary<string, bool> StandInBannerShown = new Dictionary<string, bool>();
 
@@ -38,7 +37,7 @@ public static class MoPubManager
     {
         Player.Resetting += () =>
         {
-            StandInCalls.Clear(); StandInNoFill = false; ready.Clear(); StandInBannerShown.Clear();
+            StandInCalls.Clear(); ready.Clear(); StandInBannerShown.Clear();
             OnSdkInitializedEvent = null; OnAdLoadedEvent = null; OnAdFailedEvent = null;
             OnInterstitialLoadedEvent = null; OnInterstitialFailedEvent = null; OnInterstitialDismissedEvent = null;
             OnRewardedVideoLoadedEvent = null; OnRewardedVideoFailedEvent = null; OnRewardedVideoFailedToPlayEvent = null;
@@ -53,11 +52,10 @@ public static class MoPubManager
     }
 
     internal static void Initialized(string id) => OnSdkInitializedEvent?.Invoke(id);
-    internal static void BannerLoaded(string id) { if (StandInNoFill) OnAdFailedEvent?.Invoke(id, "no fill"); else OnAdLoadedEvent?.Invoke(id, 50f); }
+    internal static void BannerLoaded(string id) => OnAdLoadedEvent?.Invoke(id, 50f);
 
     internal static void InterstitialLoaded(string id)
     {
-        if (StandInNoFill) { OnInterstitialFailedEvent?.Invoke(id, "no fill"); return; }
         ready.Add("i:" + id);
         OnInterstitialLoadedEvent?.Invoke(id);
     }
@@ -66,7 +64,6 @@ public static class MoPubManager
 
     internal static void RewardedLoaded(string id)
     {
-        if (StandInNoFill) { OnRewardedVideoFailedEvent?.Invoke(id, "no fill"); return; }
         ready.Add("r:" + id);
         OnRewardedVideoLoadedEvent?.Invoke(id);
     }
