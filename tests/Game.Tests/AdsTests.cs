@@ -96,11 +96,11 @@ public class AdsTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Assert.Equal("Free trial, then $0.99 per month", alert.priceAfterLabel.text);
         Assert.True(alert.infoButton.gameObject.activeSelf);
-        StoreTests.Tap(alert, "Info");
+        Tap(alert, "Info");
         var subscription = SubscriptionCanvas.Instance;
         Assert.True(subscription.IsVisible && subscription.IsPresented);
         Assert.Equal("$0.99", subscription.GetComponentsInChildren<SubscriptionButton>().First(b => b.period == SubscriptionButton.SubscriptionPeriod.Year).priceLabel.text);
-        StoreTests.Tap(subscription, "Back");
+        Tap(subscription, "Back");
         Player.Run(1);
         Assert.True(alert == null);
         Assert.False(subscription.IsPresented);

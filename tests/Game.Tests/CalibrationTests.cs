@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -12,7 +11,6 @@ using Object = UnityEngine.Object;
 /// <summary>The prepare-for-level sheet's power-up slots and ways into a level, and the calibration level.</summary>
 public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
 {
-    static string Active => SceneManager.GetActiveScene().name;
     static LevelController Level => LevelController.Instance;
     static void Tap(string name, Component within = null) =>
         (within != null ? within.GetComponentsInChildren<AnimatedButton>() : Object.FindObjectsOfType<AnimatedButton>()).First(b => b.name == name).Click();

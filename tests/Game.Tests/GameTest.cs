@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
@@ -37,8 +39,26 @@ public abstract class GameTest : IDisposable
     protected static void StartApp()
     {
         SceneManager.LoadScene("Intro");
-        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 30), "Main was not reached");
+        Assert.True(Player.RunUntil(() => Active == "Main", 30), "Main was not reached");
     }
+
+    /// <summary>Starts the app and lets the loading canvas finish and present the menu.</summary>
+    protected static void StartAtMenu()
+    {
+        StartApp();
+        Player.Run(2);
+    }
+
+    /// <summary>Taps the component's own button, or its child button of that name, as the player would.</summary>
+    protected static void Tap(Component c, string name = null)
+    {
+        (name == null ? c.GetComponent<AnimatedButton>() : c.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name)).Click();
+        Player.Tick();
+    }
+
+    protected static string Active => SceneManager.GetActiveScene().name;
+
+    protected static void NoNewExceptions() => Assert.True(Player.Exceptions.Count == 0, string.Join("\n", Player.Exceptions));
 
     /// <summary>Writes a file under the test's data folder and returns its path.</summary>
     protected string WriteFile(string relativePath, string text)

@@ -18,7 +18,6 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 
     static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(x => x.name == name);
     static string Text(string name) => Find<TextMeshProUGUI>(name).text;
-    static string Active => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
     static void Click(string name) => Find<AnimatedButton>(name).Click();
 
     [Fact]
@@ -307,12 +306,6 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Assert.Null(Object.FindObjectOfType<AlertLoading>());
         Assert.Empty(Player.Exceptions);
-    }
-
-    static void Tap(Component c, string name)
-    {
-        c.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name).Click();
-        Player.Tick();
     }
 
     [Fact]

@@ -31,8 +31,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
     /// <summary>Opens the builder as the settings' button does and picks the kit's row once the list is in.</summary>
     static void Open(int kit)
     {
-        StartApp();
-        Player.Run(2);
+        StartAtMenu();
         SettingsCanvas.Instance.Present();
         Player.Tick();
         SettingsCanvas.Instance.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "ShowLevelBuilder").Click();

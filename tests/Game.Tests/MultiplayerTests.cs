@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -10,10 +9,7 @@ using Object = UnityEngine.Object;
 /// <summary>A multiplayer match from the prepare-for-level sheet: matchmaking, the round with the opponents' badges, the podium and payout.</summary>
 public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
 {
-    static string Active => SceneManager.GetActiveScene().name;
     static string TopTitle => AccountsTests.TopTitle;
-
-    static void Tap(Component within, string name) => within.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name).Click();
 
     // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button and the sheet's play button, as the player goes.
     Kit Enter(int coins, string hostMap = null)

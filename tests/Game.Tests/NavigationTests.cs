@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -9,20 +8,12 @@ using Xunit;
 /// <summary>Moving between scenes, the system-sounds setting and resetting all data, from the start.</summary>
 public class NavigationTests : GameTest, IClassFixture<ServerFixture>
 {
-    static string Active => SceneManager.GetActiveScene().name;
 
-    static void StartCounting()
-    {
-        StartApp();
-        Player.Run(2); // the loading canvas finishes and presents the menu
-    }
-
-    static void NoNewExceptions() => Assert.Empty(Player.Exceptions);
 
     [Fact]
     public void PushPopAndTilesTransitionChangeScenes()
     {
-        StartCounting();
+        StartAtMenu();
 
         SceneNavigation.Push("Settings");
         Assert.True(Player.RunUntil(() => Active == "Settings", 5), "Settings was not loaded");
@@ -49,7 +40,7 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void MenuActionsTheBackButtonAndTheFadeChangeScenes()
     {
-        StartCounting();
+        StartAtMenu();
         MenuManager Menu() => new GameObject("MenuManager").AddComponent<MenuManager>();
 
         Menu().KitsAction();
@@ -89,7 +80,7 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void SystemSoundsToggleStopsAndResumesTheMusicAndStoresTheSetting()
     {
-        StartCounting();
+        StartAtMenu();
         var audio = AudioManager.Instance;
         Assert.True(Player.RunUntil(() => audio.IsPlaying(AudioManager.BACKGROUND_TRACK), 10), "music did not start");
 
@@ -125,7 +116,7 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void ResetAllDeletesPreferencesAndFilesAndQuits()
     {
-        StartCounting();
+        StartAtMenu();
         UserPreferences.SetInt("coins_test", 42);
         UserPreferences.Save();
         string prefs = Path.Combine(Application.persistentDataPath, "user_preferences.json");

@@ -4,7 +4,6 @@ using Firebase.Messaging;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -12,20 +11,12 @@ using Xunit;
 /// <summary>The shared screens from the start: alerts, the settings canvas and the device extras.</summary>
 public class SharedTests : GameTest, IClassFixture<ServerFixture>
 {
-    static string Active => SceneManager.GetActiveScene().name;
 
-    static void StartAtMenu()
-    {
-        StartApp();
-        Player.Run(2);
-    }
-
-    static void NoNewExceptions() => Assert.Empty(Player.Exceptions);
 
     static string[] Labels(Component root) => root.GetComponentsInChildren<TextMeshProUGUI>().Select(l => l.text).ToArray();
 
     /// <summary>Taps the button that shows this label (or has this name), as the player would.</summary>
-    static void Tap(Component root, string label)
+    static new void Tap(Component root, string label)
     {
         root.GetComponentsInChildren<AnimatedButton>().First(b => b.name == label ||
             b.GetComponentInChildren<TextMeshProUGUI>()?.text == label).Click();

@@ -7,7 +7,6 @@ using Xunit;
 /// <summary>The store screen, power-ups, coins and gems packages and the subscription, from the start, against the server stand-in.</summary>
 public class StoreTests : GameTest, IClassFixture<ServerFixture>
 {
-
     public StoreTests()
     {
         StartApp();
@@ -15,7 +14,6 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(2); // the loading canvas finishes and presents the menu
     }
 
-    static void NoNewExceptions() => Assert.True(Player.Exceptions.Count == 0, string.Join("\n", Player.Exceptions));
 
     static StoreCanvas Store => Object.FindObjectOfType<StoreCanvas>();
     static WalletController MenuWallet()
@@ -28,13 +26,6 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
 
     static StoreCard Card(string section, string title) => Store.GetComponentsInChildren<StoreCard>().First(c =>
         c.transform.parent.parent.name == section && c.titleLabel.text == title);
-
-    /// <summary>Taps the component's own button, or its child button of that name, as the player would.</summary>
-    internal static void Tap(Component c, string name = null)
-    {
-        (name == null ? c.GetComponent<AnimatedButton>() : c.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name)).Click();
-        Player.Tick();
-    }
 
     [Fact]
     public void TheWalletAndTheNotEnoughAlertsOpenTheStoreFocusedWithPricedCards()
