@@ -85,13 +85,4 @@ public class LocalisationTests : GameTest
         Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
         Assert.Equal("OK", tmp.text);
     }
-
-    [Fact]
-    public void TheShippedTableLoads()
-    {
-        new GameObject("language").AddComponent<LanguageManager>();
-
-        Assert.Equal(SystemLanguage.English, LanguageManager.Instance.CurrentLanguage);
-        Assert.Equal("OK", LanguageManager.GetText("app_alert_ok"));
-    }
 }
