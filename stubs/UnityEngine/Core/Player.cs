@@ -32,7 +32,6 @@ namespace UnityEngine.StandIn
         public static int ScreenHeight { get; set; } = 1920;
         public static List<string> OpenedUrls { get; } = new List<string>();
         public static bool QuitRequested { get; set; }
-        public static bool LogToConsole { get; set; } = true;
         public static List<Exception> Exceptions { get; } = new List<Exception>();
 
         public static void RegisterScene(string name, Action build) => Scenes.Builders[name] = build;
@@ -155,7 +154,6 @@ namespace UnityEngine.StandIn
 
         internal static void Write(string prefix, object message)
         {
-            if (!LogToConsole) return;
             string line = prefix + (message ?? "Null");
             if (prefix.Length == 0) Console.WriteLine(line); else Console.Error.WriteLine(line);
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image, RawImage, Text and VertexHelper (state only, nothing drawn).
+// Stand-in for UnityEngine.UI's Graphic, MaskableGraphic, Image, Text and VertexHelper (state only, nothing drawn).
 using System;
 using UnityEngine.EventSystems;
 
@@ -72,13 +72,6 @@ namespace UnityEngine.UI
         public virtual float preferredHeight => NativeSize.y;
         public virtual float flexibleHeight => -1;
         public virtual int layoutPriority => 0;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        [SerializeField] Rect m_UVRect = new Rect(0, 0, 1, 1);
-        public Texture texture { get => m_Texture; set { m_Texture = value; SetVerticesDirty(); } }
     }
 
     public class Text : MaskableGraphic, ILayoutElement

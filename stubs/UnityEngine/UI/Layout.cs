@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's layout system (ILayoutElement, LayoutElement, Horizontal/Vertical/GridLayoutGroup, ContentSizeFitter, LayoutRebuilder): real layout math, no rendering.
+// Stand-in for UnityEngine.UI's layout system (ILayoutElement, HorizontalLayoutGroup, GridLayoutGroup, ContentSizeFitter, LayoutRebuilder): real layout math, no rendering.
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -20,29 +20,8 @@ namespace UnityEngine.UI
     public interface ILayoutController { void SetLayoutHorizontal(); void SetLayoutVertical(); }
     public interface ILayoutGroup : ILayoutController { }
     public interface ILayoutSelfController : ILayoutController { }
-    public interface ILayoutIgnorer { bool ignoreLayout { get; } }
 
     [RequireComponent(typeof(RectTransform))]
-    public class LayoutElement : UIBehaviour, ILayoutElement, ILayoutIgnorer
-    {
-        [SerializeField] bool m_IgnoreLayout;
-        [SerializeField] float m_MinWidth = -1, m_MinHeight = -1, m_PreferredWidth = -1, m_PreferredHeight = -1, m_FlexibleWidth = -1, m_FlexibleHeight = -1;
-        [SerializeField] int m_LayoutPriority = 1;
-        void Dirty() => LayoutRebuilder.MarkLayoutForRebuild(transform as RectTransform);
-        public virtual bool ignoreLayout { get => m_IgnoreLayout; set { m_IgnoreLayout = value; Dirty(); } }
-        public virtual float minWidth { get => m_MinWidth; set { m_MinWidth = value; Dirty(); } }
-        public virtual float minHeight { get => m_MinHeight; set { m_MinHeight = value; Dirty(); } }
-        public virtual float preferredWidth { get => m_PreferredWidth; set { m_PreferredWidth = value; Dirty(); } }
-        public virtual float preferredHeight { get => m_PreferredHeight; set { m_PreferredHeight = value; Dirty(); } }
-        public virtual float flexibleWidth { get => m_FlexibleWidth; set { m_FlexibleWidth = value; Dirty(); } }
-        public virtual float flexibleHeight { get => m_FlexibleHeight; set { m_FlexibleHeight = value; Dirty(); } }
-        public virtual int layoutPriority { get => m_LayoutPriority; set { m_LayoutPriority = value; Dirty(); } }
-        public virtual void CalculateLayoutInputHorizontal() { }
-        public virtual void CalculateLayoutInputVertical() { }
-        protected override void OnEnable() => Dirty();
-        protected override void OnDisable() => Dirty();
-    }
-
     internal static class LayoutUtility
     {
         static float Get(RectTransform rt, Func<ILayoutElement, float> f, float fallback)
@@ -85,10 +64,7 @@ namespace UnityEngine.UI
             {
                 var c = transform.GetChild(i) as RectTransform;
                 if (c == null || !c.gameObject.activeSelf) continue;
-                bool ignore = false;
-                foreach (var comp in c.GetComponents<Component>())
-                    if (comp is ILayoutIgnorer ig && (!(comp is Behaviour b) || b.enabled) && ig.ignoreLayout) ignore = true;
-                if (!ignore) m_RectChildren.Add(c);
+                m_RectChildren.Add(c);
             }
         }
         public abstract void CalculateLayoutInputVertical();

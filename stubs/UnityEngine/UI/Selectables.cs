@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, ToggleGroup, Slider, Scrollbar and InputField (state and events, nothing drawn).
+// Stand-in for UnityEngine.UI's Selectable, Button, Toggle, ToggleGroup, Slider and InputField (state and events, nothing drawn).
 using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
@@ -143,25 +143,6 @@ namespace UnityEngine.UI
         }
         public override void OnPointerDown(PointerEventData eventData) { base.OnPointerDown(eventData); Follow(eventData); }
         public virtual void OnDrag(PointerEventData eventData) => Follow(eventData);
-    }
-
-    public class Scrollbar : Selectable
-    {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
-
-        public float value { get => m_Value; set => Set(value, true); }
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-
-        void Set(float input, bool send)
-        {
-            float old = value;
-            m_Value = Mathf.Clamp01(input);
-            if (send && old != value) m_OnValueChanged.Invoke(value);
-        }
     }
 
     public class InputField : Selectable
