@@ -1,4 +1,4 @@
-// Stand-in for the AppMetrica Unity plugin (records reported events).
+// Stand-in for the AppMetrica Unity plugin (takes reported events and drops them).
 using System.Collections.Generic;
 
 public class AppMetrica

@@ -1,4 +1,4 @@
-// Stand-in for the Firebase Unity SDK (Analytics, legacy static RemoteConfig, Messaging): records what it is given and answers from it.
+// Stand-in for the Firebase Unity SDK (Analytics, legacy static RemoteConfig, Messaging): takes what it is given; remote config answers from its defaults; Messaging records its calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

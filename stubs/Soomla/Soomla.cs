@@ -1,4 +1,4 @@
-// Stand-in for SOOMLA Traceback (records Initialize; integration descriptors are plain classes) and its empty SoomlaContentEditor.AssetBundles namespace.
+// Stand-in for SOOMLA Traceback (Initialize does nothing; integration descriptors are plain classes) and its empty SoomlaContentEditor.AssetBundles namespace.
 using System;
 
 namespace Soomla.Traceback
