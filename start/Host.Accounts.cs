@@ -171,10 +171,7 @@ public static partial class Host
         over.restartButton = Button(over, "Restart", over, "StartNewMatch");
         over.backButton = Button(over, "Back", over, "BackToMenu");
         over.restartCoinsLabel = Ui<TextMeshProUGUI>(over.restartButton, "Coins");
-        var wallet = over.walletController = With(Ui<AnimatedButton>(over, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
-        wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
-        wallet.gemsLabel = Ui<TextMeshProUGUI>((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
-        wallet.separatorContainer = Go(wallet, "Separator");
+        over.walletController = With(Wallet(over), w => w.startsHidden = true);
         var podium = Ui<MPPodium>(over, "Podium");
         podium.gameObject.AddComponent<ScaleAccordingToCanvas>();
         podium.columns = Enumerable.Range(0, 3).Select(i => With(Ui<MPPodiumColumn>(podium, "Column" + i), c =>

@@ -66,10 +66,7 @@ public static partial class Host
         win.emptyStar = sprite;
         win.filledStar = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
         win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
-        var wallet = win.walletController = With(Ui<AnimatedButton>(win, "Wallet").gameObject.AddComponent<WalletController>(), w => w.startsHidden = true);
-        wallet.coinsLabel = Ui<TextMeshProUGUI>((wallet.coinsContainer = Go(wallet, "Coins")).transform, "Label");
-        wallet.gemsLabel = Ui<TextMeshProUGUI>((wallet.gemsContainer = Go(wallet, "Gems")).transform, "Label");
-        wallet.separatorContainer = Go(wallet, "Separator");
+        win.walletController = With(Wallet(win), w => w.startsHidden = true);
         win.bestLabel = Ui<TextMeshProUGUI>(win, "Best");
         win.coinsIcon = Ui<RectTransform>(win, "CoinsIcon");
         var lose = levelCtl.gameOverLose = GameOver<GameOverLose>(root, "GameOverLose");
