@@ -46,14 +46,12 @@ public static partial class Host
 
     static void KitsAlerts(AlertManager alerts)
     {
-        var difficulty = Canvas<AlertDifficultySelection>(Prefab("AlertDifficultySelection"));
-        KitAlertParts(difficulty);
+        var difficulty = AlertPrefab<AlertDifficultySelection>("AlertDifficultySelection");
         DifficultyGroup(difficulty.window);
         Button(difficulty.window, "Close", difficulty, "OnButtonClose");
         Set(alerts, "selectDifficultyPrefab", difficulty.gameObject);
 
-        var purchase = Canvas<AlertPurchaseWithCoins>(Prefab("AlertPurchaseWithCoins"));
-        KitAlertParts(purchase);
+        var purchase = AlertPrefab<AlertPurchaseWithCoins>("AlertPurchaseWithCoins");
         purchase.buttonLabels = new[] { KitTxt(purchase.window, "CancelLabel"), KitTxt(purchase.window, "PurchaseLabel") };
         purchase.descriptionLabel = KitTxt(purchase.window, "Description");
         purchase.priceLabel = KitTxt(purchase.window, "Price");
@@ -61,13 +59,6 @@ public static partial class Host
         purchase.purchaseButton = Button(purchase.window, "Purchase", purchase, "Purchase");
         purchase.cancelButton = Button(purchase.window, "Cancel", purchase, "OnButtonClose");
         Set(alerts, "purchaseWithCoinsPrefab", purchase.gameObject);
-    }
-
-    static void KitAlertParts(Alert alert)
-    {
-        alert.background = Ui<Image>(alert, "Background");
-        alert.window = Ui<RectTransform>(alert, "Window");
-        alert.buttonLabels = new TextMeshProUGUI[0];
     }
 
     /// <summary>The three difficulty toggles, as the difficulty alert and sheet hold them.</summary>
