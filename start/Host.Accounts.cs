@@ -88,13 +88,6 @@ public static partial class Host
         yield return ("season_ranking", SeasonRanking().gameObject);
     }
 
-    static T Label<T>(Component parent, string name, string key, int args = 0) where T : Component
-    {
-        var go = Ui<T>(parent, name);
-        With(go.gameObject.AddComponent<TranslateText>(), t => { t.TranslationKey = key; t.arguments = new string[args]; });
-        return go;
-    }
-
     static SeasonRankCanvas SeasonRanking()
     {
         var canvas = Screen<SeasonRankCanvas>("SeasonRankCanvas");
@@ -119,8 +112,8 @@ public static partial class Host
 
         season.plate = With(Ui<SeasonRankPlate>(season, "Plate"), p =>
             { p.dateRangeLabel = Ui<TextMeshProUGUI>(p, "Dates"); p.countDownLabel = Ui<TextMeshProUGUI>(p, "CountDown").gameObject.AddComponent<CountDownDateLabel>(); });
-        season.seasonLabel = Label<TextMeshProUGUI>(season, "SeasonLabel", "app_season_name", 1).GetComponent<TranslateText>();
-        With(season.currentSeasonCount = Ui<TextMeshProUGUI>(season, "Count").gameObject.AddComponent<TranslateText>(), t => { t.TranslationKey = "app_season_count"; t.arguments = new string[2]; });
+        season.seasonLabel = Label(season, "SeasonLabel", "app_season_name", 1);
+        season.currentSeasonCount = Label(season, "Count", "app_season_count", 2);
         season.pagesContainer = Ui<RectTransform>(season, "Pages");
         season.pagePrefab = Prefab("Page", typeof(RectTransform), typeof(SeasonRankPageIndicator));
         Ui<Image>(season.pagePrefab.transform, "Dot");
@@ -202,8 +195,8 @@ public static partial class Host
         var canvas = Canvas<CanvasScaler>(go);
         var rewards = Ui<SeasonRewardsController>(canvas, "Rewards");
         Button(rewards, "Back", rewards, "PopScene");
-        rewards.seasonLabel = Label<TextMeshProUGUI>(rewards, "Season", "app_season_name", 1).GetComponent<TranslateText>();
-        rewards.seasonDurationLabel = Label<TextMeshProUGUI>(rewards, "Duration", "app_season_from_to", 2).GetComponent<TranslateText>();
+        rewards.seasonLabel = Label(rewards, "Season", "app_season_name", 1);
+        rewards.seasonDurationLabel = Label(rewards, "Duration", "app_season_from_to", 2);
         rewards.prices = Enumerable.Range(0, 3).Select(i => Ui<TextMeshProUGUI>(rewards, "Price" + i)).ToArray();
         go.SetActive(true);
     }

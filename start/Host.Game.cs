@@ -60,8 +60,7 @@ public static partial class Host
         Ui<TransactionController>(hud, "Transactions").coinPrefab = Prefab("Coin", typeof(RectTransform), typeof(Image));
 
         var win = levelCtl.gameOverWin = GameOver<GameOverWin>(root, "GameOverWin");
-        win.multiplyCoinsText = With(Ui<TextMeshProUGUI>(win, "MultiplyCoins").gameObject.AddComponent<TranslateText>(),
-            t => { t.TranslationKey = "app_game_over_multiply_coins"; t.arguments = new string[1]; });
+        win.multiplyCoinsText = Label(win, "MultiplyCoins", "app_game_over_multiply_coins", 1);
         win.doubleCoins = ButtonTo(win, "DoubleCoins", win.WatchToDoubleCoins).gameObject;
         win.emptyStar = sprite;
         win.filledStar = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);

@@ -89,8 +89,7 @@ public static partial class Host
             return rt.gameObject;
         }
         store.signatureContainer = Container("Signature", 805);
-        store.subscriptionPriceText = With(Ui<TextMeshProUGUI>(store.signatureContainer.transform, "Price").gameObject.AddComponent<TranslateText>(),
-            t => t.TranslationKey = "app_subscription_interstitial_free_after");
+        store.subscriptionPriceText = Label(store.signatureContainer.transform, "Price", "app_subscription_interstitial_free_after");
         Button(store.signatureContainer.transform, "Subscribe", store, "RequestMontlySubscription");
         Container("PassivePowerUps", 700, Section.PassivePowerUps);
         Container("ActivePowerUps", 700, Section.ActivePowerUps);
