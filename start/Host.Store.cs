@@ -209,8 +209,7 @@ public static partial class Host
     // The title and message come with the prefab (translated there); the data only names the buttons.
     static GameObject NotEnough(AlertCancelable alert, string titleKey, string messageKey)
     {
-        alert.titleLabel = With(Ui<TextMeshProUGUI>(alert.window, "Title"), l => l.text = "Not enough gems");
-        alert.messageLabel = With(Ui<TextMeshProUGUI>(alert.window, "Message"), l => l.text = "Get more gems in the store.");
+        Titled(alert, "Not enough gems", "Get more gems in the store.");
         if (titleKey != null)
         {
             alert.titleLabel.gameObject.AddComponent<TranslateText>().TranslationKey = titleKey;
