@@ -49,9 +49,6 @@ public static partial class Host
         p.details = Details(p);
     });
 
-    // A canvas prefab with nothing of its own to pop in.
-    static T Screen<T>(string name) where T : CanvasToggler => With(Canvas<T>(Prefab(name)), c => c.itemsToAnimate = new RectTransform[0]);
-
     static Sprite Picture() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
 
     static (InputField, AnimatedButton) Field(Component parent, string name) => (Ui<InputField>(parent, name), Ui<AnimatedButton>(parent, name + "Button"));

@@ -13,13 +13,6 @@ public static partial class Host
 {
     static TextMeshProUGUI KitTxt(Component parent, string name) => Ui<TextMeshProUGUI>(parent, name);
 
-    // A canvas's back button (also the back key) and its empty list of items to animate.
-    static void KitBack(CanvasToggler canvas)
-    {
-        canvas.itemsToAnimate = new RectTransform[0];
-        canvas.backButton = Button(canvas, "Back", canvas, "Dismiss").gameObject.AddComponent<AndroidEscapeButton>().GetComponent<RectTransform>();
-    }
-
     static Sprite filledStar, emptyStar;
     static GameObject menuCoin;
 
@@ -77,8 +70,8 @@ public static partial class Host
     // The kit list: header (difficulty, search), category bar, the table of cards and the empty-category panel.
     static GameObject KitCardsPrefab()
     {
-        var canvas = Canvas<KitCardsCanvas>(Prefab("KitCardsCanvas"));
-        KitBack(canvas);
+        var canvas = Screen<KitCardsCanvas>("KitCardsCanvas");
+        Back(canvas);
 
         var list = Ui<ScrollRect>(canvas, "Cards");
         list.horizontal = false;
@@ -141,8 +134,8 @@ public static partial class Host
     // The opened kit: its details, the two-layer preview with its waveform, and the play buttons.
     static GameObject MusicPreviewPrefab()
     {
-        var canvas = Canvas<MusicPreviewCanvas>(Prefab("MusicPreviewCanvas"));
-        KitBack(canvas);
+        var canvas = Screen<MusicPreviewCanvas>("MusicPreviewCanvas");
+        Back(canvas);
         canvas.colorBackground = Ui<Image>(canvas, "Color");
         canvas.nameLabel = KitTxt(canvas, "Name");
         canvas.artistLabel = KitTxt(canvas, "Artist");

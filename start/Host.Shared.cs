@@ -64,12 +64,9 @@ public static partial class Host
     /// subscription button, sound and notification toggles, rate, calibrate, level builder and reset, then the account panel.</summary>
     static GameObject SettingsCanvasPrefab()
     {
-        var canvas = Canvas<SettingsCanvas>(Prefab("SettingsCanvas"));
+        var canvas = Screen<SettingsCanvas>("SettingsCanvas");
         canvas.background = Ui<Image>(canvas, "Background");
-        canvas.itemsToAnimate = new RectTransform[0];
-        var back = Button(canvas, "Back", canvas, "Dismiss");
-        back.gameObject.AddComponent<AndroidEscapeButton>();
-        canvas.backButton = (RectTransform)back.transform;
+        Back(canvas);
         var settings = Ui<SettingsController>(canvas, "Content");
         settings.restorePurchasesButton = Button(settings, "RestorePurchases", settings, "RestorePurchases").gameObject;
         Button(settings, "ManageSubscription", settings, "ManageSubscription").gameObject.AddComponent<SettingsSubscriptionButton>();

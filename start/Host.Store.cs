@@ -61,9 +61,8 @@ public static partial class Host
     /// owned power-ups strip over it and the wallet pill.</summary>
     static GameObject StoreCanvasPrefab()
     {
-        var canvas = Canvas<StoreCanvas>(Prefab("StoreCanvas"));
+        var canvas = Screen<StoreCanvas>("StoreCanvas");
         canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(750, 1600);
-        canvas.itemsToAnimate = new RectTransform[0];
         canvas.background = Ui<Image>(canvas, "Background");
         canvas.backButton = (RectTransform)Button(canvas, "Back", canvas, "Dismiss").transform;
         var store = canvas.storeController = Stretch(Ui<StoreController>(canvas, "Store"));
@@ -158,8 +157,7 @@ public static partial class Host
     /// <summary>The subscription screen: the demo with its pulsing items, the plans and the back button.</summary>
     static GameObject SubscriptionCanvasPrefab()
     {
-        var canvas = Canvas<SubscriptionCanvas>(Prefab("SubscriptionCanvas"));
-        canvas.itemsToAnimate = new RectTransform[0];
+        var canvas = Screen<SubscriptionCanvas>("SubscriptionCanvas");
         canvas.background = Ui<Image>(canvas, "Background");
         canvas.demoContainer = Ui<RectTransform>(canvas, "Demo");
         canvas.pricingContainer = Ui<RectTransform>(canvas, "Pricing");
