@@ -43,13 +43,11 @@ public static partial class Host
         p.randomizationController = With(Ui<MPRandomizationController>(p, "Roulette"), r =>
         {
             ((RectTransform)r.transform).sizeDelta = new Vector2(100, 100);
-            r.defaultSprite = Picture();
-            r.sprites = new[] { Picture(), Picture() };
+            r.defaultSprite = Blank();
+            r.sprites = new[] { Blank(), Blank() };
         });
         p.details = Details(p);
     });
-
-    static Sprite Picture() => Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
 
     static (InputField, AnimatedButton) Field(Component parent, string name) => (Ui<InputField>(parent, name), Ui<AnimatedButton>(parent, name + "Button"));
 

@@ -15,7 +15,7 @@ public static partial class Host
         SceneAlerts();
         var root = new GameObject("Game", typeof(RectTransform)).transform;
         root.gameObject.SetActive(false);
-        var sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+        var sprite = Blank();
         With(Ui<Camera>(root, "Main Camera"), c => { c.orthographic = true; c.gameObject.tag = "MainCamera"; c.gameObject.AddComponent<CameraController>(); });
         var levelCtl = Ui<LevelController>(root, "LevelController");
         levelCtl.pauseMenu = With(Go(root, "PauseMenu"), g => g.SetActive(false));
@@ -63,7 +63,7 @@ public static partial class Host
         win.multiplyCoinsText = Label(win, "MultiplyCoins", "app_game_over_multiply_coins", 1);
         win.doubleCoins = ButtonTo(win, "DoubleCoins", win.WatchToDoubleCoins).gameObject;
         win.emptyStar = sprite;
-        win.filledStar = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+        win.filledStar = Blank();
         win.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(win, "Star" + i)).ToArray();
         win.walletController = With(Wallet(win), w => w.startsHidden = true);
         win.bestLabel = Ui<TextMeshProUGUI>(win, "Best");

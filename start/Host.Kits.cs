@@ -18,13 +18,11 @@ public static partial class Host
 
     static StarsProgress KitStars(Component parent) => With(Ui<StarsProgress>(parent, "Stars"), s =>
     {
-        if (filledStar == null) { filledStar = KitSprite("star_filled"); emptyStar = KitSprite("star_empty"); }
+        if (filledStar == null) { filledStar = Blank("star_filled", 2); emptyStar = Blank("star_empty", 2); }
         s.stars = Enumerable.Range(0, 5).Select(i => Ui<Image>(s, "Star" + i)).ToArray();
         s.filledSprite = filledStar;
         s.emptySprite = emptyStar;
     });
-
-    static Sprite KitSprite(string name) => With(Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), Vector2.one * 0.5f), s => s.name = name);
 
     static IEnumerable<GameObject> KitsManagers()
     {
@@ -147,8 +145,8 @@ public static partial class Host
         canvas.priceLabel = KitTxt((canvas.priceContainer = Go(canvas, "Price")).transform, "Label");
 
         var slider = canvas.musicSlider = Ui<MusicPreviewSlider>(canvas, "Preview");
-        slider.playSprite = KitSprite("play");
-        slider.stopSprite = KitSprite("stop");
+        slider.playSprite = Blank("play", 2);
+        slider.stopSprite = Blank("stop", 2);
         slider.previewButton = OnEvent(Ui<Button>(slider, "PlayButton"), slider, "TogglePlay");
         slider.previewButton.image = slider.previewButton.gameObject.AddComponent<Image>();
         slider.slider = OnEvent(Ui<Slider>(slider, "Slider"), slider, "OnSliderDrag", "onValueChanged");

@@ -24,10 +24,9 @@ public static partial class Host
         var track = Ui<LBTrack>(builder.trackContainer, "Track");
         track.padsContainer = Go(track, "Pads").transform;
         track.beatSeparatorPrefab = Prefab("BeatSeparator", typeof(SpriteRenderer));
-        Sprite PadSprite(string name) => With(Sprite.Create(new Texture2D(20, 20), new Rect(0, 0, 20, 20), Vector2.one * 0.5f), s => s.name = name);
         var pad = Prefab("LBPad", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<LBPad>();
-        pad.GetComponent<SpriteRenderer>().sprite = pad.emptySprite = PadSprite("empty");
-        pad.blueSprite = PadSprite("blue"); pad.greenSprite = PadSprite("green"); pad.orangeSprite = PadSprite("orange"); pad.pinkSprite = PadSprite("pink");
+        pad.GetComponent<SpriteRenderer>().sprite = pad.emptySprite = Blank("empty", 20);
+        pad.blueSprite = Blank("blue", 20); pad.greenSprite = Blank("green", 20); pad.orangeSprite = Blank("orange", 20); pad.pinkSprite = Blank("pink", 20);
         pad.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
         Set(pad, "blinkSprite", With(Ui<SpriteRenderer>(pad, "Blink"), b => b.enabled = false));
         track.emptyPadPrefab = pad.gameObject;

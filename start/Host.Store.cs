@@ -13,7 +13,7 @@ public static partial class Host
     public static readonly string[] SubscriptionIds = { "subscription_week", "subscription_month", "subscription_year" };
 
     static Sprite storeSprite;
-    static Sprite StoreSprite => storeSprite ??= Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one * 0.5f);
+    static Sprite StoreSprite => storeSprite ??= Blank();
 
     static IEnumerable<GameObject> StoreManagers()
     {
