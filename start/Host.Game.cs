@@ -92,8 +92,7 @@ public static partial class Host
         canvas.itemsToAnimate = new RectTransform[0];
         canvas.sheet = Ui<RectTransform>(canvas, "Sheet");
         canvas.windowContainer = Ui<RectTransform>(canvas, "Window");
-        var inventory = canvas.inventory = Inventory<PowerUpsInventory>(canvas.windowContainer, "Inventory", InventoryItem<PowerUpsInventoryItemActive>("ActiveItem"));
-        inventory.passivePrefab = With(InventoryItem<PowerUpsInventoryItemPassive>("PassiveItem"), p => p.progress = Ui<Image>(p, "Progress")).gameObject;
+        var inventory = canvas.inventory = OwnedPowerUps(canvas.windowContainer);
         var controller = canvas.gameObject.AddComponent<PrepareForLevelController>();
         controller.inventory = inventory.gameObject;
         ButtonTo(canvas.sheet, "Play", controller.StartLevel);

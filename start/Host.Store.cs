@@ -96,8 +96,7 @@ public static partial class Host
         store.coinsContainer = Container("Coins", 865, Section.CoinsPackages);
         store.finishContainer = Container("Finish", 150);
 
-        store.inventory = Inventory<PowerUpsInventory>(store, "Inventory", InventoryItem<PowerUpsInventoryItemActive>("InventoryActive"));
-        store.inventory.passivePrefab = With(InventoryItem<PowerUpsInventoryItemPassive>("InventoryPassive"), p => p.progress = Ui<Image>(p, "Progress")).gameObject;
+        store.inventory = OwnedPowerUps(store);
         With(Wallet(store), w => w.showStoreOnClick = false);
         return canvas.gameObject;
     }
@@ -142,6 +141,14 @@ public static partial class Host
         scroll.gameObject.AddComponent<ScrollRectResizeable>();
         scroll.viewport = Ui<RectTransform>(scroll, "Viewport");
         scroll.content = Ui<RectTransform>(scroll.viewport, "Content");
+        return inventory;
+    }
+
+    /// <summary>The owned power-ups strip of the store and the prepare-for-level sheet: counts of the active ones, time left of the passive ones.</summary>
+    static PowerUpsInventory OwnedPowerUps(Component parent)
+    {
+        var inventory = Inventory<PowerUpsInventory>(parent, "Inventory", InventoryItem<PowerUpsInventoryItemActive>("InventoryActive"));
+        inventory.passivePrefab = With(InventoryItem<PowerUpsInventoryItemPassive>("InventoryPassive"), p => p.progress = Ui<Image>(p, "Progress")).gameObject;
         return inventory;
     }
 
