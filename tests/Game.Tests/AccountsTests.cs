@@ -165,10 +165,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
 
         // The next start: the SDK finds its token, and the game's session goes on without a new exchange.
         UserPreferences.Save();
-        Player.Reset();
-        Host.Configure(DataRoot);
-        ((System.Collections.IList)typeof(SceneNavigation).GetField("scenes", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null)).Clear();
-        CanvasNavigation.Reset();
+        NewLaunch();
         ClearRequests();
         Ready();
         Assert.True(LoginManager.Instance.IsLoggedInWithFacebook);

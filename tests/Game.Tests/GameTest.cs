@@ -17,12 +17,16 @@ public abstract class GameTest : IDisposable
 {
     protected readonly string DataRoot = Directory.CreateTempSubdirectory("game-test").FullName;
 
-    protected GameTest()
+    protected GameTest() => NewLaunch();
+
+    /// <summary>An empty player on the test's data folder, as a launch of the app finds it; called again in a test,
+    /// a relaunch that finds what the last one saved.</summary>
+    protected void NewLaunch()
     {
         Player.Reset();
         Player.SystemLanguage = UnityEngine.SystemLanguage.English;
         Host.Configure(DataRoot);
-        // The game's static stacks outlive the objects: each test starts with empty scene and canvas stacks.
+        // The game's static stacks outlive the objects: each launch starts with empty scene and canvas stacks.
         ((System.Collections.IList)typeof(SceneNavigation).GetField("scenes", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         CanvasNavigation.Reset();
         // So do the flags one screen leaves for the next.

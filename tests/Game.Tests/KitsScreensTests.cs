@@ -35,8 +35,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Find<AnimatedButton>("Subscription").gameObject.activeSelf);
         MainMenuController.StatsTimestamp = 1;
         UserPreferences.Save();
-        Player.Reset();
-        Host.Configure(DataRoot);
+        NewLaunch();
         StartApp();
         Assert.True(Player.RunUntil(() => NewKitsBadge.Instance?.transform.localScale == Vector3.one, 10), "the badge did not show");
         Assert.True(KitsManager.Instance.HasNewKits);

@@ -85,8 +85,7 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
         // The cache as it was before kit 2 came out: after a restart kit 2 is new.
         Persistor.Persist("kits_manager_data", new CachedKits { kits = KitsManager.Instance.Kits.Where(k => k.Id != 2).ToArray(), timestamp = 1 });
         UserPreferences.Save();
-        Player.Reset();
-        Host.Configure(DataRoot);
+        NewLaunch();
         StartApp();
         Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20));
         Assert.True(KitsManager.Instance.HasNewKits);

@@ -29,8 +29,7 @@ public class StartTests : GameTest, IClassFixture<ServerFixture>
         // A restart reads the saved preferences and does not migrate again.
         UserPreferences.Save();
         PlayerPrefs.SetInt("coins", 999);
-        Player.Reset();
-        Host.Configure(DataRoot);
+        NewLaunch();
         StartApp();
 
         Assert.Equal(120, WalletManager.Instance.Coins);
@@ -44,8 +43,7 @@ public class StartTests : GameTest, IClassFixture<ServerFixture>
         new GameObject("UserPreferencesTest").AddComponent<UserPreferencesTest>();
         Player.SendFocus(false); // the app goes to the background: preferences are saved
 
-        Player.Reset();
-        Host.Configure(DataRoot);
+        NewLaunch();
         StartApp();
 
         Assert.True(UserPreferences.GetBool("is_alive"));
