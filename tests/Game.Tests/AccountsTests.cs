@@ -41,8 +41,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
     // The start up to the menu, with the loading screen gone; errors of the bare menu are left out.
     void Ready()
     {
-        StartApp();
-        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && UnityEngine.Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20), "the menu was not ready");
+        StartReady();
         errors = Player.Exceptions.Count;
     }
 

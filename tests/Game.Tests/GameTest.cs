@@ -46,6 +46,13 @@ public abstract class GameTest : IDisposable
         Assert.True(Player.RunUntil(() => Active == "Main", 30), "Main was not reached");
     }
 
+    /// <summary>Starts the app until the catalogue is fetched and the loading canvas is gone.</summary>
+    protected static void StartReady()
+    {
+        StartApp();
+        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && UnityEngine.Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20), "the menu was not ready");
+    }
+
     /// <summary>Starts the app and lets the loading canvas finish and present the menu.</summary>
     protected static void StartAtMenu()
     {

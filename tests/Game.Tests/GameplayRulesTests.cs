@@ -20,12 +20,10 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
     /// <summary>From the start to the menu with the kit downloaded and current, the loading screen gone.</summary>
     internal static Kit InMain(int kitId = 1)
     {
-        StartApp();
-        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 20), "the catalogue was not fetched");
+        StartReady();
         var kit = KitsManager.Instance.Kits.First(k => k.Id == kitId);
         ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
         MainManager.Instance.CurrentKit = kit;
-        Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 5));
         lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
         return kit;
     }

@@ -14,8 +14,7 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
     // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button and the sheet's play button, as the player goes.
     Kit Enter(int coins, string hostMap = null)
     {
-        StartApp();
-        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20));
+        StartReady();
         AccountsTests.SignIn("test.user@example.com", "YOUR_PASSWORD");
         Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 10));
         ServerFixture.Run(KitsManager.Instance.DownloadKit(KitsManager.Instance.Kits.First(k => k.Id == 1)));

@@ -27,8 +27,7 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void SeasonRankingPagesShowsThePlayersPlaceCountsDownRetriesAndLeadsToTheRewards()
     {
-        StartApp();
-        Assert.True(Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen && UnityEngine.Object.FindObjectsOfType<LoadSceneCanvas>().Length == 0, 20));
+        StartReady();
         int errors = Player.Exceptions.Count;
         AccountsTests.SignIn("caio@example.com", "password");
         SeasonRankingData current = null;
