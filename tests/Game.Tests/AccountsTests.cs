@@ -14,7 +14,6 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
     const string Email = "test.user@example.com", Password = "YOUR_PASSWORD";
     readonly ServerFixture server;
     readonly List<string> requests = new List<string>();
-    int errors;
 
     public AccountsTests(ServerFixture server)
     {
@@ -38,15 +37,6 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
 
     void ClearRequests() { lock (requests) requests.Clear(); }
 
-    // The start up to the menu, with the loading screen gone; errors of the bare menu are left out.
-    void Ready()
-    {
-        StartReady();
-        errors = Player.Exceptions.Count;
-    }
-
-    void NoNewErrors() => Assert.True(errors == Player.Exceptions.Count, string.Join("\n", Player.Exceptions.Skip(errors)));
-
     internal static void SignIn(string email, string password)
     {
         LoginCanvas.Instance.Present();
@@ -66,7 +56,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         APIBase.UserToken = token;
         ServerFixture.Run(API.PostClientData(new ClientData { coins = 777, gems = 5, activePowerUps = new ClientDataPowerUpActive[0] }, () => { }));
         APIBase.UserToken = null;
-        Ready();
+        StartReady();
 
         LoginCanvas.Instance.Present();
         var form = LoginController.Instance;
@@ -100,7 +90,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("Test User", LoginManager.Instance.UserData.name);
         Assert.Equal(Email, Persistor.Restore<UserData>("user_data").email);
         Assert.True(Requested("/api/v3/fetch?") && Requested("timestamp=0"), "the kits were not fetched again in full");
-        NoNewErrors();
+        NoNewExceptions();
     }
 
     [Fact]
@@ -110,7 +100,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         string path = Path.Combine(DataRoot, "me.png");
         File.WriteAllBytes(path, picture.EncodeToPNG());
         Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", path);
-        Ready();
+        StartReady();
 
         LoginCanvas.Instance.Present();
         LoginController.Instance.registerButton.Click();
@@ -144,14 +134,14 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => TopTitle == "app_reset_pass_email_sent".Text(), 10), "not sent");
         TopAlert.OnButtonClose();
         Assert.False(reset.IsPresented);
-        NoNewErrors();
+        NoNewExceptions();
     }
 
     [Fact]
     public void FacebookSignInExchangesTheTokenAndResumesAtTheNextStart()
     {
         Environment.SetEnvironmentVariable("FB_STANDIN_TOKEN", "fb-player-token");
-        Ready();
+        StartReady();
         LoginCanvas.Instance.Present();
         LoginController.Instance.facebookButton.Click();
         Assert.True(Player.RunUntil(() => LoginManager.Instance.IsLoggedInWithFacebook && !LoginCanvas.Instance.IsPresented, 10), "not signed in with Facebook");
@@ -160,25 +150,25 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 5));
         string name = LoginManager.Instance.UserData.name, id = LoginManager.Instance.UserId;
         Assert.StartsWith("Facebook Player", name);
-        NoNewErrors();
+        NoNewExceptions();
 
         // The next start: the SDK finds its token, and the game's session goes on without a new exchange.
         UserPreferences.Save();
         NewLaunch();
         ClearRequests();
-        Ready();
+        StartReady();
         Assert.True(LoginManager.Instance.IsLoggedInWithFacebook);
         Assert.True(Player.RunUntil(() => FB.StandInCalls.Contains("refresh") && Requested("/api/accounts/me?access_token") && Requested("/api/v3/fetch"), 10), "the session was not resumed");
         Assert.False(Requested("/auth/facebook-token"));
         Assert.Equal(id, LoginManager.Instance.UserId);
         Assert.Equal(name, LoginManager.Instance.UserData.name);
-        NoNewErrors();
+        NoNewExceptions();
     }
 
     [Fact]
     public void LogoutSavesTheBackupFirstThenClearsTheAccount()
     {
-        Ready();
+        StartReady();
         SignIn(Email, Password);
         Assert.True(Player.RunUntil(() => Requested("/api/accounts/me/client-data"), 10));
         Player.Run(1);
@@ -202,7 +192,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         APIBase.UserToken = token;
         ServerFixture.Run(API.GetClientData(d => saved = d));
         Assert.Equal(321, saved.coins);
-        NoNewErrors();
+        NoNewExceptions();
     }
 
     [Fact]
@@ -211,7 +201,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         string path = Path.Combine(DataRoot, "pick.png");
         File.WriteAllBytes(path, new Texture2D(300, 200).EncodeToPNG());
         Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", path);
-        Ready();
+        StartReady();
         SettingsCanvas.Instance.Present();
         var panel = SettingsCanvas.Instance.GetComponentInChildren<SettingsLoginController>();
         var info = SettingsLoginInfo.Instance;
@@ -242,7 +232,7 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         LoginManager.Instance.Logout();
         Assert.True(panel.loggedOutContainer.activeSelf);
         Assert.Equal("...", info.userNameLabel.text);
-        NoNewErrors();
+        NoNewExceptions();
     }
 }
 

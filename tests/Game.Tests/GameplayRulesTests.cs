@@ -24,7 +24,6 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         var kit = KitsManager.Instance.Kits.First(k => k.Id == kitId);
         ServerFixture.Run(KitsManager.Instance.DownloadKit(kit));
         MainManager.Instance.CurrentKit = kit;
-        lock (Player.Exceptions) Player.Exceptions.Clear(); // the start's bare menu is not this job's
         return kit;
     }
 

@@ -19,7 +19,6 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => LoginManager.Instance.UserData != null, 10));
         ServerFixture.Run(KitsManager.Instance.DownloadKit(KitsManager.Instance.Kits.First(k => k.Id == 1)));
         WalletManager.Instance.Coins = coins;
-        lock (Player.Exceptions) Player.Exceptions.Clear(); // the bare menu's own errors are not this job's
         Tap(MainMenuCanvas.Instance, "Play");
         Player.Run(1);
         KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>().First(c => c.kit.Id == 1).GetComponent<AnimatedButton>().Click();

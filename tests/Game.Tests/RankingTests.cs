@@ -28,7 +28,6 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
     public void SeasonRankingPagesShowsThePlayersPlaceCountsDownRetriesAndLeadsToTheRewards()
     {
         StartReady();
-        int errors = Player.Exceptions.Count;
         AccountsTests.SignIn("caio@example.com", "password");
         SeasonRankingData current = null;
         ServerFixture.Run(API.GetSeasonRanking(0, d => current = d));
@@ -66,7 +65,7 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
         rank.retryButton.Click();
         Assert.True(Player.RunUntil(() => Rows(rank, r => r.nameLabel).Length > 0, 10), "the retry did not load the ranking");
         Assert.Equal(Vector3.zero, rank.retryButton.transform.localScale);
-        Assert.Equal(errors, Player.Exceptions.Count);
+        NoNewExceptions();
 
         season.ShowRewards();
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "SeasonRewards", 5));
@@ -76,6 +75,6 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
             rewards.seasonDurationLabel.GetComponent<TextMeshProUGUI>().text);
         rewards.PopScene();
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
-        Assert.Equal(errors, Player.Exceptions.Count);
+        NoNewExceptions();
     }
 }
