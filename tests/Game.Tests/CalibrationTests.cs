@@ -12,8 +12,6 @@ using Object = UnityEngine.Object;
 public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
 {
     static LevelController Level => LevelController.Instance;
-    static void Tap(string name, Component within = null) =>
-        (within != null ? within.GetComponentsInChildren<AnimatedButton>() : Object.FindObjectsOfType<AnimatedButton>()).First(b => b.name == name).Click();
     static IEnumerable<string> Feedback => FeedbackManager.Instance.textPool.GetActives<PrecisionText>().Select(t => t.precisionText.text);
 
     [Fact]
@@ -41,10 +39,10 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Assert.Null(PowerUpsManager.Instance.LeftPowerUp);
         item.GetComponent<AnimatedButton>().Click();
         Assert.Same(super, PowerUpsManager.Instance.LeftPowerUp);
-        Tap("Done", manage);
+        Tap(manage, "Done");
         Player.Run(1);
 
-        Tap("Play", PrepareForLevelCanvas.Instance);
+        Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.NotNull(Object.FindObjectOfType<TilesTransitionController>());
         Assert.True(Player.RunUntil(() => Level != null && !Level.IsInputLocked, 10), "the level did not start");
         Assert.False(Level.IsCalibrating);
@@ -72,7 +70,7 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         var kit = GameplayRulesTests.InMain();
         PrepareForLevelCanvas.Instance.Present();
         Player.Run(1);
-        Tap("Play", PrepareForLevelCanvas.Instance);
+        Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.True(Player.RunUntil(() => Active == "Calibration", 2), "Calibration was not shown");
         Assert.Null(kit.AssetBundle);
 

@@ -60,10 +60,19 @@ public abstract class GameTest : IDisposable
         Player.Run(2);
     }
 
-    /// <summary>Taps the component's own button, or its child button of that name, as the player would.</summary>
-    protected static void Tap(Component c, string name = null)
+    /// <summary>Taps the component's own button, or its child button of that name or label, as the player would.</summary>
+    protected static void Tap(Component c, string name = null) =>
+        Tap(name == null ? c.GetComponent<AnimatedButton>() : Named(c.GetComponentsInChildren<AnimatedButton>(), name));
+
+    /// <summary>Taps the button of that name or label on the screen, as the player would.</summary>
+    protected static void Tap(string name) => Tap(Named(UnityEngine.Object.FindObjectsOfType<AnimatedButton>(), name));
+
+    static AnimatedButton Named(AnimatedButton[] buttons, string name) =>
+        buttons.First(b => b.name == name || b.GetComponentInChildren<TMPro.TextMeshProUGUI>()?.text == name);
+
+    static void Tap(AnimatedButton button)
     {
-        (name == null ? c.GetComponent<AnimatedButton>() : c.GetComponentsInChildren<AnimatedButton>().First(b => b.name == name)).Click();
+        button.Click();
         Player.Tick();
     }
 

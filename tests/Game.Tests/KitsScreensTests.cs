@@ -18,7 +18,6 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 
     static T Find<T>(string name) where T : Component => Object.FindObjectsOfType<T>().First(x => x.name == name);
     static string Text(string name) => Find<TextMeshProUGUI>(name).text;
-    static void Click(string name) => Find<AnimatedButton>(name).Click();
 
     [Fact]
     public void MainMenuShowsTheSeasonAndTheNewKitsBadgeAndPlayOpensTheKitList()
@@ -44,13 +43,13 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         foreach (var (button, canvas) in new (string, System.Func<CanvasToggler>)[] { ("Settings", () => SettingsCanvas.Instance),
             ("Subscription", () => SubscriptionCanvas.Instance), ("SeasonRanking", () => SeasonRankCanvas.Instance) })
         {
-            Click(button);
+            Tap(button);
             Assert.True(canvas().IsVisible && canvas().IsPresented, button);
             canvas().Dismiss();
             Player.Run(1);
         }
 
-        Click("Play");
+        Tap("Play");
         Player.Run(1);
         Assert.False(KitsManager.Instance.HasNewKits);
         Assert.Equal(Vector3.zero, NewKitsBadge.Instance.transform.localScale);
@@ -62,7 +61,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
 
     static void OpenList()
     {
-        Click("Play");
+        Tap("Play");
         Assert.True(Player.RunUntil(() => Object.FindObjectsOfType<KitCategoryButton>().Length == 5, 10), "the category bar was not built");
         Player.Run(1);
     }
@@ -129,7 +128,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         OpenList();
         var query = Find<InputField>("Query");
         var noResults = Object.FindObjectOfType<SearchCardsNoResults>();
-        Click("SearchButton");
+        Tap("SearchButton");
         Player.Run(0.5f);
         Assert.True(Object.FindObjectsOfType<KitCategoryButton>().All(b => b.transform.localScale == Vector3.zero));
 
@@ -144,7 +143,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(Vector3.one, noResults.image.transform.localScale);
         Assert.Equal(Vector3.zero, KitCategoryNoResults.Instance.transform.localScale);
 
-        Click("Cancel");
+        Tap("Cancel");
         Player.Run(0.5f);
         Assert.Equal("", query.text);
         Assert.Equal(Vector3.zero, noResults.image.transform.localScale);
@@ -205,7 +204,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal("NORMAL", label.text);
         var neon = KitsManager.Instance.Kits.First(k => k.Id == 1);
 
-        Click("Difficulty");
+        Tap("Difficulty");
         Player.Run(0.5f);
         var alert = Object.FindObjectOfType<AlertDifficultySelection>();
         var group = alert.GetComponentInChildren<DifficultyToggleGroup>();
@@ -222,7 +221,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(alert == null);
 
         // The sheet opens on the current difficulty; picking one and closing it keeps it.
-        Click("DifficultySheetButton");
+        Tap("DifficultySheetButton");
         var sheet = SelectDifficultySheet.Instance;
         var sheetGroup = sheet.GetComponentInChildren<DifficultyToggleGroup>();
         Player.Tick();

@@ -34,9 +34,6 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         NoNewExceptions();
     }
 
-    static void Tap(string label) => Object.FindObjectsOfType<AnimatedButton>()
-        .First(b => b.name == label || b.GetComponentInChildren<TMPro.TextMeshProUGUI>()?.text == label).Click();
-
     [Fact]
     public void MenuActionsTheBackButtonAndTheFadeChangeScenes()
     {

@@ -15,14 +15,6 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 
     static string[] Labels(Component root) => root.GetComponentsInChildren<TextMeshProUGUI>().Select(l => l.text).ToArray();
 
-    /// <summary>Taps the button that shows this label (or has this name), as the player would.</summary>
-    static new void Tap(Component root, string label)
-    {
-        root.GetComponentsInChildren<AnimatedButton>().First(b => b.name == label ||
-            b.GetComponentInChildren<TextMeshProUGUI>()?.text == label).Click();
-        Player.Tick();
-    }
-
     static void TapOutside(Alert alert)
     {
         alert.background.GetComponent<EventTrigger>().OnPointerDown(new PointerEventData(null));
