@@ -27,16 +27,13 @@ public class ApiTests : GameTest, IClassFixture<ServerFixture>
         Player.Tick();
         Assert.Equal("PAUSED", panel.pauseLabel.text);
 
-        string hosts = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
-        try
+        ServerFixture.OutOfReach(() =>
         {
-            Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
             panel.Ping();
             Assert.True(Player.RunUntil(() => panel.logLabel.text == "PING RESULT = False", 10));
             ServerFixture.Run(API.SendScore(1, 100, 0.5f, (int)GameDifficulty.Normal, new PerformanceData()));
             Player.Tick();
             Assert.Equal("QUEUE SIZE = 1", panel.queueCountLabel.text);
-        }
-        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
+        });
     }
 }

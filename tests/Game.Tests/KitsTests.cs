@@ -38,14 +38,11 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
         EmailLoginResult login = null;
         ServerFixture.Run(API.LoginWithEmail("test.user@example.com", "YOUR_PASSWORD", r => login = r));
         APIBase.UserToken = login.id;
-        string hosts = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
 
-        Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
-        ServerFixture.Run(API.SendScore(4, 2999, 0.9f, (int)GameDifficulty.Normal, new PerformanceData()));
+        ServerFixture.OutOfReach(() => ServerFixture.Run(API.SendScore(4, 2999, 0.9f, (int)GameDifficulty.Normal, new PerformanceData())));
         Assert.Single(APIRequestsController.Instance.Requests);
 
         APIRequestsController.Instance.isPaused = true;
-        Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts);
         Player.Run(11);
         Assert.Single(APIRequestsController.Instance.Requests);
 
@@ -104,9 +101,7 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
 
         SceneNavigation.Pop();
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
-        string hosts = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
-        Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
-        try
+        ServerFixture.OutOfReach(() =>
         {
             MainManager.Instance.CurrentKit = KitOf(4);
             MainManager.Instance.GetKitAndLoadLevel("Level");
@@ -114,7 +109,6 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
             Assert.Equal("Download failed", ((AlertMessage)AlertManager.Instance.OpenedAlerts[0]).titleLabel.text);
             Assert.Single(AlertManager.Instance.OpenedAlerts);
             Assert.Equal("Main", SceneManager.GetActiveScene().name);
-        }
-        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
+        });
     }
 }

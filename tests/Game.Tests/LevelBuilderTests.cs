@@ -258,13 +258,12 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         var made = Filled;
 
         // With the S3 host out of reach the upload fails and says so.
-        string map = System.Environment.GetEnvironmentVariable("GAME_HOST_MAP");
-        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map + ",example-bucket.s3.amazonaws.com=127.0.0.1:9");
-        Click("Settings");
-        Click("Export");
-        bool ended = Player.RunUntil(() => !Loading, 10);
-        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", map);
-        Assert.True(ended, "the failed upload did not end");
+        ServerFixture.OutOfReach(() =>
+        {
+            Click("Settings");
+            Click("Export");
+            Assert.True(Player.RunUntil(() => !Loading, 10), "the failed upload did not end");
+        }, "example-bucket.s3.amazonaws.com");
         var failed = (AlertMessage)AlertManager.Instance.OpenedAlerts.Last();
         Assert.Equal("Erro ao enviar", failed.titleLabel.text);
         failed.OnButtonClose();

@@ -11,8 +11,8 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
 {
     static string TopTitle => AccountsTests.TopTitle;
 
-    // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button and the sheet's play button, as the player goes.
-    Kit Enter(int coins, string hostMap = null)
+    // Signed in with the coins, kit 1 downloaded; then its preview's multiplayer button, as the player goes, up to the sheet.
+    Kit ToTheSheet(int coins)
     {
         StartReady();
         AccountsTests.SignIn("test.user@example.com", "YOUR_PASSWORD");
@@ -25,16 +25,21 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => MusicPreviewCanvas.Instance?.IsVisible == true, 10), "the preview did not open");
         Tap(MusicPreviewCanvas.Instance, "Multiplayer");
         Player.Run(1);
-        if (hostMap != null) Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap);
+        return MainManager.Instance.CurrentKit;
+    }
+
+    // The sheet's play button, which starts the matchmaking under its overlay.
+    static void Play()
+    {
         Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.NotNull(MPTransitionController.Instance);
-        return MainManager.Instance.CurrentKit;
     }
 
     [Fact]
     public void AMatchIsFoundPlayedRankedOnThePodiumAndPaid()
     {
-        var kit = Enter(100);
+        var kit = ToTheSheet(100);
+        Play();
         var overlay = MPTransitionController.Instance;
         Assert.True(Player.RunUntil(() => Active == "Game" && LevelController.Instance != null && !LevelController.Instance.IsInputLocked, 30), "the round did not start");
         var match = MultiplayerManager.Instance.matchData.matches;
@@ -93,13 +98,12 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void NoMatchFoundEndsWithItsMessage()
     {
-        var hostMap = Environment.GetEnvironmentVariable("GAME_HOST_MAP");
-        try
+        ToTheSheet(100);
+        ServerFixture.OutOfReach(() =>
         {
-            Enter(100, RankingTests.DeadHostMap());
+            Play();
             Assert.True(Player.RunUntil(() => TopTitle == "mp_no_match_title".Text(), 15), "no message");
-        }
-        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", hostMap); }
+        });
         AccountsTests.TopAlert.OnButtonClose();
         Player.Run(2);
         Assert.True(MPTransitionController.Instance == null, "the overlay stayed");

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using GameServerStandIn;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,17 +9,6 @@ using Xunit;
 /// <summary>The season ranking canvas (pages, the player's place, the countdown, retry) and the season rewards scene.</summary>
 public class RankingTests : GameTest, IClassFixture<ServerFixture>
 {
-    readonly ServerFixture server;
-
-    public RankingTests(ServerFixture server) => this.server = server;
-
-    /// <summary>A host map to a server that has stopped: every request fails.</summary>
-    internal static string DeadHostMap()
-    {
-        using var gone = GameServer.Start();
-        return gone.HostMap;
-    }
-
     static string[] Rows(RankController rank, Func<RankRow, TextMeshProUGUI> label) =>
         rank.rowsContainer.GetComponentsInChildren<RankRow>().Select(r => label(r).text).ToArray();
 
@@ -57,11 +45,12 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(season.nextButton.Interactable);
 
         // A failed request offers the retry button, which loads the page again.
-        Environment.SetEnvironmentVariable("GAME_HOST_MAP", DeadHostMap());
-        rank.Refresh();
-        Assert.True(Player.RunUntil(() => rank.retryButton.transform.localScale == Vector3.one, 10), "no retry offered");
-        Assert.Empty(Rows(rank, r => r.nameLabel));
-        Environment.SetEnvironmentVariable("GAME_HOST_MAP", server.Server.HostMap);
+        ServerFixture.OutOfReach(() =>
+        {
+            rank.Refresh();
+            Assert.True(Player.RunUntil(() => rank.retryButton.transform.localScale == Vector3.one, 10), "no retry offered");
+            Assert.Empty(Rows(rank, r => r.nameLabel));
+        });
         rank.retryButton.Click();
         Assert.True(Player.RunUntil(() => Rows(rank, r => r.nameLabel).Length > 0, 10), "the retry did not load the ranking");
         Assert.Equal(Vector3.zero, rank.retryButton.transform.localScale);

@@ -17,6 +17,17 @@ public sealed class ServerFixture : IDisposable
         Server.Dispose();
     }
 
+    /// <summary>Runs the step with every host, or the one named, pointed at a server that has stopped (every request to it
+    /// fails), then points them back.</summary>
+    public static void OutOfReach(Action step, string host = "*")
+    {
+        string map = Environment.GetEnvironmentVariable("GAME_HOST_MAP"), gone;
+        using (var stopped = GameServer.Start()) gone = stopped.Address;
+        Environment.SetEnvironmentVariable("GAME_HOST_MAP", host == "*" ? "*=" + gone : map + "," + host + "=" + gone);
+        try { step(); }
+        finally { Environment.SetEnvironmentVariable("GAME_HOST_MAP", map); }
+    }
+
     /// <summary>Runs a coroutine of the game on a behaviour of its own until it ends.</summary>
     public static void Run(IEnumerator routine, float timeout = 20)
     {

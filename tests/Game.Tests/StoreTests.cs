@@ -204,9 +204,7 @@ public class StorePricingTests : GameTest, IClassFixture<ServerFixture>
     [Fact]
     public void PowerUpsAreNotForSaleUntilTheStoreOpensWithThePricingLoaded()
     {
-        string hosts = System.Environment.GetEnvironmentVariable("GAME_HOST_MAP");
-        System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", "*=127.0.0.1:9");
-        try { StartApp(); } finally { System.Environment.SetEnvironmentVariable("GAME_HOST_MAP", hosts); }
+        ServerFixture.OutOfReach(StartApp);
         var updating = typeof(StoreManager).GetField("isUpdatingPricing", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         Assert.True(Player.RunUntil(() => !(bool)updating.GetValue(StoreManager.Instance), 20), "the first pricing request did not end");
         Assert.Null(StoreManager.Instance.PricingData);
