@@ -165,7 +165,6 @@ namespace UnityEngine.StandIn
             if (obj is GameObject g)
             {
                 if (g.activeInHierarchy) GameObject.Deactivate(g);
-                foreach (Transform child in g.transform.children.ToArray()) DestroyGameObject(child.go);
                 DestroyGameObject(g);
             }
             else if (obj is Transform t) DestroyNow(t.go);
