@@ -14,12 +14,12 @@ namespace UnityEngine
         internal int sceneHandle;
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, false, true) { }
-        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0, true)
+        public GameObject(string name) : this(name, false) { }
+        public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
             foreach (Type t in components) if (t != typeof(RectTransform) && t != typeof(Transform)) AddComponent(t);
         }
-        internal GameObject(string name, bool rect, bool register)
+        internal GameObject(string name, bool rect)
         {
             objName = name;
             sceneHandle = Scenes.Active.handle;

@@ -114,7 +114,7 @@ namespace UnityEngine
         // Creates the GameObject tree with empty components; no messages yet.
         static GameObject Build(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject g = new GameObject(src.objName, src.transform is RectTransform, false);
+            GameObject g = new GameObject(src.objName, src.transform is RectTransform);
             g.activeSelfField = src.activeSelfField; g.tagField = src.tagField;
             map[src] = g; map[src.transform] = g.transform;
             foreach (Component c in src.components)
