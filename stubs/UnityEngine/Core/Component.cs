@@ -104,8 +104,6 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Has(Object target, string name) => Find(target.GetType(), name, 0) != null;
-
         internal static void Send(Object target, string name, params object[] args)
         {
             MethodInfo m = Find(target.GetType(), name, args.Length);
