@@ -34,8 +34,7 @@ namespace UnityEngine
             Object made = null;
             if (so && !type.IsAbstract)
             {
-                var create = typeof(ScriptableObject).GetMethods().First(m => m.Name == "CreateInstance" && m.IsGenericMethodDefinition && m.GetParameters().Length == 0);
-                made = (Object)create.MakeGenericMethod(type).Invoke(null, null);
+                made = ScriptableObject.CreateInstance(type);
                 JsonUtility.FromJsonOverwrite(File.ReadAllText(file), made);
             }
             else if (type.IsAssignableFrom(typeof(TextAsset))) made = new TextAsset(File.ReadAllBytes(file));
