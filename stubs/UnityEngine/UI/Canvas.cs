@@ -120,7 +120,7 @@ namespace UnityEngine.UI
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var canvas = Canvas;
-            if (canvas == null || !canvas.enabled || !UIUtil.Active(canvas.gameObject)) return;
+            if (canvas == null || !canvas.enabled || !canvas.gameObject.activeInHierarchy) return;
             canvas.rootCanvas.UpdateRoot();
             var gs = canvas.GetComponentsInChildren<Graphic>();
             int order = canvas.effectiveSortingOrder;
@@ -142,12 +142,7 @@ namespace UnityEngine.UI
     // a root screen-space canvas maps its local space to screen pixels around the screen centre by scaleFactor.
     internal static class UIUtil
     {
-        public static bool Active(GameObject go)
-        {
-            for (var t = go.transform; t != null; t = t.parent) if (!t.gameObject.activeSelf) return false;
-            return true;
-        }
-        public static bool On(Component c) => c != null && (!(c is Behaviour b) || b.enabled) && Active(c.gameObject);
+        public static bool On(Component c) => c != null && (!(c is Behaviour b) || b.enabled) && c.gameObject.activeInHierarchy;
         public static bool Same(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool Same(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool Same(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;

@@ -95,7 +95,7 @@ namespace UnityEngine.EventSystems
         static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler
         {
             var r = new List<T>();
-            if (go == null || !UIUtil.Active(go)) return r;
+            if (go == null || !go.activeInHierarchy) return r;
             foreach (var c in go.GetComponents<Component>())
                 if (c is T h && (!(c is Behaviour b) || b.enabled)) r.Add(h);
             return r;
