@@ -190,24 +190,16 @@ namespace UnityEngine.UI
             var r = rt.rect;
             return p.x >= r.x && p.x <= r.x + r.width && p.y >= r.y && p.y <= r.y + r.height;
         }
-        public static bool BlocksRaycasts(Transform t)
+        public static bool BlocksRaycasts(Transform t) => GroupsAllow(t, g => g.blocksRaycasts);
+        public static bool GroupsAllowInteraction(Transform t) => GroupsAllow(t, g => g.interactable);
+        // Whether every enabled CanvasGroup from t up to the first that ignores its parents allows it.
+        static bool GroupsAllow(Transform t, Func<CanvasGroup, bool> allows)
         {
             for (; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
                 if (g == null || !g.enabled) continue;
-                if (!g.blocksRaycasts) return false;
-                if (g.ignoreParentGroups) break;
-            }
-            return true;
-        }
-        public static bool GroupsAllowInteraction(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.interactable) return false;
+                if (!allows(g)) return false;
                 if (g.ignoreParentGroups) break;
             }
             return true;
