@@ -40,10 +40,7 @@ namespace UnityEngine
         public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = value > 0 ? value : 1; UpdateRoot(); } }
 
-        internal Canvas parentCanvas
-        {
-            get { for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) return c; } return null; }
-        }
+        internal Canvas parentCanvas => transform.parent?.GetComponentInParent<Canvas>(true);
         public bool isRootCanvas => parentCanvas == null;
         public Canvas rootCanvas { get { var c = this; for (var p = parentCanvas; p != null; p = p.parentCanvas) c = p; return c; } }
         internal int effectiveSortingOrder => m_OverrideSorting || isRootCanvas ? m_SortingOrder : parentCanvas.effectiveSortingOrder;

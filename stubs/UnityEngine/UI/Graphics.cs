@@ -23,10 +23,7 @@ namespace UnityEngine.UI
         {
             get { var r = GetComponent<CanvasRenderer>(); return r != null ? r : gameObject.AddComponent<CanvasRenderer>(); }
         }
-        public Canvas canvas
-        {
-            get { for (var t = transform; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) return c; } return null; }
-        }
+        public Canvas canvas => GetComponentInParent<Canvas>(true);
 
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetLayoutDirty() { if (rectTransform != null) LayoutRebuilder.MarkLayoutForRebuild(rectTransform); }
