@@ -139,7 +139,8 @@ namespace UnityEngine.UI
     // a root screen-space canvas maps its local space to screen pixels around the screen centre by scaleFactor.
     internal static class UIUtil
     {
-        public static bool On(Component c) => c != null && (!(c is Behaviour b) || b.enabled) && c.gameObject.activeInHierarchy;
+        public static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
+        public static bool On(Component c) => c != null && Enabled(c) && c.gameObject.activeInHierarchy;
         public static bool Same(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool Same(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool Same(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;

@@ -97,7 +97,7 @@ namespace UnityEngine.EventSystems
             var r = new List<T>();
             if (go == null || !go.activeInHierarchy) return r;
             foreach (var c in go.GetComponents<Component>())
-                if (c is T h && (!(c is Behaviour b) || b.enabled)) r.Add(h);
+                if (c is T h && UIUtil.Enabled(c)) r.Add(h);
             return r;
         }
 

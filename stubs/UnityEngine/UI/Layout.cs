@@ -30,7 +30,7 @@ namespace UnityEngine.UI
             float best = fallback; int prio = int.MinValue;
             foreach (var c in rt.GetComponents<Component>())
             {
-                if (!(c is ILayoutElement e) || (c is Behaviour b && !b.enabled)) continue;
+                if (!(c is ILayoutElement e) || !UIUtil.Enabled(c)) continue;
                 float v = f(e);
                 if (v < 0) continue;
                 int p = e.layoutPriority;
@@ -295,8 +295,7 @@ namespace UnityEngine.UI
 
     public class LayoutRebuilder
     {
-        static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
-        static bool IsController(Component c) => c is ILayoutController && Enabled(c);
+        static bool IsController(Component c) => c is ILayoutController && UIUtil.Enabled(c);
 
         public static void MarkLayoutForRebuild(RectTransform rect)
         {
@@ -321,7 +320,7 @@ namespace UnityEngine.UI
             if (!t.gameObject.activeSelf) return;
             for (int i = 0; i < t.childCount; i++) Calc(t.GetChild(i), axis);
             foreach (var c in t.GetComponents<Component>())
-                if (c is ILayoutElement e && Enabled(c)) { if (axis == 0) e.CalculateLayoutInputHorizontal(); else e.CalculateLayoutInputVertical(); }
+                if (c is ILayoutElement e && UIUtil.Enabled(c)) { if (axis == 0) e.CalculateLayoutInputHorizontal(); else e.CalculateLayoutInputVertical(); }
         }
 
         static void Set(Transform t, int axis)
@@ -361,7 +360,7 @@ namespace UnityEngine.UI
             for (var p = rt.parent; p != null; p = p.parent)
             {
                 bool group = false;
-                foreach (var x in p.GetComponents<Component>()) if (x is ILayoutGroup && Enabled(x)) group = true;
+                foreach (var x in p.GetComponents<Component>()) if (x is ILayoutGroup && UIUtil.Enabled(x)) group = true;
                 if (!group) break;
                 root = p;
             }
