@@ -21,7 +21,6 @@ namespace UnityEngine.UI
     public interface ILayoutGroup : ILayoutController { }
     public interface ILayoutSelfController : ILayoutController { }
 
-    [RequireComponent(typeof(RectTransform))]
     internal static class LayoutUtility
     {
         static float Get(RectTransform rt, Func<ILayoutElement, float> f, float fallback)
