@@ -64,7 +64,7 @@ namespace UnityEngine
         // ---- type rules ----
         static bool IsPlain(Type t) => t.IsPrimitive || t == typeof(string) || t.IsEnum;
         static bool IsUObj(Type t) => typeof(Object).IsAssignableFrom(t);
-        static bool IsComposite(Type t) => !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && !t.IsArray
+        internal static bool IsComposite(Type t) => !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && !t.IsArray
             && !(t.Namespace ?? "").StartsWith("System") && (t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine"));
         static Type ElementOf(Type t) => t.IsArray ? (t.GetArrayRank() == 1 ? t.GetElementType() : null)
             : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
