@@ -48,11 +48,10 @@ namespace UnityEngine.Networking
         internal static WebJob Start(string url, string method, byte[] data, Dictionary<string, string> headers, int timeoutSeconds, Action<WebJob> done)
         {
             var job = new WebJob();
-            var h = new Dictionary<string, string>(headers ?? new Dictionary<string, string>(), StringComparer.OrdinalIgnoreCase);
             if (timeoutSeconds > 0) job.cts.CancelAfter(TimeSpan.FromSeconds(timeoutSeconds));
             Task.Run(async () =>
             {
-                await job.Run(url, method, data, h);
+                await job.Run(url, method, data, headers);
                 Player.RunOnMainThread(() => done(job));
             });
             return job;
