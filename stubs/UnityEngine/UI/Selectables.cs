@@ -17,6 +17,8 @@ namespace UnityEngine.UI
         protected override void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
         public virtual bool IsInteractable() => m_Interactable && UIUtil.GroupsAllowInteraction(transform);
         public virtual void Select() { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
+        // A left-button pointer event this active, interactable control acts on.
+        internal bool Accepts(PointerEventData e) => e.button == PointerEventData.InputButton.Left && IsActive() && IsInteractable();
 
         public virtual void OnPointerDown(PointerEventData eventData)
         {
@@ -45,8 +47,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
-            m_OnClick.Invoke();
+            if (Accepts(eventData)) m_OnClick.Invoke();
         }
     }
 
@@ -82,8 +83,7 @@ namespace UnityEngine.UI
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
-            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
-            isOn = !isOn;
+            if (Accepts(eventData)) isOn = !isOn;
         }
     }
 
@@ -136,7 +136,7 @@ namespace UnityEngine.UI
 
         void Follow(PointerEventData e)
         {
-            if (e.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+            if (!Accepts(e)) return;
             bool vertical = m_Direction == Direction.BottomToTop || m_Direction == Direction.TopToBottom;
             float f = PointerFraction(e, vertical ? 1 : 0);
             normalizedValue = m_Direction == Direction.RightToLeft || m_Direction == Direction.TopToBottom ? 1 - f : f;
