@@ -53,16 +53,11 @@ namespace UnityEngine
             var rt = transform as RectTransform;
             if (rt == null || m_RenderMode == RenderMode.WorldSpace || !isRootCanvas) return;
             float f = m_ScaleFactor;
-            var size = new Vector2(Screen.width / f, Screen.height / f);
-            var half = new Vector2(0.5f, 0.5f);
-            if (!UIUtil.Same(rt.anchorMin, Vector2.zero)) rt.anchorMin = Vector2.zero;
-            if (!UIUtil.Same(rt.anchorMax, Vector2.zero)) rt.anchorMax = Vector2.zero;
-            if (!UIUtil.Same(rt.pivot, half)) rt.pivot = half;
-            if (!UIUtil.Same(rt.sizeDelta, size)) rt.sizeDelta = size;
-            var pos = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-            if (!UIUtil.Same(rt.anchoredPosition, pos)) rt.anchoredPosition = pos;
-            var scale = new Vector3(f, f, f);
-            if (!UIUtil.Same(rt.localScale, scale)) rt.localScale = scale;
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.pivot = new Vector2(0.5f, 0.5f);
+            rt.sizeDelta = new Vector2(Screen.width / f, Screen.height / f);
+            rt.anchoredPosition = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+            rt.localScale = new Vector3(f, f, f);
         }
     }
 

@@ -104,9 +104,7 @@ namespace UnityEngine.UI
         }
         static void Place(RectTransform rect, int axis, float pos, float size)
         {
-            var a = new Vector2(0, 1);
-            if (!UIUtil.Same(rect.anchorMin, a)) rect.anchorMin = a;
-            if (!UIUtil.Same(rect.anchorMax, a)) rect.anchorMax = a;
+            rect.anchorMin = rect.anchorMax = new Vector2(0, 1);
             float v = axis == 0 ? pos + size * rect.pivot.x : -pos - size * (1 - rect.pivot.y);
             rect.anchoredPosition = UIUtil.With(rect.anchoredPosition, axis, v);
         }
