@@ -114,7 +114,7 @@ namespace UnityEngine
         // Creates the GameObject tree with empty components; no messages yet.
         static GameObject Build(GameObject src, Dictionary<Object, Object> map)
         {
-            GameObject g = new GameObject(src.objName, src.transform is RectTransform, false);
+            GameObject g = new GameObject(src.objName, src.transform is RectTransform);
             g.activeSelfField = src.activeSelfField; g.tagField = src.tagField;
             map[src] = g; map[src.transform] = g.transform;
             foreach (Component c in src.components)
@@ -162,9 +162,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType()) && !t.GetElementType().IsArray;
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serializable(t.GetGenericArguments()[0]);
-            if (typeof(Delegate).IsAssignableFrom(t) || t.IsAbstract || t.IsInterface || t.IsPointer) return false;
-            if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace == "UnityEngine");
+            return JsonUtility.IsComposite(t);
         }
 
         static object CopyValue(object v, Type type, Dictionary<Object, Object> map, int depth)

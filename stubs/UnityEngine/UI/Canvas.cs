@@ -40,10 +40,7 @@ namespace UnityEngine
         public bool overrideSorting { get => m_OverrideSorting; set => m_OverrideSorting = value; }
         public float scaleFactor { get => m_ScaleFactor; set { m_ScaleFactor = value > 0 ? value : 1; UpdateRoot(); } }
 
-        internal Canvas parentCanvas
-        {
-            get { for (var t = transform.parent; t != null; t = t.parent) { var c = t.GetComponent<Canvas>(); if (c != null) return c; } return null; }
-        }
+        internal Canvas parentCanvas => transform.parent?.GetComponentInParent<Canvas>(true);
         public bool isRootCanvas => parentCanvas == null;
         public Canvas rootCanvas { get { var c = this; for (var p = parentCanvas; p != null; p = p.parentCanvas) c = p; return c; } }
         internal int effectiveSortingOrder => m_OverrideSorting || isRootCanvas ? m_SortingOrder : parentCanvas.effectiveSortingOrder;
@@ -56,16 +53,11 @@ namespace UnityEngine
             var rt = transform as RectTransform;
             if (rt == null || m_RenderMode == RenderMode.WorldSpace || !isRootCanvas) return;
             float f = m_ScaleFactor;
-            var size = new Vector2(Screen.width / f, Screen.height / f);
-            var half = new Vector2(0.5f, 0.5f);
-            if (!UIUtil.Same(rt.anchorMin, Vector2.zero)) rt.anchorMin = Vector2.zero;
-            if (!UIUtil.Same(rt.anchorMax, Vector2.zero)) rt.anchorMax = Vector2.zero;
-            if (!UIUtil.Same(rt.pivot, half)) rt.pivot = half;
-            if (!UIUtil.Same(rt.sizeDelta, size)) rt.sizeDelta = size;
-            var pos = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
-            if (!UIUtil.Same(rt.anchoredPosition, pos)) rt.anchoredPosition = pos;
-            var scale = new Vector3(f, f, f);
-            if (!UIUtil.Same(rt.localScale, scale)) rt.localScale = scale;
+            rt.anchorMin = rt.anchorMax = Vector2.zero;
+            rt.pivot = new Vector2(0.5f, 0.5f);
+            rt.sizeDelta = new Vector2(Screen.width / f, Screen.height / f);
+            rt.anchoredPosition = new Vector2(Screen.width * 0.5f, Screen.height * 0.5f);
+            rt.localScale = new Vector3(f, f, f);
         }
     }
 
@@ -120,7 +112,7 @@ namespace UnityEngine.UI
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)
         {
             var canvas = Canvas;
-            if (canvas == null || !canvas.enabled || !UIUtil.Active(canvas.gameObject)) return;
+            if (canvas == null || !canvas.enabled || !canvas.gameObject.activeInHierarchy) return;
             canvas.rootCanvas.UpdateRoot();
             var gs = canvas.GetComponentsInChildren<Graphic>();
             int order = canvas.effectiveSortingOrder;
@@ -142,12 +134,8 @@ namespace UnityEngine.UI
     // a root screen-space canvas maps its local space to screen pixels around the screen centre by scaleFactor.
     internal static class UIUtil
     {
-        public static bool Active(GameObject go)
-        {
-            for (var t = go.transform; t != null; t = t.parent) if (!t.gameObject.activeSelf) return false;
-            return true;
-        }
-        public static bool On(Component c) => c != null && (!(c is Behaviour b) || b.enabled) && Active(c.gameObject);
+        public static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
+        public static bool On(Component c) => c != null && Enabled(c) && c.gameObject.activeInHierarchy;
         public static bool Same(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
         public static bool Same(Vector3 a, Vector3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
         public static bool Same(Rect a, Rect b) => a.x == b.x && a.y == b.y && a.width == b.width && a.height == b.height;
@@ -195,24 +183,16 @@ namespace UnityEngine.UI
             var r = rt.rect;
             return p.x >= r.x && p.x <= r.x + r.width && p.y >= r.y && p.y <= r.y + r.height;
         }
-        public static bool BlocksRaycasts(Transform t)
+        public static bool BlocksRaycasts(Transform t) => GroupsAllow(t, g => g.blocksRaycasts);
+        public static bool GroupsAllowInteraction(Transform t) => GroupsAllow(t, g => g.interactable);
+        // Whether every enabled CanvasGroup from t up to the first that ignores its parents allows it.
+        static bool GroupsAllow(Transform t, Func<CanvasGroup, bool> allows)
         {
             for (; t != null; t = t.parent)
             {
                 var g = t.GetComponent<CanvasGroup>();
                 if (g == null || !g.enabled) continue;
-                if (!g.blocksRaycasts) return false;
-                if (g.ignoreParentGroups) break;
-            }
-            return true;
-        }
-        public static bool GroupsAllowInteraction(Transform t)
-        {
-            for (; t != null; t = t.parent)
-            {
-                var g = t.GetComponent<CanvasGroup>();
-                if (g == null || !g.enabled) continue;
-                if (!g.interactable) return false;
+                if (!allows(g)) return false;
                 if (g.ignoreParentGroups) break;
             }
             return true;

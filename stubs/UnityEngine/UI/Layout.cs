@@ -21,7 +21,6 @@ namespace UnityEngine.UI
     public interface ILayoutGroup : ILayoutController { }
     public interface ILayoutSelfController : ILayoutController { }
 
-    [RequireComponent(typeof(RectTransform))]
     internal static class LayoutUtility
     {
         static float Get(RectTransform rt, Func<ILayoutElement, float> f, float fallback)
@@ -30,7 +29,7 @@ namespace UnityEngine.UI
             float best = fallback; int prio = int.MinValue;
             foreach (var c in rt.GetComponents<Component>())
             {
-                if (!(c is ILayoutElement e) || (c is Behaviour b && !b.enabled)) continue;
+                if (!(c is ILayoutElement e) || !UIUtil.Enabled(c)) continue;
                 float v = f(e);
                 if (v < 0) continue;
                 int p = e.layoutPriority;
@@ -105,9 +104,7 @@ namespace UnityEngine.UI
         }
         static void Place(RectTransform rect, int axis, float pos, float size)
         {
-            var a = new Vector2(0, 1);
-            if (!UIUtil.Same(rect.anchorMin, a)) rect.anchorMin = a;
-            if (!UIUtil.Same(rect.anchorMax, a)) rect.anchorMax = a;
+            rect.anchorMin = rect.anchorMax = new Vector2(0, 1);
             float v = axis == 0 ? pos + size * rect.pivot.x : -pos - size * (1 - rect.pivot.y);
             rect.anchoredPosition = UIUtil.With(rect.anchoredPosition, axis, v);
         }
@@ -295,8 +292,7 @@ namespace UnityEngine.UI
 
     public class LayoutRebuilder
     {
-        static bool Enabled(Component c) => !(c is Behaviour b) || b.enabled;
-        static bool IsController(Component c) => c is ILayoutController && Enabled(c);
+        static bool IsController(Component c) => c is ILayoutController && UIUtil.Enabled(c);
 
         public static void MarkLayoutForRebuild(RectTransform rect)
         {
@@ -321,7 +317,7 @@ namespace UnityEngine.UI
             if (!t.gameObject.activeSelf) return;
             for (int i = 0; i < t.childCount; i++) Calc(t.GetChild(i), axis);
             foreach (var c in t.GetComponents<Component>())
-                if (c is ILayoutElement e && Enabled(c)) { if (axis == 0) e.CalculateLayoutInputHorizontal(); else e.CalculateLayoutInputVertical(); }
+                if (c is ILayoutElement e && UIUtil.Enabled(c)) { if (axis == 0) e.CalculateLayoutInputHorizontal(); else e.CalculateLayoutInputVertical(); }
         }
 
         static void Set(Transform t, int axis)
@@ -361,7 +357,7 @@ namespace UnityEngine.UI
             for (var p = rt.parent; p != null; p = p.parent)
             {
                 bool group = false;
-                foreach (var x in p.GetComponents<Component>()) if (x is ILayoutGroup && Enabled(x)) group = true;
+                foreach (var x in p.GetComponents<Component>()) if (x is ILayoutGroup && UIUtil.Enabled(x)) group = true;
                 if (!group) break;
                 root = p;
             }
