@@ -1,11 +1,7 @@
-// Stand-in for the AWS SDK for Unity (Cognito credentials as plain state; S3 PutObjectAsync sends a real HTTP PUT through the GAME_HOST_MAP host map).
+// Stand-in for the AWS SDK for Unity (Cognito credentials as plain state; S3 PutObjectAsync sends a real HTTP PUT through the WWW/UnityWebRequest plumbing, host map included).
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using System.Net;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Amazon.Runtime;
 using Amazon.S3.Model;
 using UnityEngine;
@@ -81,29 +77,19 @@ namespace Amazon.S3
 
     public class AmazonS3Client
     {
-        static readonly HttpClient http = new HttpClient();
         public AmazonS3Client(AWSCredentials credentials, RegionEndpoint region) { }
 
         public void PutObjectAsync(PutObjectRequest request, AmazonServiceCallback<PutObjectRequest, PutObjectResponse> callback)
         {
+            var bytes = new MemoryStream();
+            using (request.InputStream) request.InputStream.CopyTo(bytes);
+            var headers = new Dictionary<string, string>();
+            if (request.CannedACL != null) headers["x-amz-acl"] = request.CannedACL.Value;
             UnityEngine.StandIn.Player.BeginWork();
-            Task.Run(async () =>
+            UnityEngine.Networking.WebJob.Start("https://" + request.BucketName + ".s3.amazonaws.com/" + request.Key, "PUT", bytes.ToArray(), headers, 0, job =>
             {
-                Exception error = null;
-                try
-                {
-                    var bytes = new MemoryStream();
-                    using (request.InputStream) request.InputStream.CopyTo(bytes);
-                    var url = new Uri("https://" + request.BucketName + ".s3.amazonaws.com/" + request.Key);
-                    var msg = new HttpRequestMessage(HttpMethod.Put, UnityEngine.Networking.HostMap.Apply(url, out _)) { Content = new ByteArrayContent(bytes.ToArray()) };
-                    msg.Headers.Host = url.Authority;
-                    if (request.CannedACL != null) msg.Headers.Add("x-amz-acl", request.CannedACL.Value);
-                    using var reply = await http.SendAsync(msg);
-                    if (!reply.IsSuccessStatusCode) throw new Exception(await reply.Content.ReadAsStringAsync());
-                }
-                catch (Exception e) { error = e; }
-                UnityEngine.StandIn.Player.RunOnMainThread(() => callback?.Invoke(new AmazonServiceResult<PutObjectRequest, PutObjectResponse>(error)));
                 UnityEngine.StandIn.Player.EndWork();
+                callback?.Invoke(new AmazonServiceResult<PutObjectRequest, PutObjectResponse>(job.error == null ? null : new Exception(job.error)));
             });
         }
     }
