@@ -113,11 +113,11 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         return path;
     }
 
-    object RankingAnswer(List<Score> list, Account me, long now)
+    // A ranked list's first 50 and the player's place in it (null when not in it).
+    static (object[] top, object mine) Ranked(List<Score> list, Account me)
     {
         int r = list.FindIndex(x => x.User == me);
-        return new { highScores = list.Take(50).Select(Store.Item).ToArray(), userScore = r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) },
-            countScores = list.Count, seasonEndsAt = (int)((s.SeasonStart(s.SeasonAt(now) + 1) - now) / 1000) };
+        return (list.Take(50).Select(Store.Item).ToArray(), r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) });
     }
 
     void Map()
@@ -310,7 +310,8 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
                     long now = Store.WallMs, from = s.SeasonStart(s.SeasonAt(now));
                     var list = s.Best(x => x.Kit == id && x.Diff == d && x.At >= from &&
                         (!friends || x.User == me || (me.FacebookToken != null && x.User.FacebookToken != null)));
-                    return Ok(RankingAnswer(list, me, now));
+                    var (top, mine) = Ranked(list, me);
+                    return Ok(new { highScores = top, userScore = mine, countScores = list.Count, seasonEndsAt = (int)((s.SeasonStart(s.SeasonAt(now) + 1) - now) / 1000) });
                 }
             });
 
@@ -322,12 +323,11 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
                 int current = s.SeasonAt(Store.WallMs), skip = QI(c, "skip"), n = current - skip;
                 if (skip < 0 || n < 1) return Err(404, "SEASON_NOT_FOUND", "No such season");
                 var list = s.SeasonTotals(n);
-                int r = list.FindIndex(x => x.User == me);
+                var (top, mine) = Ranked(list, me);
                 return Ok(new
                 {
-                    season = new { id = "season" + n, number = n, startsAt = Store.Iso(s.SeasonStart(n)), endsAt = Store.Iso(s.SeasonStart(n + 1)),
-                        seasonRankings = list.Take(50).Select(Store.Item).ToArray() },
-                    seasonUser = r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) },
+                    season = new { id = "season" + n, number = n, startsAt = Store.Iso(s.SeasonStart(n)), endsAt = Store.Iso(s.SeasonStart(n + 1)), seasonRankings = top },
+                    seasonUser = mine,
                     seasonCount = current,
                     seasonRecordCount = list.Count,
                 });
