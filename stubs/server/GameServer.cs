@@ -84,6 +84,13 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         }
     }
 
+    // The handler of a signed-in POST whose "encrypted" form field must be a valid token: f gets the account and the token's claims.
+    Delegate AuthJwt(Func<Account, JsonElement, IResult> f) => async (HttpContext c) =>
+    {
+        var data = Jwt((await Form(c))["encrypted"]);
+        return Auth(c, a => data == null ? Err(401, "INVALID_JWT", "The encrypted field is not a valid token") : f(a, data.Value));
+    };
+
     string Sign(string text) => Convert.ToHexString(HMACSHA256.HashData(s.SigningKey, Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
 
     // The JWT form field "encrypted": HS512 over the client's secret, payload = the claims JSON (base64url, not encrypted).
@@ -213,31 +220,20 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         api.MapGet("/accounts/me/client-data", (HttpContext c) => Auth(c, a =>
             a.ClientData == null ? Err(404, "CLIENT_DATA_NOT_FOUND", "No client data saved") : Results.Content(a.ClientData, "application/json")));
 
-        api.MapPost("/accounts/me/client-data", async (HttpContext c) =>
+        api.MapPost("/accounts/me/client-data", AuthJwt((a, e) =>
         {
-            var data = Jwt((await Form(c))["encrypted"]);
-            return Auth(c, a =>
-            {
-                if (data == null) return Err(401, "INVALID_JWT", "The encrypted field is not a valid token");
-                a.ClientData = data.Value.GetRawText();
-                return Ok(true);
-            });
-        });
+            a.ClientData = e.GetRawText();
+            return Ok(true);
+        }));
 
-        api.MapPost("/accounts/me/scores/save", async (HttpContext c) =>
+        api.MapPost("/accounts/me/scores/save", AuthJwt((a, e) =>
         {
-            var data = Jwt((await Form(c))["encrypted"]);
-            return Auth(c, a =>
-            {
-                if (data == null) return Err(401, "INVALID_JWT", "The encrypted field is not a valid token");
-                var e = data.Value;
-                int kit = Int(e, "kitId");
-                if (!s.Kits.ContainsKey(kit)) return Err(404, "KIT_NOT_FOUND", "Kit not found");
-                s.Scores.Add(new Score { Id = s.NewId("s"), User = a, Kit = kit, Points = Int(e, "score"), Hits = Float(e, "hits"), Diff = Int(e, "difficult"),
-                    Performance = e.TryGetProperty("performance", out var p) && p.ValueKind == JsonValueKind.Object ? p.GetRawText() : null, At = s.Tick() });
-                return Ok(true);
-            });
-        });
+            int kit = Int(e, "kitId");
+            if (!s.Kits.ContainsKey(kit)) return Err(404, "KIT_NOT_FOUND", "Kit not found");
+            s.Scores.Add(new Score { Id = s.NewId("s"), User = a, Kit = kit, Points = Int(e, "score"), Hits = Float(e, "hits"), Diff = Int(e, "difficult"),
+                Performance = e.TryGetProperty("performance", out var p) && p.ValueKind == JsonValueKind.Object ? p.GetRawText() : null, At = s.Tick() });
+            return Ok(true);
+        }));
 
         api.MapGet("/storage-credential/user-profile", (HttpContext c) => Auth(c, a =>
         {
