@@ -171,9 +171,7 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
             lock (s)
             {
                 var a = Find(f["email"]);
-                if (a == null) return Err(404, "EMAIL_NOT_FOUND", "Email not found");
-                a.ResetRequests++;
-                return Ok(true);
+                return a == null ? Err(404, "EMAIL_NOT_FOUND", "Email not found") : Ok(true);
             }
         });
 

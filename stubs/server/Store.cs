@@ -44,7 +44,7 @@ sealed class CategoryKit
 sealed class Account
 {
     public string Id, Name, Email, PasswordHash, ImageUrl, FacebookToken, ClientData;
-    public int Coins, ResetRequests;
+    public int Coins;
     public List<(int kitId, string id, long at)> Purchases = new();
 }
 
