@@ -42,12 +42,12 @@ namespace Firebase.RemoteConfig
     public static class FirebaseRemoteConfig
     {
         static readonly object gate = new object();
-        static readonly Dictionary<string, string> defaults = new Dictionary<string, string>(), active = new Dictionary<string, string>();
-        static Dictionary<string, string> fetched;
+        static readonly Dictionary<string, string> defaults = new Dictionary<string, string>();
+        static bool fetched; // a fetch brings no values: only whether one is waiting to be activated
 
         static FirebaseRemoteConfig()
         {
-            Player.Resetting += () => { lock (gate) { defaults.Clear(); active.Clear(); fetched = null; Settings = default; } };
+            Player.Resetting += () => { lock (gate) { defaults.Clear(); fetched = false; Settings = default; } };
         }
 
         public static ConfigSettings Settings { get; set; }
@@ -61,7 +61,7 @@ namespace Firebase.RemoteConfig
 
         public static Task FetchAsync(TimeSpan cacheExpiration)
         {
-            lock (gate) fetched = new Dictionary<string, string>();
+            lock (gate) fetched = true;
             return Task.CompletedTask;
         }
 
@@ -69,17 +69,15 @@ namespace Firebase.RemoteConfig
         {
             lock (gate)
             {
-                if (fetched == null) return false;
-                active.Clear();
-                foreach (var kv in fetched) active[kv.Key] = kv.Value;
-                fetched = null;
-                return true;
+                bool was = fetched;
+                fetched = false;
+                return was;
             }
         }
 
         public static ConfigValue GetValue(string key)
         {
-            lock (gate) return new ConfigValue(active.TryGetValue(key, out var v) || defaults.TryGetValue(key, out v) ? v : "");
+            lock (gate) return new ConfigValue(defaults.TryGetValue(key, out var v) ? v : "");
         }
     }
 }
