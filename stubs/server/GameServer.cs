@@ -84,6 +84,13 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         }
     }
 
+    // The handler of a signed-in POST whose "encrypted" form field must be a valid token: f gets the account and the token's claims.
+    Delegate AuthJwt(Func<Account, JsonElement, IResult> f) => async (HttpContext c) =>
+    {
+        var data = Jwt((await Form(c))["encrypted"]);
+        return Auth(c, a => data == null ? Err(401, "INVALID_JWT", "The encrypted field is not a valid token") : f(a, data.Value));
+    };
+
     string Sign(string text) => Convert.ToHexString(HMACSHA256.HashData(s.SigningKey, Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
 
     // The JWT form field "encrypted": HS512 over the client's secret, payload = the claims JSON (base64url, not encrypted).
@@ -113,11 +120,11 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         return path;
     }
 
-    object RankingAnswer(List<Score> list, Account me, long now)
+    // A ranked list's first 50 and the player's place in it (null when not in it).
+    static (object[] top, object mine) Ranked(List<Score> list, Account me)
     {
         int r = list.FindIndex(x => x.User == me);
-        return new { highScores = list.Take(50).Select(Store.Item).ToArray(), userScore = r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) },
-            countScores = list.Count, seasonEndsAt = (int)((s.SeasonStart(s.SeasonAt(now) + 1) - now) / 1000) };
+        return (list.Take(50).Select(Store.Item).ToArray(), r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) });
     }
 
     void Map()
@@ -164,9 +171,7 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
             lock (s)
             {
                 var a = Find(f["email"]);
-                if (a == null) return Err(404, "EMAIL_NOT_FOUND", "Email not found");
-                a.ResetRequests++;
-                return Ok(true);
+                return a == null ? Err(404, "EMAIL_NOT_FOUND", "Email not found") : Ok(true);
             }
         });
 
@@ -213,31 +218,20 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
         api.MapGet("/accounts/me/client-data", (HttpContext c) => Auth(c, a =>
             a.ClientData == null ? Err(404, "CLIENT_DATA_NOT_FOUND", "No client data saved") : Results.Content(a.ClientData, "application/json")));
 
-        api.MapPost("/accounts/me/client-data", async (HttpContext c) =>
+        api.MapPost("/accounts/me/client-data", AuthJwt((a, e) =>
         {
-            var data = Jwt((await Form(c))["encrypted"]);
-            return Auth(c, a =>
-            {
-                if (data == null) return Err(401, "INVALID_JWT", "The encrypted field is not a valid token");
-                a.ClientData = data.Value.GetRawText();
-                return Ok(true);
-            });
-        });
+            a.ClientData = e.GetRawText();
+            return Ok(true);
+        }));
 
-        api.MapPost("/accounts/me/scores/save", async (HttpContext c) =>
+        api.MapPost("/accounts/me/scores/save", AuthJwt((a, e) =>
         {
-            var data = Jwt((await Form(c))["encrypted"]);
-            return Auth(c, a =>
-            {
-                if (data == null) return Err(401, "INVALID_JWT", "The encrypted field is not a valid token");
-                var e = data.Value;
-                int kit = Int(e, "kitId");
-                if (!s.Kits.ContainsKey(kit)) return Err(404, "KIT_NOT_FOUND", "Kit not found");
-                s.Scores.Add(new Score { Id = s.NewId("s"), User = a, Kit = kit, Points = Int(e, "score"), Hits = Float(e, "hits"), Diff = Int(e, "difficult"),
-                    Performance = e.TryGetProperty("performance", out var p) && p.ValueKind == JsonValueKind.Object ? p.GetRawText() : null, At = s.Tick() });
-                return Ok(true);
-            });
-        });
+            int kit = Int(e, "kitId");
+            if (!s.Kits.ContainsKey(kit)) return Err(404, "KIT_NOT_FOUND", "Kit not found");
+            s.Scores.Add(new Score { Id = s.NewId("s"), User = a, Kit = kit, Points = Int(e, "score"), Hits = Float(e, "hits"), Diff = Int(e, "difficult"),
+                Performance = e.TryGetProperty("performance", out var p) && p.ValueKind == JsonValueKind.Object ? p.GetRawText() : null, At = s.Tick() });
+            return Ok(true);
+        }));
 
         api.MapGet("/storage-credential/user-profile", (HttpContext c) => Auth(c, a =>
         {
@@ -310,7 +304,8 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
                     long now = Store.WallMs, from = s.SeasonStart(s.SeasonAt(now));
                     var list = s.Best(x => x.Kit == id && x.Diff == d && x.At >= from &&
                         (!friends || x.User == me || (me.FacebookToken != null && x.User.FacebookToken != null)));
-                    return Ok(RankingAnswer(list, me, now));
+                    var (top, mine) = Ranked(list, me);
+                    return Ok(new { highScores = top, userScore = mine, countScores = list.Count, seasonEndsAt = (int)((s.SeasonStart(s.SeasonAt(now) + 1) - now) / 1000) });
                 }
             });
 
@@ -322,12 +317,11 @@ public sealed class GameServer : IAsyncDisposable, IDisposable
                 int current = s.SeasonAt(Store.WallMs), skip = QI(c, "skip"), n = current - skip;
                 if (skip < 0 || n < 1) return Err(404, "SEASON_NOT_FOUND", "No such season");
                 var list = s.SeasonTotals(n);
-                int r = list.FindIndex(x => x.User == me);
+                var (top, mine) = Ranked(list, me);
                 return Ok(new
                 {
-                    season = new { id = "season" + n, number = n, startsAt = Store.Iso(s.SeasonStart(n)), endsAt = Store.Iso(s.SeasonStart(n + 1)),
-                        seasonRankings = list.Take(50).Select(Store.Item).ToArray() },
-                    seasonUser = r < 0 ? null : new { ranking = r + 1, score = Store.Item(list[r]) },
+                    season = new { id = "season" + n, number = n, startsAt = Store.Iso(s.SeasonStart(n)), endsAt = Store.Iso(s.SeasonStart(n + 1)), seasonRankings = top },
+                    seasonUser = mine,
                     seasonCount = current,
                     seasonRecordCount = list.Count,
                 });
