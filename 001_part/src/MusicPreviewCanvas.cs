@@ -160,7 +160,6 @@ public class MusicPreviewCanvas : CanvasToggler
     public void PlayMultiplayer()
     {
         MainManager.Instance.isMultiplayer = true;
-        MainManager.Instance.multiplayerBidAmount = MainManager.Instance.CurrentKit.MultiplayerBid;
         TryToPlay();
     }
 
