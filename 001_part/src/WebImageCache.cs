@@ -13,6 +13,8 @@ using UnityEngine;
 public static class WebImageCache
 {
     private static Dictionary<string, Sprite> sprites = new Dictionary<string, Sprite>();
+    // Loads on their way, so images asking for the same url at once share one download.
+    private static Dictionary<string, WWW> loads = new Dictionary<string, WWW>();
 
     private static string CacheDirectory
     {
@@ -44,6 +46,7 @@ public static class WebImageCache
     public static void Remove(string url)
     {
         sprites.Remove(url);
+        loads.Remove(url);
         string path = FilePath(url);
         if (File.Exists(path))
             File.Delete(path);
@@ -64,8 +67,22 @@ public static class WebImageCache
         string path = FilePath(url);
         bool isCached = File.Exists(path);
 
-        WWW www = new WWW(isCached ? "file://" + path : url);
+        WWW www;
+        if (!loads.TryGetValue(url, out www))
+        {
+            www = new WWW(isCached ? "file://" + path : url);
+            loads[url] = www;
+        }
         yield return www;
+        loads.Remove(url);
+
+        // An image sharing the download may have made the sprite already.
+        sprite = Get(url);
+        if (sprite != null)
+        {
+            result(sprite);
+            yield break;
+        }
 
         Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
         if (texture == null)
