@@ -146,7 +146,7 @@ public static partial class Host
         var mp = Ui<MPGameController>(gameRoot, "MPGameController");
         header.quitButton = Button(header, "Quit", mp, "AskForQuit");
         var positions = Ui<MPPositionsController>(header, "Positions");
-        positions.badgePrefab = Badge(Prefab("Badge", typeof(RectTransform), typeof(PlayerPerformanceBadge)).GetComponent<PlayerPerformanceBadge>(), false).gameObject;
+        positions.badgePrefab = Once("Badge", () => Badge(Prefab("Badge", typeof(RectTransform), typeof(PlayerPerformanceBadge)).GetComponent<PlayerPerformanceBadge>(), false).gameObject);
         Badge(Ui<PlayerPerformanceBadge>(positions, "MainBadge"), true);
 
         var over = Canvas<MPGameOver>(Go(gameRoot, "MPGameOver"));

@@ -23,10 +23,10 @@ public static partial class Host
         ButtonTo(levelCtl.pauseMenu, "Restart", levelCtl.Restart);
         ButtonTo(levelCtl.pauseMenu, "Menu", levelCtl.BackToKitsMenu);
 
-        var pad = With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p => { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); });
-        pad.styleSprites = new[] { pad.coinSprite = sprite, sprite, sprite, sprite };
+        var pad = Once("Pad", () => With(Prefab("Pad", typeof(SpriteRenderer), typeof(Pad)).GetComponent<Pad>(), p =>
+            { p.spriteRenderer = p.GetComponent<SpriteRenderer>(); p.highlight = Go(p, "Highlight"); p.styleSprites = new[] { p.coinSprite = sprite, sprite, sprite, sprite }; }).gameObject);
         var pads = Ui<PadsManager>(root, "PadsManager");
-        pads.pool = Pool(pads, pad.gameObject);
+        pads.pool = Pool(pads, pad);
         var columns = With(Ui<GameColumns2D>(pads, "Columns"), c => c.centerChild = true);
         pads.columns = Enumerable.Range(0, 4).Select(i => Go(columns, "Column" + i).transform).ToArray();
         pads.hitLine = With(Ui<RectTransform>(pads, "HitLine"), h => h.localPosition = new Vector3(0, -3f, 0));
@@ -36,9 +36,9 @@ public static partial class Host
             { c.gameObject.AddComponent<Image>().color = Color.white.WithAlpha(0f); c.index = i; c.keyCode = ColumnKeys[i]; })).ToArray();
 
         Ui<BonusManager>(root, "BonusManager");
-        var text = With(Prefab("PrecisionText", typeof(RectTransform), typeof(PrecisionText)).GetComponent<PrecisionText>(),
-            t => { t.precisionText = Ui<TextMeshPro>(t, "Precision"); t.scoreText = Ui<TextMeshPro>(t, "Score"); });
-        With(Ui<FeedbackManager>(root, "FeedbackManager"), f => { f.textPool = Pool(f, text.gameObject); f.columnsContainer = columns.transform; });
+        var text = Once("PrecisionText", () => With(Prefab("PrecisionText", typeof(RectTransform), typeof(PrecisionText)).GetComponent<PrecisionText>(),
+            t => { t.precisionText = Ui<TextMeshPro>(t, "Precision"); t.scoreText = Ui<TextMeshPro>(t, "Score"); }).gameObject);
+        With(Ui<FeedbackManager>(root, "FeedbackManager"), f => { f.textPool = Pool(f, text); f.columnsContainer = columns.transform; });
 
         var hud = Canvas<CanvasScaler>(Go(root, "HudCanvas"));
         var special = Ui<SpecialManager>(root, "SpecialManager");
@@ -57,7 +57,7 @@ public static partial class Host
         With(Ui<PowerUpBackgroundController>(root, "PowerUpBackground"), b => b.background = Ui<SpriteRenderer>(b, "Background"));
         With(Ui<GamePowerUpsManager>(hud, "PowerUps"), m => { m.leftSlot = Slot(m, PowerUpsManager.SlotPosition.Left); m.rightSlot = Slot(m, PowerUpsManager.SlotPosition.Right); });
         With(Ui<PointsCounterUI>(hud, "PointsCounter"), c => c.pointsUI = With(Ui<PointsUI>(c, "Points"), p => p.scoreText = Ui<TextMeshProUGUI>(p, "Text")));
-        Ui<TransactionController>(hud, "Transactions").coinPrefab = Prefab("Coin", typeof(RectTransform), typeof(Image));
+        Ui<TransactionController>(hud, "Transactions").coinPrefab = Once("Coin", () => Prefab("Coin", typeof(RectTransform), typeof(Image)));
 
         var win = levelCtl.gameOverWin = GameOver<GameOverWin>(root, "GameOverWin");
         win.multiplyCoinsText = Label(win, "MultiplyCoins", "app_game_over_multiply_coins", 1);

@@ -14,7 +14,6 @@ public static partial class Host
     static TextMeshProUGUI KitTxt(Component parent, string name) => Ui<TextMeshProUGUI>(parent, name);
 
     static Sprite filledStar, emptyStar;
-    static GameObject menuCoin;
 
     static StarsProgress KitStars(Component parent) => With(Ui<StarsProgress>(parent, "Stars"), s =>
     {
@@ -188,7 +187,7 @@ public static partial class Host
         controller.seasonLabel = KitTxt(menu, "Season");
         controller.seasonDurationLabel = KitTxt(menu, "SeasonEndsIn");
         Ui<TransactionController>(menu, "Transactions").coinPrefab =
-            menuCoin == null ? menuCoin = Prefab("MenuCoin", typeof(RectTransform), typeof(Image)) : menuCoin;
+            Once("MenuCoin", () => Prefab("MenuCoin", typeof(RectTransform), typeof(Image)));
 
         PrepareForLevelParts(menu.transform);
         menu.gameObject.SetActive(true);

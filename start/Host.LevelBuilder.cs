@@ -23,13 +23,16 @@ public static partial class Host
 
         var track = Ui<LBTrack>(builder.trackContainer, "Track");
         track.padsContainer = Go(track, "Pads").transform;
-        track.beatSeparatorPrefab = Prefab("BeatSeparator", typeof(SpriteRenderer));
-        var pad = Prefab("LBPad", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<LBPad>();
-        pad.GetComponent<SpriteRenderer>().sprite = pad.emptySprite = Blank("empty", 20);
-        pad.blueSprite = Blank("blue", 20); pad.greenSprite = Blank("green", 20); pad.orangeSprite = Blank("orange", 20); pad.pinkSprite = Blank("pink", 20);
-        pad.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
-        Set(pad, "blinkSprite", With(Ui<SpriteRenderer>(pad, "Blink"), b => b.enabled = false));
-        track.emptyPadPrefab = pad.gameObject;
+        track.beatSeparatorPrefab = Once("BeatSeparator", () => Prefab("BeatSeparator", typeof(SpriteRenderer)));
+        track.emptyPadPrefab = Once("LBPad", () =>
+        {
+            var pad = Prefab("LBPad", typeof(SpriteRenderer), typeof(BoxCollider2D)).AddComponent<LBPad>();
+            pad.GetComponent<SpriteRenderer>().sprite = pad.emptySprite = Blank("empty", 20);
+            pad.blueSprite = Blank("blue", 20); pad.greenSprite = Blank("green", 20); pad.orangeSprite = Blank("orange", 20); pad.pinkSprite = Blank("pink", 20);
+            pad.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
+            Set(pad, "blinkSprite", With(Ui<SpriteRenderer>(pad, "Blink"), b => b.enabled = false));
+            return pad.gameObject;
+        });
 
         var ui = Canvas<CanvasScaler>(Go(root, "Canvas"));
         ui.referenceResolution = new Vector2(1080, 1920);
@@ -82,13 +85,16 @@ public static partial class Host
         downloader.window.gameObject.AddComponent<CanvasGroup>();
         downloader.rowsContainer = Go(downloader.window, "Rows").transform;
         Btn(downloader.window, "Reload", downloader, "ReloadList");
-        downloader.separatorPrefab = Prefab("Separator", typeof(RectTransform), typeof(Image));
-        var row = Prefab("TrackRow", typeof(RectTransform)).AddComponent<LBTrackDownloaderRow>();
-        row.kitNameLabel = Ui<TextMeshProUGUI>(row, "KitName");
-        row.inspirationLabel = Ui<TextMeshProUGUI>(row, "Inspiration");
-        row.pad = Ui<Image>(row, "Pad");
-        Ui<Button>(row, "Button");
-        downloader.rowPrefab = row.gameObject;
+        downloader.separatorPrefab = Once("Separator", () => Prefab("Separator", typeof(RectTransform), typeof(Image)));
+        downloader.rowPrefab = Once("TrackRow", () =>
+        {
+            var row = Prefab("TrackRow", typeof(RectTransform)).AddComponent<LBTrackDownloaderRow>();
+            row.kitNameLabel = Ui<TextMeshProUGUI>(row, "KitName");
+            row.inspirationLabel = Ui<TextMeshProUGUI>(row, "Inspiration");
+            row.pad = Ui<Image>(row, "Pad");
+            Ui<Button>(row, "Button");
+            return row.gameObject;
+        });
         root.gameObject.SetActive(true);
     }
 

@@ -9,31 +9,25 @@ using UnityEngine.UI;
 
 public static partial class Host
 {
-    static GameObject alertManagerPrefab;
-
     /// <summary>The AlertManager each scene holds (it is not persistent), with its alert prefabs.</summary>
-    public static AlertManager SceneAlerts()
+    public static AlertManager SceneAlerts() => UnityEngine.Object.Instantiate(Once("AlertManager", () =>
     {
-        if (alertManagerPrefab == null)
-        {
-            alertManagerPrefab = Prefab("AlertManager");
-            var alerts = alertManagerPrefab.AddComponent<AlertManager>();
-            Set(alerts, "alertMessagePrefab", Titled(AlertPrefab<AlertMessage>("AlertMessage", "OK")));
-            Set(alerts, "alertCancelablePrefab", Titled(AlertPrefab<AlertCancelable>("AlertCancelable", "Cancel", "OK")));
-            Set(alerts, "alertWithoutButtonPrefab", Titled(AlertPrefab<AlertWithoutButton>("AlertWithoutButton")));
-            Set(alerts, "askForNotificationsPrefab", Titled(With(AlertPrefab<AlertCancelable>("AlertAskForNotifications", "Cancel", "Turn on"),
-                a => a.forcesButtonClick = true), "Stay tuned", "Turn on notifications to hear about new kits and seasons."));
-            var loading = AlertPrefab<AlertLoading>("AlertLoading");
-            loading.forcesButtonClick = true;
-            loading.label = Ui<TextMeshProUGUI>(loading.window, "Label");
-            loading.cancelButton = (RectTransform)Button(loading.window, "Cancel", loading, "CancelLoading").transform;
-            Set(loading, "progressSlider", Ui<Slider>(loading.window, "Progress"));
-            Set(alerts, "loadingPrefab", loading.gameObject);
-            KitsAlerts(alerts);
-            StoreAlerts(alerts);
-        }
-        return UnityEngine.Object.Instantiate(alertManagerPrefab).GetComponent<AlertManager>();
-    }
+        var alerts = Prefab("AlertManager").AddComponent<AlertManager>();
+        Set(alerts, "alertMessagePrefab", Titled(AlertPrefab<AlertMessage>("AlertMessage", "OK")));
+        Set(alerts, "alertCancelablePrefab", Titled(AlertPrefab<AlertCancelable>("AlertCancelable", "Cancel", "OK")));
+        Set(alerts, "alertWithoutButtonPrefab", Titled(AlertPrefab<AlertWithoutButton>("AlertWithoutButton")));
+        Set(alerts, "askForNotificationsPrefab", Titled(With(AlertPrefab<AlertCancelable>("AlertAskForNotifications", "Cancel", "Turn on"),
+            a => a.forcesButtonClick = true), "Stay tuned", "Turn on notifications to hear about new kits and seasons."));
+        var loading = AlertPrefab<AlertLoading>("AlertLoading");
+        loading.forcesButtonClick = true;
+        loading.label = Ui<TextMeshProUGUI>(loading.window, "Label");
+        loading.cancelButton = (RectTransform)Button(loading.window, "Cancel", loading, "CancelLoading").transform;
+        Set(loading, "progressSlider", Ui<Slider>(loading.window, "Progress"));
+        Set(alerts, "loadingPrefab", loading.gameObject);
+        KitsAlerts(alerts);
+        StoreAlerts(alerts);
+        return alerts.gameObject;
+    })).GetComponent<AlertManager>();
 
     /// <summary>An alert prefab: its canvas, dimming background and window, with a labelled button per
     /// title, wired as the editor would: the first closes (OnButtonClose), the second succeeds (OnButtonSuccess).</summary>

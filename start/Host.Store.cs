@@ -108,17 +108,15 @@ public static partial class Host
         return c;
     }
 
-    static GameObject storeCard;
-    static GameObject StoreCardPrefab()
+    static GameObject StoreCardPrefab() => Once("StoreCard", () =>
     {
-        if (storeCard != null) return storeCard;
         var card = Prefab("StoreCard", typeof(RectTransform), typeof(AnimatedButton), typeof(StoreCard)).GetComponent<StoreCard>();
         card.image = Ui<Image>(card, "Image");
         card.titleLabel = Ui<TextMeshProUGUI>(card, "Title");
         card.priceLabel = Ui<TextMeshProUGUI>(card, "Price");
         card.priceIcon = Ui<Image>(card, "PriceIcon");
-        return storeCard = card.gameObject;
-    }
+        return card.gameObject;
+    });
 
     /// <summary>A wallet pill (coins, separator, gems) that opens the store when tapped.</summary>
     public static WalletController Wallet(Component parent)
@@ -147,8 +145,8 @@ public static partial class Host
     /// <summary>The owned power-ups strip of the store and the prepare-for-level sheet: counts of the active ones, time left of the passive ones.</summary>
     static PowerUpsInventory OwnedPowerUps(Component parent)
     {
-        var inventory = Inventory<PowerUpsInventory>(parent, "Inventory", InventoryItem<PowerUpsInventoryItemActive>("InventoryActive"));
-        inventory.passivePrefab = With(InventoryItem<PowerUpsInventoryItemPassive>("InventoryPassive"), p => p.progress = Ui<Image>(p, "Progress")).gameObject;
+        var inventory = Inventory<PowerUpsInventory>(parent, "Inventory", Once("InventoryActive", () => InventoryItem<PowerUpsInventoryItemActive>("InventoryActive").gameObject).GetComponent<PowerUpsInventoryItemActive>());
+        inventory.passivePrefab = Once("InventoryPassive", () => With(InventoryItem<PowerUpsInventoryItemPassive>("InventoryPassive"), p => p.progress = Ui<Image>(p, "Progress")).gameObject);
         return inventory;
     }
 
