@@ -64,7 +64,7 @@ public static partial class Host
         var canvas = Screen<StoreCanvas>("StoreCanvas");
         canvas.gameObject.AddComponent<CanvasScaler>().referenceResolution = new Vector2(750, 1600);
         canvas.background = Ui<Image>(canvas, "Background");
-        canvas.backButton = (RectTransform)Button(canvas, "Back", canvas, "Dismiss").transform;
+        Back(canvas);
         var store = canvas.storeController = Stretch(Ui<StoreController>(canvas, "Store"));
         store.backgroundTopImage = Ui<Image>(store, "BackgroundTop");
         store.backgroundBottomImage = Ui<Image>(store, "BackgroundBottom");
@@ -171,7 +171,7 @@ public static partial class Host
         foreach (var period in Enum.GetValues<SubscriptionButton.SubscriptionPeriod>())
             With(Ui<SubscriptionButton>(canvas.pricingContainer, period.ToString()), b =>
             { b.period = period; b.priceLabel = Ui<TextMeshProUGUI>(b, "Price"); Button(b, "Buy", b, "RequestPurchase"); });
-        canvas.backButton = (RectTransform)Button(canvas, "Back", canvas, "Dismiss").transform;
+        Back(canvas);
         return canvas.gameObject;
     }
 
