@@ -17,10 +17,14 @@ public static class Program
 
         SceneManager.activeSceneChanged += (from, to) => Debug.Log("Scene: " + to.name);
         SceneManager.LoadScene("Intro");
-        bool reached = Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 60);
+        if (!Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 60))
+        {
+            Debug.Log("Main was not reached.");
+            return 1;
+        }
         Player.RunUntil(() => KitsManager.Instance.UpdatedSinceAppOpen, 30);
         Debug.Log("Kits in the catalogue: " + (KitsManager.Instance.Kits?.Length ?? 0));
-        Debug.Log(reached ? "Main reached." : "Main was not reached.");
-        return reached ? 0 : 1;
+        Debug.Log("Main reached.");
+        return 0;
     }
 }
