@@ -73,11 +73,13 @@ public static partial class Host
         register.pictureImage = Ui<Image>(register, "Picture");
         register.registerButton = Button(register, "Register", register, "Register");
         register.pictureButton = Button(register, "PickPicture", register, "PickPicture");
+        Back(register);
         yield return ("register", register.gameObject);
 
         var reset = Screen<ResetPasswordCanvas>("ResetPasswordCanvas");
         reset.emailInput = Ui<InputField>(reset, "Email");
         reset.sendButton = Button(reset, "Send", reset, "Send");
+        Back(reset);
         yield return ("reset_password", reset.gameObject);
 
         yield return ("season_ranking", SeasonRanking().gameObject);
@@ -86,6 +88,7 @@ public static partial class Host
     static SeasonRankCanvas SeasonRanking()
     {
         var canvas = Screen<SeasonRankCanvas>("SeasonRankCanvas");
+        Back(canvas);
         var rank = canvas.rank = Ui<RankController>(canvas, "Rank");
         var season = Ui<SeasonRankController>(rank, "Season");
         rank.content = season;

@@ -92,6 +92,7 @@ public static partial class Host
         canvas.itemsToAnimate = new RectTransform[0];
         canvas.sheet = Ui<RectTransform>(canvas, "Sheet");
         canvas.windowContainer = Ui<RectTransform>(canvas, "Window");
+        Back(canvas);
         var inventory = canvas.inventory = OwnedPowerUps(canvas.windowContainer);
         var controller = canvas.gameObject.AddComponent<PrepareForLevelController>();
         controller.inventory = inventory.gameObject;

@@ -39,6 +39,7 @@ public static partial class Host
         Button Btn(Component parent, string name, Component target, string method) => OnEvent(Ui<Button>(parent, name), target, method);
 
         var header = Ui<LBHeader>(ui, "Header");
+        Ui<AnimatedButton>(header, "Back").gameObject.AddComponent<NavigationBackButton>();
         header.beatLabel = Ui<TextMeshProUGUI>(header, "Beat");
         header.forwardButton = Btn(header, "Forward", track, "MoveToNextBeat");
         header.backwardButton = Btn(header, "Backward", track, "MoveToPreviousBeat");

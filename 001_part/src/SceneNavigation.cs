@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 /// <summary>
@@ -66,5 +68,37 @@ public static class SceneNavigation
         // The canvases of the current scene are destroyed with it.
         CanvasNavigation.Reset();
         SceneManager.LoadScene(scene);
+        ShowInitialCanvasOnLoad();
+    }
+
+    /// <summary>
+    /// For a scene a transition loads: the stack goes back to it where it stands in it, else it is
+    /// pushed; its initial canvas is presented once it is loaded.
+    /// </summary>
+    public static void TransitionTo(string scene)
+    {
+        int index = scenes.IndexOf(scene);
+        if (index >= 0)
+            scenes.RemoveRange(index, scenes.Count - index);
+
+        scenes.Add(scene);
+        ShowInitialCanvasOnLoad();
+    }
+
+    /// <summary>
+    /// Once the next scene is loaded its initial canvas, where it has one, is presented, as the
+    /// loading canvas does.
+    /// </summary>
+    private static void ShowInitialCanvasOnLoad()
+    {
+        UnityAction<Scene, Scene> show = null;
+        show = (from, to) =>
+        {
+            SceneManager.activeSceneChanged -= show;
+            var canvas = Object.FindObjectsOfType<CanvasToggler>().FirstOrDefault(x => x.isInitialCanvas);
+            if (canvas != null)
+                CanvasNavigation.ShowInitialCanvas(canvas);
+        };
+        SceneManager.activeSceneChanged += show;
     }
 }

@@ -22,10 +22,12 @@ public class TransitionsManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The overlay keeps itself across the load and destroys itself once its tiles have left.
+    /// The overlay keeps itself across the load and destroys itself once its tiles have left; the
+    /// scene stack follows, and the new scene's initial canvas is presented.
     /// </summary>
     public void TilesTransition(string scene)
     {
+        SceneNavigation.TransitionTo(scene);
         TransitionController transition = Instantiate(tilesTransitionPrefab).GetComponent<TransitionController>();
         transition.LoadScene(scene);
     }

@@ -127,6 +127,17 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => Level != null && Level != calibration && !Level.IsInputLocked, 10), "the kit's level did not start");
         Assert.False(Level.IsCalibrating || TutorialController.WantsTutorial);
         Assert.True(SpecialManager.Instance.button.gameObject.activeSelf);
+
+        // Left for the menu, the season rewards' back then comes back to the menu, not to the level.
+        Tap("Pause");
+        Tap(Level.pauseMenu.transform, "Menu");
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<KitCardsCanvas>(), 10), "the kit list was not presented");
+        Tap(KitCardsCanvas.Instance, "Back");
+        Tap("SeasonRanking");
+        Tap(SeasonRankCanvas.Instance, "Rewards");
+        Assert.True(Player.RunUntil(() => Active == "SeasonRewards", 5));
+        Tap("Back");
+        AtMenu();
         Assert.Empty(Player.Exceptions);
     }
 }

@@ -76,6 +76,23 @@ public abstract class GameTest : IDisposable
         Player.Tick();
     }
 
+    /// <summary>Presses the back key for a frame, then lets the screens move.</summary>
+    protected static void PressBack()
+    {
+        Player.SetKey(KeyCode.Escape, true);
+        Player.Tick();
+        Player.SetKey(KeyCode.Escape, false);
+        Player.Run(0.5f);
+    }
+
+    /// <summary>Whether the screen on top is a T, shown and taking taps.</summary>
+    protected static bool Presented<T>() where T : CanvasToggler =>
+        CanvasNavigation.CurrentCanvas is T c && c.Canvas.enabled && c.GetComponent<UnityEngine.UI.GraphicRaycaster>().enabled;
+
+    /// <summary>Waits for the menu to be presented with its buttons grown in.</summary>
+    protected static void AtMenu() => Assert.True(Player.RunUntil(() => Presented<MainMenuCanvas>()
+        && MainMenuCanvas.Instance.buttons.All(b => b.transform.localScale == Vector3.one), 10), "the menu was not presented");
+
     protected static string Active => SceneManager.GetActiveScene().name;
 
     protected static void NoNewExceptions() => Assert.True(Player.Exceptions.Count == 0, string.Join("\n", Player.Exceptions));

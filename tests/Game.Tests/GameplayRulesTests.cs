@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
-using UnityEngine.SceneManagement;
 using static Host;
 using Object = UnityEngine.Object;
 
@@ -181,7 +180,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         int calls = MoPubManager.StandInCalls.Count;
         win.buttons[1].Click();
         Assert.True(MainMenuController.WantsMusicPreview);
-        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<MusicPreviewCanvas>(), 5), "the kit's preview was not presented");
         Assert.DoesNotContain(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
         Assert.Empty(Player.Exceptions);
     }
@@ -214,7 +213,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Play(() => Level.IsGameOver, _ => false);
         Level.gameOverLose.buttons[1].Click(); // after the interstitial, if one is ready
         Assert.True(Player.RunUntil(() => MainMenuController.WantsKitsList, 5));
-        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<KitCardsCanvas>(), 5), "the kit list was not presented");
         Assert.Empty(Player.Exceptions);
     }
 

@@ -100,7 +100,7 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(kit.IsDownloaded);
 
         SceneNavigation.Pop();
-        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        AtMenu();
         ServerFixture.OutOfReach(() =>
         {
             MainManager.Instance.CurrentKit = KitOf(4);

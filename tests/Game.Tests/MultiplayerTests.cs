@@ -90,8 +90,19 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(MPTransitionController.Instance == null, "the overlay stayed");
 
         MPGameOver.Instance.backButton.Click();
-        Assert.True(Player.RunUntil(() => Active == "Main", 10), "back did not return to the menu");
-        Assert.True(MainMenuController.WantsMusicPreview);
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<MusicPreviewCanvas>(), 10), "back did not return to the kit's preview");
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void QuitConfirmedDuringAMatchReturnsToTheKitsPreview()
+    {
+        ToTheSheet(100);
+        Play();
+        Assert.True(Player.RunUntil(() => Active == "Game" && LevelController.Instance?.IsInputLocked == false && MPTransitionController.Instance == null, 30), "the round did not start");
+        Tap(MPHeader.Instance, "Quit");
+        Tap(AccountsTests.TopAlert, "OK");
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<MusicPreviewCanvas>(), 10), "quitting did not return to the kit's preview");
         Assert.Empty(Player.Exceptions);
     }
 

@@ -18,8 +18,7 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         SceneNavigation.Push("Settings");
         Assert.True(Player.RunUntil(() => Active == "Settings", 5), "Settings was not loaded");
         SceneNavigation.Pop();
-        Assert.True(Player.RunUntil(() => Active == "Main", 5), "Pop did not return to Main");
-        Assert.NotNull(Object.FindObjectOfType<MainMenuCanvas>());
+        AtMenu();
 
         TransitionsManager.Instance.TilesTransition("X");
         var tiles = Object.FindObjectOfType<TilesTransitionController>();
@@ -72,6 +71,64 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(1f, cover.color.a, 2);
         Assert.True(Player.RunUntil(() => !Fader.Instance.gameObject.activeSelf, 2));
         Assert.Equal(0f, cover.color.a, 2);
+    }
+
+    [Fact]
+    public void EveryWayBackToMainPresentsTheMenuOrTheScreenTheLevelAskedFor()
+    {
+        GameplayRulesTests.InMain();
+        CalibrationController.HasCalibratedBefore = true;
+        AtMenu();
+        Tap("Play");
+        Player.Run(1);
+        Tap(KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>().First(c => c.kit.Id == 1));
+        Player.Run(1);
+        Assert.True(Presented<MusicPreviewCanvas>(), "the preview was not presented");
+        // The sheet is left by its back button and by the back key.
+        foreach (var leave in new System.Action[] { () => Tap(PrepareForLevelCanvas.Instance, "Back"), PressBack, null })
+        {
+            Tap(MusicPreviewCanvas.Instance, "Play");
+            Player.Run(1);
+            Assert.True(Presented<PrepareForLevelCanvas>(), "the sheet was not presented");
+            if (leave == null) break;
+            leave();
+            Assert.True(Player.RunUntil(() => Presented<MusicPreviewCanvas>(), 2), "the sheet was not left");
+        }
+        Tap(PrepareForLevelCanvas.Instance, "Play");
+        Assert.True(Player.RunUntil(() => LevelController.Instance?.IsInputLocked == false, 10), "the level did not start");
+
+        // The pause menu's Menu leads to the kit list over the menu, and its back button to the menu.
+        Tap("Pause");
+        Tap(LevelController.Instance.pauseMenu.transform, "Menu");
+        Assert.True(Player.RunUntil(() => Active == "Main" && Presented<KitCardsCanvas>(), 10), "the kit list was not presented");
+        Tap(KitCardsCanvas.Instance, "Back");
+        AtMenu();
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void TheSeasonRankingAndTheAccountFormsAreLeftByTheirBackButtonAndTheBackKey()
+    {
+        StartReady();
+        AtMenu();
+        void LeftBothWays<T>(System.Action open) where T : CanvasToggler
+        {
+            var under = CanvasNavigation.CurrentCanvas;
+            foreach (var leave in new System.Action[] { () => Tap(CanvasNavigation.CurrentCanvas, "Back"), PressBack })
+            {
+                open();
+                Player.Run(1);
+                Assert.True(Presented<T>(), typeof(T).Name + " was not presented");
+                leave();
+                Assert.True(Player.RunUntil(() => CanvasNavigation.CurrentCanvas == under && !Object.FindObjectOfType<T>().IsVisible, 2), typeof(T).Name + " was not left");
+            }
+        }
+        LeftBothWays<SeasonRankCanvas>(() => Tap("SeasonRanking"));
+        Tap("Settings");
+        Tap(SettingsCanvas.Instance, "Email");
+        LeftBothWays<RegisterCanvas>(() => Tap(LoginCanvas.Instance, "Register"));
+        LeftBothWays<ResetPasswordCanvas>(() => Tap(LoginCanvas.Instance, "Forgot"));
+        NoNewExceptions();
     }
 
     [Fact]

@@ -62,8 +62,8 @@ public class RankingTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => rewards.seasonLabel.GetComponent<TextMeshProUGUI>().text == "Season 3", 10), "the season was not shown");
         Assert.Equal(LanguageManager.Format("app_season_from_to", current.season.StartDate.ToDayMonthString(), current.season.EndDate.ToDayMonthString()),
             rewards.seasonDurationLabel.GetComponent<TextMeshProUGUI>().text);
-        rewards.PopScene();
-        Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
+        Tap(rewards, "Back");
+        AtMenu();
         NoNewExceptions();
     }
 }

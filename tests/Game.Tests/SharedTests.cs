@@ -21,14 +21,6 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Player.Tick();
     }
 
-    static void PressBack()
-    {
-        Player.SetKey(KeyCode.Escape, true);
-        Player.Tick();
-        Player.SetKey(KeyCode.Escape, false);
-        Player.Run(0.5f);
-    }
-
     [Fact]
     public void AlertsShowTheirTextsAndRunTheChosenButtonsAction()
     {
@@ -171,9 +163,10 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 
         Tap(settings, "ShowLevelBuilder");
         Assert.True(Player.RunUntil(() => Active == "LevelBuilder", 5), "the level builder was not opened");
-        SceneNavigation.Pop();
-        Assert.True(Player.RunUntil(() => Active == "Main", 5));
+        PressBack();
+        AtMenu();
         MainManager.Instance.CurrentKit = KitsManager.Instance.Kits.FirstOrDefault();
+        Tap("Settings");
         Tap(SettingsCanvas.Instance, "Calibrate");
         Assert.True(MainManager.Instance.NeedsCalibration);
         Assert.Null(MainManager.Instance.CurrentKit);

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine.SceneManagement;
 
@@ -110,10 +111,11 @@ namespace UnityEngine.StandIn
         // A behaviour destroyed (or under an object destroyed) since it woke gets no Start, as in Unity.
         static bool Doomed(MonoBehaviour mb) => destroyQueue.Exists(d => d.time <= Time.time && (d.obj == mb || d.obj is GameObject g && mb.transform.IsChildOf(g.transform)));
 
+        // A behaviour enabled during a phase joins it from the next frame, as in Unity; one disabled leaves at once.
         static void Phase(string message)
         {
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (mb.started && !mb.isDestroyed && mb.isActiveAndEnabled) Messages.Send(mb, message);
+            foreach (MonoBehaviour mb in behaviours.Where(b => b.started && !b.isDestroyed && b.isActiveAndEnabled).ToArray())
+                if (!mb.isDestroyed && mb.isActiveAndEnabled) Messages.Send(mb, message);
         }
 
         static void Guard(Action a)
