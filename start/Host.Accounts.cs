@@ -118,8 +118,8 @@ public static partial class Host
         return canvas;
     }
 
-    /// <summary>The settings canvas's account panel, called by its builder.</summary>
-    static void SettingsAccountPanel(Transform settingsContent)
+    /// <summary>The settings canvas's account panel, called by its builder: it shows and hides with the canvas.</summary>
+    static void SettingsAccountPanel(CanvasToggler canvas, Transform settingsContent)
     {
         var panel = Ui<RectTransform>(settingsContent, "AccountPanel");
         panel.gameObject.SetActive(false); // woken once wired
@@ -135,6 +135,7 @@ public static partial class Host
         login.loggedInContainer = Go(panel, "LoggedIn");
         login.loggedOutContainer = Go(panel, "LoggedOut");
         login.authenticationButtons = new[] { Button(login.loggedOutContainer.transform, "Email", login, "RequestEmailLogin"), Button(login.loggedOutContainer.transform, "Facebook", login, "RequestFacebookLogin") };
+        OnEvent(OnEvent(canvas, login, "Show", "onShow", "true"), login, "Hide", "onHide", "true");
         panel.gameObject.SetActive(true);
     }
 

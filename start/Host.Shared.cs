@@ -68,7 +68,7 @@ public static partial class Host
         Ui<Toggle>(settings, "Notifications").gameObject.AddComponent<NotificationsToggle>().key = "notifications";
         foreach (var action in new[] { "RateOnAppStore", "Calibrate", "ShowLevelBuilder", "ResetAllData" })
             Button(settings, action, settings, action);
-        SettingsAccountPanel(settings.transform);
+        SettingsAccountPanel(canvas, settings.transform);
         return canvas.gameObject;
     }
 }

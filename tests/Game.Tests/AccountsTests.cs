@@ -196,6 +196,25 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
     }
 
     [Fact]
+    public void SettingsShowsTheAccountPanelWithItsButtonsSignedOutAndSignedIn()
+    {
+        StartReady();
+        Tap("Settings");
+        var panel = SettingsCanvas.Instance.GetComponentInChildren<SettingsLoginController>();
+        void Shown(GameObject container, params AnimatedButton[] buttons)
+        {
+            Player.Run(1);
+            Assert.Equal(0, ((RectTransform)panel.transform).anchoredPosition.y, 1);
+            Assert.True(container.activeInHierarchy && buttons.All(b => b.transform.localScale == Vector3.one));
+        }
+        Shown(panel.loggedOutContainer, panel.authenticationButtons);
+        SignIn(Email, Password); // the sign-in form hides the settings and shows them again when done
+        Shown(SettingsLoginInfo.Instance.successContainer, SettingsLoginInfo.Instance.successContainer.GetComponentInChildren<AnimatedButton>());
+        Assert.True(panel.loggedInContainer.activeSelf);
+        NoNewExceptions();
+    }
+
+    [Fact]
     public void TheSettingsAccountPanelShowsTheAccountAndChangesItsPicture()
     {
         string path = Path.Combine(DataRoot, "pick.png");
