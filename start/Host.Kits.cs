@@ -101,6 +101,7 @@ public static partial class Host
         search.noResults = With(Ui<SearchCardsNoResults>(canvas, "NoSearchResults"), n =>
             { n.content = Go(n, "Content"); n.image = Ui<Image>(n, "Image"); n.titleLabel = KitTxt(n, "Title"); n.messageLabel = KitTxt(n, "Message"); });
         search.cancelSearchButton = Button(search, "Cancel", search, "CancelSearch");
+        search.walletController = Wallet(header);
         search.buttonsToHide = new[] { Button(header, "SearchButton", search, "StartTyping"), Button(header, "DifficultySheetButton", sheet, "Toggle") };
         return canvas.gameObject;
     }

@@ -66,6 +66,15 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
     }
 
+    [Fact]
+    public void TheKitListsWalletOpensTheStore()
+    {
+        OpenList();
+        Tap(KitCardsCanvas.Instance, "Wallet");
+        Assert.True(StoreCanvas.Instance.IsVisible && StoreCanvas.Instance.IsPresented);
+        Assert.Empty(Player.Exceptions);
+    }
+
     static int FilledStars(KitCard card) => card.starsProgress.stars.Count(s => s.sprite.name == "star_filled");
 
     [Fact]
