@@ -31,7 +31,7 @@ public static partial class Host
         pads.columns = Enumerable.Range(0, 4).Select(i => Go(columns, "Column" + i).transform).ToArray();
         pads.hitLine = With(Ui<RectTransform>(pads, "HitLine"), h => h.localPosition = new Vector3(0, -3f, 0));
         pads.precisions = new[] { Precision("perfect", 1f, 0.05f, 10), Precision("good", 0.5f, 0.1f, 5), Precision("bad", 0f, 0.15f, 1) };
-        var touch = Canvas<CanvasScaler>(Go(root, "TrackCanvas"));
+        var touch = Ui<GameColumnsLayout>(Canvas<CanvasScaler>(Go(root, "TrackCanvas")), "Columns");
         pads.trackColumns = Enumerable.Range(0, 4).Select(i => With(Ui<TrackColumn>(touch, "Track" + i), c =>
             { c.gameObject.AddComponent<Image>().color = Color.white.WithAlpha(0f); c.index = i; c.keyCode = ColumnKeys[i]; })).ToArray();
 

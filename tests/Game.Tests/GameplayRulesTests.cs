@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 using static Host;
 using Object = UnityEngine.Object;
 
-/// <summary>A level of kit 1 played by keys: scoring, the special, pause, the win and lose screens.</summary>
+/// <summary>A level of kit 1 played by keys, and once by touches: scoring, the special, pause, the win and lose screens.</summary>
 public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
 {
     const float Dt = 1f / 60f;
@@ -39,13 +39,24 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
 
     internal static void Press(int column) { Player.SetKey(ColumnKeys[column], true); Player.SetKey(ColumnKeys[column], false); }
 
-    /// <summary>Runs frames until done; each pad reaching the hit line is pressed when hit says so.</summary>
-    internal static void Play(Func<bool> done, Func<Pad, bool> hit, HashSet<TileData> decided, float seconds = 60, float early = 0)
+    /// <summary>A finger on the middle of the column's rect, where the player sees it on the screen.</summary>
+    static Touch Finger(int column)
+    {
+        var rt = (RectTransform)PadsManager.Instance.trackColumns[column].transform;
+        var at = rt.GetComponentInParent<Canvas>().transform.InverseTransformPoint(rt.TransformPoint(rt.rect.center));
+        return new Touch { fingerId = column, phase = TouchPhase.Began, position = (Vector2)at + new Vector2(Screen.width, Screen.height) / 2 };
+    }
+
+    /// <summary>Runs frames until done; each pad reaching the hit line is pressed, by its key or a touch, when hit says so.</summary>
+    internal static void Play(Func<bool> done, Func<Pad, bool> hit, HashSet<TileData> decided, float seconds = 60, float early = 0, bool touch = false)
     {
         for (float t = 0; t < seconds && !done(); t += Dt)
         {
+            var fingers = new List<Touch>();
             foreach (Pad pad in PadsManager.Instance.pool.GetActives<Pad>())
-                if (pad.TimeToPerfect <= Dt / 2 + early && pad.TimeToPerfect > -0.1f && decided.Add(pad.tileData) && hit(pad)) Press(pad.column);
+                if (pad.TimeToPerfect <= Dt / 2 + early && pad.TimeToPerfect > -0.1f && decided.Add(pad.tileData) && hit(pad))
+                    if (touch) fingers.Add(Finger(pad.column)); else Press(pad.column);
+            if (touch) Player.SetTouches(fingers.ToArray());
             Player.Tick(Dt);
         }
         Assert.True(done(), "the condition was not met while playing");
@@ -184,6 +195,16 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "Main", 5));
         Assert.DoesNotContain(MoPubManager.StandInCalls.Skip(calls), c => c.StartsWith("show-interstitial"));
         Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void ALevelIsWonByTouchesAtTheColumnsOnTheScreen()
+    {
+        EnterLevel();
+        Play(() => Level.IsGameOver, _ => true, decided, touch: true);
+        Assert.True(Level.IsGameOverSuccess && Level.HitCount == Level.MaxHitCount, $"{Level.HitCount} of {Level.MaxHitCount} pads hit");
+        Assert.True(Player.RunUntil(() => Level.gameOverWin.GetComponent<Canvas>().enabled, 6), "the win screen did not show");
+        NoNewExceptions();
     }
 
     [Fact]
