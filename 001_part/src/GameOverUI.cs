@@ -69,7 +69,7 @@ public abstract class GameOverUI : MonoBehaviour
 		//  Reset texts
 		hitsLabel.text = string.Empty;
 		scoreLabel.text = PointsCounterUI.Instance.GetPoints().ToString();
-        kitNameLabel.text = "KIT " + MainManager.Instance.CurrentKit.Name.ToUpper();
+        kitNameLabel.text = "KIT " + MainManager.Instance.CurrentKit?.Name.ToUpper();
 
 		//  Reset tiles position
 		foreach (var tile in backgroundTiles)

@@ -178,6 +178,9 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(MainManager.Instance.NeedsCalibration);
         Assert.Null(MainManager.Instance.CurrentKit);
         Assert.True(Player.RunUntil(() => Active == "Game", 5), "calibration was not opened");
+        // Played through, the calibration goes back to Main (the kit left null) with no exception.
+        GameplayRulesTests.Play(() => Active == "Main", _ => true, new System.Collections.Generic.HashSet<TileData>());
+        NoNewExceptions();
     }
 
     [Fact]
