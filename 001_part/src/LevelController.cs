@@ -202,6 +202,7 @@ public class LevelController : MonoBehaviour
         if (!IsCalibrating)
         {
             MainManager.Instance.KitStartCount++;
+            NotificationsManager.Instance.AskForNotificationsIfNeeded();
             Analytics.KitStart(kit);
         }
 

@@ -184,6 +184,22 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
     }
 
     [Fact]
+    public void TheFifthKitStartTurnsNotificationsOnAndAsksForThePermissionOnce()
+    {
+        // Three kit starts before: the fourth does not ask; the fifth (the pause menu's restart) turns notifications on.
+        GameplayRulesTests.EnterLevel(1, () => MainManager.Instance.KitStartCount = 3);
+        var fourth = LevelController.Instance;
+        Assert.False(UserPreferences.GetBool("notifications"));
+        Assert.Empty(FirebaseMessaging.StandInCalls);
+        Tap("Pause");
+        Tap(LevelController.Instance.pauseMenu.transform, "Restart");
+        Assert.True(Player.RunUntil(() => LevelController.Instance != fourth && LevelController.Instance?.IsInputLocked == false, 20), "the level did not restart");
+        Assert.True(UserPreferences.GetBool("notifications"));
+        Assert.Equal(new[] { "permission", "subscribe:general" }, FirebaseMessaging.StandInCalls);
+        NoNewExceptions();
+    }
+
+    [Fact]
     public void HapticsShareAndMoreAppsReachTheDevice()
     {
         StartApp();
