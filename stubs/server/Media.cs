@@ -36,6 +36,18 @@ static class Media
         return tiles;
     }
 
+    // The points of an all-perfect run at a difficulty, as the game keeps the level's tiles (1 easy: those on the beat,
+    // one a time; 2 normal: none within 3/8 beat after the last kept; 3 hard: all) and scores them (10 a perfect
+    // times the combo multiplier, up one every 5 perfects to 4; the special left unused).
+    public static int BestRun(List<Tile> tiles, int diff)
+    {
+        double last = double.NegativeInfinity, gap = diff == 1 ? 1e-3 : diff == 2 ? 3 / 8.0 : 0;
+        int n = 0, points = 0;
+        foreach (var at in tiles.Where(t => diff > 1 || t.position == 0).Select(t => t.beat + t.position / 8.0).Order())
+            if (at - last >= gap) { last = at; points += 10 * Math.Min(1 + ++n / 5, 4); }
+        return points;
+    }
+
     public static double Seconds(float bpm, List<Tile> tiles) => 60.0 / bpm * (tiles.Max(t => t.beat) + 1);
 
     static double Time(Tile t, float bpm) => 60.0 / bpm * (t.beat - 1 + t.position / 8.0);

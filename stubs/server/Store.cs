@@ -116,7 +116,7 @@ sealed class Store
                 foreach (var kit in Kits.Values)
                     for (int diff = 1; diff <= 3; diff++)
                         if (season == current || rnd.Next(2) == 0)
-                            Scores.Add(new Score { Id = NewId("s"), User = a, Kit = kit.id, Diff = diff, Points = rnd.Next(800, kit.maxScore),
+                            Scores.Add(new Score { Id = NewId("s"), User = a, Kit = kit.id, Diff = diff, Points = rnd.Next(Media.BestRun(kit.Tiles, diff) / 2, Media.BestRun(kit.Tiles, diff)),
                                 Hits = (float)Math.Round(0.55 + rnd.NextDouble() * 0.44, 2), At = from + (long)(rnd.NextDouble() * span) });
             }
         }
@@ -127,7 +127,7 @@ sealed class Store
     void AddKit(int id, string name, string author, string music, float bpm, string color, int price, bool premium, int bid)
     {
         var tiles = Media.Level(id, 12 + 4 * (id % 3));
-        Kits[id] = new KitData { id = id, name = name, authorName = author, musicTitle = music, colorBackground = color, maxScore = tiles.Count * 100,
+        Kits[id] = new KitData { id = id, name = name, authorName = author, musicTitle = music, colorBackground = color, maxScore = Media.BestRun(tiles, 3),
             difficult = 2, price = price, bid = bid, isPremium = premium, bpm = bpm, bpmMetronome = bpm, coins = 10, order = id, speed = 1, Tiles = tiles, Stamp = Tick() };
     }
 

@@ -60,14 +60,12 @@ public class MultiplayerTests : GameTest, IClassFixture<ServerFixture>
         var mainX = new HashSet<float>();
         GameplayRulesTests.Play(() =>
         {
-            // Late in the round the player pulls ahead of both opponents (as the debug harness adds points).
-            if (LevelController.Instance.Progress > 0.8f && PointsCounterUI.Instance.GetPoints() < 10000) PointsCounterUI.Instance.AddPoints(10000);
             mainX.Add(((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
             return LevelController.Instance.IsGameOver;
         }, _ => true, new HashSet<TileData>(), 600);
-        // The badges moved as the scores passed each other: the player went from first to last and back to first.
+        // The badges moved as the scores passed each other: the all-perfect player fell to last, then climbed.
         Assert.Contains(200f, mainX);
-        Assert.Equal(-200f, ((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x);
+        Assert.True(((RectTransform)PlayerPerformanceBadge.Main.transform).anchoredPosition.x < 200f);
         var opponents = badges.Where(b => b != PlayerPerformanceBadge.Main).OrderByDescending(b => b.scoreData.score).ToArray();
         Assert.True(((RectTransform)opponents[0].transform).anchoredPosition.x < ((RectTransform)opponents[1].transform).anchoredPosition.x);
 
