@@ -171,6 +171,25 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(MainManager.Instance.NeedsCalibration);
         Assert.Null(MainManager.Instance.CurrentKit);
         Assert.True(Player.RunUntil(() => Active == "Game", 5), "calibration was not opened");
+        // Played through, the calibration goes back to Main (the kit left null) with no exception.
+        GameplayRulesTests.Play(() => Active == "Main", _ => true, new System.Collections.Generic.HashSet<TileData>());
+        NoNewExceptions();
+    }
+
+    [Fact]
+    public void TheFifthKitStartTurnsNotificationsOnAndAsksForThePermissionOnce()
+    {
+        // Three kit starts before: the fourth does not ask; the fifth (the pause menu's restart) turns notifications on.
+        GameplayRulesTests.EnterLevel(1, () => MainManager.Instance.KitStartCount = 3);
+        var fourth = LevelController.Instance;
+        Assert.False(UserPreferences.GetBool("notifications"));
+        Assert.Empty(FirebaseMessaging.StandInCalls);
+        Tap("Pause");
+        Tap(LevelController.Instance.pauseMenu.transform, "Restart");
+        Assert.True(Player.RunUntil(() => LevelController.Instance != fourth && LevelController.Instance?.IsInputLocked == false, 20), "the level did not restart");
+        Assert.True(UserPreferences.GetBool("notifications"));
+        Assert.Equal(new[] { "permission", "subscribe:general" }, FirebaseMessaging.StandInCalls);
+        NoNewExceptions();
     }
 
     [Fact]
