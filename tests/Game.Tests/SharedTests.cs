@@ -161,8 +161,14 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(new[] { "market://details?id=YOUR_ANDROID_APP_ID" }, Player.OpenedUrls);
         NoNewExceptions();
 
+        // The level builder is left by its back button, then by the back key, for the menu.
         Tap(settings, "ShowLevelBuilder");
         Assert.True(Player.RunUntil(() => Active == "LevelBuilder", 5), "the level builder was not opened");
+        Tap("Back");
+        AtMenu();
+        Tap("Settings");
+        Tap(SettingsCanvas.Instance, "ShowLevelBuilder");
+        Assert.True(Player.RunUntil(() => Active == "LevelBuilder", 5), "the level builder was not opened again");
         PressBack();
         AtMenu();
         MainManager.Instance.CurrentKit = KitsManager.Instance.Kits.FirstOrDefault();
@@ -171,8 +177,9 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(MainManager.Instance.NeedsCalibration);
         Assert.Null(MainManager.Instance.CurrentKit);
         Assert.True(Player.RunUntil(() => Active == "Game", 5), "calibration was not opened");
-        // Played through, the calibration goes back to Main (the kit left null) with no exception.
+        // Played through, the calibration goes back to the menu (the kit left null) with no exception.
         GameplayRulesTests.Play(() => Active == "Main", _ => true, new System.Collections.Generic.HashSet<TileData>());
+        AtMenu();
         NoNewExceptions();
     }
 
