@@ -116,8 +116,11 @@ sealed class Store
                 foreach (var kit in Kits.Values)
                     for (int diff = 1; diff <= 3; diff++)
                         if (season == current || rnd.Next(2) == 0)
-                            Scores.Add(new Score { Id = NewId("s"), User = a, Kit = kit.id, Diff = diff, Points = rnd.Next(Media.BestRun(kit.Tiles, diff) / 2, Media.BestRun(kit.Tiles, diff)),
+                        {
+                            int best = Media.BestRun(kit.Tiles, diff);
+                            Scores.Add(new Score { Id = NewId("s"), User = a, Kit = kit.id, Diff = diff, Points = rnd.Next(best / 2, best),
                                 Hits = (float)Math.Round(0.55 + rnd.NextDouble() * 0.44, 2), At = from + (long)(rnd.NextDouble() * span) });
+                        }
             }
         }
         Accounts[1].FacebookToken = "seeded-facebook-friend";
