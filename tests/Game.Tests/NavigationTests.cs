@@ -73,6 +73,20 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(0f, cover.color.a, 2);
     }
 
+    /// <summary>Opens a screen and leaves it by its back button, then again by the back key: each time the screen under it is presented again.</summary>
+    static void LeftBothWays<T>(System.Action open) where T : CanvasToggler
+    {
+        var under = CanvasNavigation.CurrentCanvas;
+        foreach (var leave in new System.Action[] { () => Tap(CanvasNavigation.CurrentCanvas, "Back"), PressBack })
+        {
+            open();
+            Player.Run(1);
+            Assert.True(Presented<T>(), typeof(T).Name + " was not presented");
+            leave();
+            Assert.True(Player.RunUntil(() => CanvasNavigation.CurrentCanvas == under && Presented<CanvasToggler>() && !Object.FindObjectOfType<T>().IsVisible, 2), typeof(T).Name + " was not left");
+        }
+    }
+
     [Fact]
     public void EveryWayBackToMainPresentsTheMenuOrTheScreenTheLevelAskedFor()
     {
@@ -84,16 +98,9 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
         Tap(KitCardsController.Instance.CardsList.GetVisibleRows<KitCard>().First(c => c.kit.Id == 1));
         Player.Run(1);
         Assert.True(Presented<MusicPreviewCanvas>(), "the preview was not presented");
-        // The sheet is left by its back button and by the back key.
-        foreach (var leave in new System.Action[] { () => Tap(PrepareForLevelCanvas.Instance, "Back"), PressBack, null })
-        {
-            Tap(MusicPreviewCanvas.Instance, "Play");
-            Player.Run(1);
-            Assert.True(Presented<PrepareForLevelCanvas>(), "the sheet was not presented");
-            if (leave == null) break;
-            leave();
-            Assert.True(Player.RunUntil(() => Presented<MusicPreviewCanvas>(), 2), "the sheet was not left");
-        }
+        LeftBothWays<PrepareForLevelCanvas>(() => Tap(MusicPreviewCanvas.Instance, "Play"));
+        Tap(MusicPreviewCanvas.Instance, "Play");
+        Player.Run(1);
         Tap(PrepareForLevelCanvas.Instance, "Play");
         Assert.True(Player.RunUntil(() => LevelController.Instance?.IsInputLocked == false, 10), "the level did not start");
 
@@ -111,18 +118,6 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
     {
         StartReady();
         AtMenu();
-        void LeftBothWays<T>(System.Action open) where T : CanvasToggler
-        {
-            var under = CanvasNavigation.CurrentCanvas;
-            foreach (var leave in new System.Action[] { () => Tap(CanvasNavigation.CurrentCanvas, "Back"), PressBack })
-            {
-                open();
-                Player.Run(1);
-                Assert.True(Presented<T>(), typeof(T).Name + " was not presented");
-                leave();
-                Assert.True(Player.RunUntil(() => CanvasNavigation.CurrentCanvas == under && !Object.FindObjectOfType<T>().IsVisible, 2), typeof(T).Name + " was not left");
-            }
-        }
         LeftBothWays<SeasonRankCanvas>(() => Tap("SeasonRanking"));
         Tap("Settings");
         Tap(SettingsCanvas.Instance, "Email");
