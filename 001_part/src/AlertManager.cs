@@ -97,6 +97,7 @@ public class AlertManager : MonoBehaviour {
 
     public AlertDifficultySelection ShowDifficultySelector(System.Action onClose = null) {
         AlertDifficultySelection alert = InstantiateAlert(selectDifficultyPrefab) as AlertDifficultySelection;
+        alert.onClose = onClose;
         alert.Show();
 
         return alert;

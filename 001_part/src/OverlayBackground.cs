@@ -27,6 +27,8 @@ public class OverlayBackground : MonoBehaviour
 	
 	public void Show()
 	{
+		// Kills a running Hide fade, so its completion cannot disable the shown image.
+		image.DOKill();
 		image.enabled = true;
 		image.DOColor(new Color(0, 0, 0, opacity), 0.5f).SetEase(Ease.OutCirc);
 	}

@@ -30,6 +30,11 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
 
         var message = alerts.ShowMessageOK("Hi", "A message", () => chosen = "ok");
         Assert.Equal(new[] { "OK", "Hi", "A message" }, Labels(message));
+        // Dragged by one pixel, the window moves by no more than that.
+        var drag = message.window.GetComponent<AlertWindow>();
+        drag.OnBeginDrag(new PointerEventData(null) { position = new Vector2(500, 500) });
+        drag.OnDrag(new PointerEventData(null) { position = new Vector2(501, 500) });
+        Assert.InRange(message.window.anchoredPosition.x, 0, 1);
         TapOutside(message); // a tap outside closes a plain message
         Assert.Equal("ok", chosen);
         Assert.Empty(alerts.OpenedAlerts);
@@ -45,6 +50,9 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         var noYes = alerts.ShowCancelableYesNo("Q", "Like it?", () => chosen = "yes", () => chosen = "no", false);
         Tap(noYes, "NO");
         Assert.Equal("no", chosen);
+        var difficulty = alerts.ShowDifficultySelector(() => chosen = "difficulty");
+        Tap(difficulty, "Close");
+        Assert.Equal("difficulty", chosen);
         var cancelable = alerts.ShowCancelable("T", "M", "Go", "Stop", () => chosen = "go", () => chosen = "stop");
         Tap(cancelable, "STOP");
         Assert.Equal("stop", chosen);
@@ -61,6 +69,15 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Tap(ask, "TURN ON");
         Assert.True(allowed);
         Assert.Empty(alerts.OpenedAlerts);
+
+        // A dimming overlay shown again while its hide still fades stays shown.
+        var overlay = new GameObject("Overlay", typeof(RectTransform)).AddComponent<Image>();
+        overlay.gameObject.AddComponent<OverlayBackground>().Show();
+        overlay.GetComponent<OverlayBackground>().Hide();
+        Player.Run(0.2f);
+        overlay.GetComponent<OverlayBackground>().Show();
+        Player.Run(0.6f);
+        Assert.True(overlay.enabled);
         NoNewExceptions();
     }
 
