@@ -161,6 +161,11 @@ public class AdsManager : MonoBehaviour {
         Debug.Log("AD: Show banner.");
 
         MoPubAndroid.ShowBanner(Config.BannerId, true);
+
+        if (onBannerShow != null)
+        {
+            onBannerShow();
+        }
     }
 
     public void HideBanner()

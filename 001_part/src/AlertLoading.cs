@@ -54,7 +54,7 @@ public class AlertLoading : Alert
 			if (seconds >= SecondsToShowProgress)
 			{
 				progressSlider.gameObject.SetActive(true);
-				progressSlider.value = progress;
+				progressSlider.value = Mathf.Max(0.081f,progress);
 				progressSlider.transform.localScale = Vector3.one * 0.85f;
 				progressSlider.transform.DOScale(1, 0.4f).SetEase(Ease.OutBack);
 			}

@@ -64,6 +64,7 @@ public class HapticFeedback : MonoBehaviour {
 
 	private System.Collections.IEnumerator UpdateVibration() {
 		index = -1;
+		loops = 0;
 		if (string.IsNullOrEmpty(pattern)) {
 			yield break;
 		}

@@ -9,7 +9,7 @@ public class MoreApps : MonoBehaviour
 
     public void ShowMoreApps()
     {
-        // Always opens AndroidUrl whatever the platform.
-        Application.OpenURL(AndroidUrl);
+        // Opens AppleUrl on Apple devices and AndroidUrl elsewhere.
+        Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? AppleUrl : AndroidUrl);
     }
 }
