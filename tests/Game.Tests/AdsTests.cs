@@ -66,6 +66,14 @@ public class AdsTests : GameTest, IClassFixture<ServerFixture>
         ads.ShowBanner();
         Assert.True(Banner);
         Assert.Empty(Player.Exceptions);
+
+        // Relaunched while the power-up is owned, the banner that loads stays hidden.
+        removeAds.SecondsToExpire = 3600;
+        UserPreferences.Save();
+        NewLaunch();
+        StartApp();
+        Assert.True(Player.RunUntil(() => Banner != null, 5), "the banner did not load");
+        Assert.False(Banner);
     }
 
     [Fact]
@@ -104,6 +112,19 @@ public class AdsTests : GameTest, IClassFixture<ServerFixture>
         Player.Run(1);
         Assert.True(alert == null);
         Assert.False(subscription.IsPresented);
+        Assert.Empty(Player.Exceptions);
+
+        // A manager whose scene forces ads off still hides the banner for a later scene's manager that wants none.
+        Object.Destroy(AdsManager.Instance.gameObject);
+        Player.Tick();
+        var off = Host.Prefab("AdsManager").AddComponent<AdsManager>();
+        off.forceDisableAds = true;
+        off.androidConfig = new AdsConfig { BannerId = "banner-unit" };
+        Object.Instantiate(off.gameObject);
+        Host.Set(off, "wantsBanner", false);
+        Object.Instantiate(off.gameObject);
+        Player.Tick();
+        Assert.False(Banner);
         Assert.Empty(Player.Exceptions);
     }
 
