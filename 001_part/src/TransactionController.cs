@@ -85,6 +85,7 @@ public class TransactionController : MonoBehaviour
             fade.Append(coin.DOFade(1, moveDuration * 0.2f).SetEase(Ease.InOutCubic));
             fade.AppendInterval(moveDuration * 0.6f);
             fade.Append(coin.DOFade(0, moveDuration * 0.2f).SetEase(Ease.InOutCubic));
+            fade.AppendCallback(() => Destroy(coin.gameObject));
             fade.Play();
 
             var fromPosOffset = GetRandomPosition(fromWindow);

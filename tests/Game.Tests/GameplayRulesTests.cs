@@ -186,6 +186,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(wallet + 5 * coins, WalletManager.Instance.Coins);
         Assert.Equal((5 * coins).ToString(), win.coinsLabel.text);
         Assert.False(win.doubleCoins.activeSelf);
+        Assert.Equal(0, win.coinsIcon.childCount); // the flown coins are gone, not left faded out
 
         // Back goes to the kit's preview, with no interstitial once the ad was watched.
         int calls = MoPubManager.StandInCalls.Count;
