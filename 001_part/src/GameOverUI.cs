@@ -157,6 +157,7 @@ public abstract class GameOverUI : MonoBehaviour
 	{
 		foreach (var button in buttons)
 		{
+			button.CancelInvoke("Show");
 			button.Hide();
 		}
 		yield break;
@@ -190,6 +191,7 @@ public abstract class GameOverUI : MonoBehaviour
 		//  Stop animation if exists
 		StopCoroutine("AnimateShow");
 		StopCoroutine("AnimateHide");
+		CancelInvoke();
 
 		//  Animate tiles
 		AnimateBackgroundTiles(0, 1);

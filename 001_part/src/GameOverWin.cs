@@ -208,9 +208,9 @@ public class GameOverWin : GameOverUI
 
     protected override IEnumerator AnimateHide()
     {
-        // Only the back button animates out; the rest is left to the base hide.
-        backButton.DOPivotY(0f, 0.4f).SetEase(Ease.InCubic);
+        // The back button animates out, then the base hide takes the buttons out.
+        backButton.DOPivotY(1f, 0.4f).SetEase(Ease.InCubic);
 
-        yield break;
+        yield return base.AnimateHide();
     }
 }

@@ -188,6 +188,12 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.False(win.doubleCoins.activeSelf);
         Assert.Equal(0, win.coinsIcon.childCount); // the flown coins are gone, not left faded out
 
+        // Hidden again (as its context menu does), the back button and the action buttons leave.
+        win.Hide();
+        Player.Run(1);
+        Assert.Equal(1f, win.backButton.pivot.y);
+        Assert.All(win.buttons, b => Assert.Equal(Vector3.zero, b.transform.localScale));
+
         // Back goes to the kit's preview, with no interstitial once the ad was watched.
         int calls = MoPubManager.StandInCalls.Count;
         win.buttons[1].Click();
