@@ -22,17 +22,17 @@ public class GameOverTableRow : MonoBehaviour
         canvasGroup = GetComponent<CanvasGroup>();
         animations = UniqueAnimations.Create(gameObject);
         canvasGroup.alpha = 0f;
+        // The resting position from the layout, which every Show slides to and Hide leaves from.
+        defaultPosition = (transform as RectTransform).anchoredPosition;
     }
 
     public void Show(float delay = 0f)
     {
-        // Repeated calls are ignored, so defaultPosition is captured only once per show.
+        // Repeated calls are ignored.
         if (IsVisible) return;
 
         IsVisible = true;
         RectTransform rect = transform as RectTransform;
-        // Holds the resting position that Hide returns to, so Show must run before Hide.
-        defaultPosition = rect.anchoredPosition;
         rect.anchoredPosition = defaultPosition + Vector2.up * animationOffset;
 
         // Clears the row's earlier tweens so show and hide never run together.

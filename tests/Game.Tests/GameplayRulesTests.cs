@@ -222,12 +222,17 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         var lose = Level.gameOverLose;
         Assert.False(Level.IsGameOverSuccess);
         Assert.True(lose.continueContainer.activeSelf, "no continue offer");
+        var row = (RectTransform)lose.coinsRow.transform;
+        Player.Run(3);
+        float rowY = row.anchoredPosition.y;
 
         lose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
         Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
         Assert.True(Level.IsContinuing && !Level.CanContinue);
         Play(() => Level.IsGameOver, _ => false);
         Assert.False(lose.continueContainer.activeSelf);
+        Player.Run(3);
+        Assert.Equal(rowY, row.anchoredPosition.y); // shown again, the coins row rests where it did
 
         AdsManager.Instance.minInterstitialInterval = 0;
         Assert.True(Player.RunUntil(() => AdsManager.Instance.IsInterstitialReady, 5));
