@@ -91,8 +91,8 @@ public class SpecialManager : MonoBehaviour
 
 	void Update ()
 	{
-		// Jump only triggers once the bar reports full.
-		if (progressBar.isCompleted && Input.GetButtonDown("Jump"))
+		// Jump only triggers once the bar reports full, and not during a running special.
+		if (progressBar.isCompleted && !isSpecialActivated && Input.GetButtonDown("Jump"))
 		{
 			Activate();
 		}
@@ -122,6 +122,9 @@ public class SpecialManager : MonoBehaviour
 
 	public void ActivateFromPowerUp (PowerUpActive powerUp)
 	{
+		if (LevelController.Instance.IsInputLocked)
+			return;
+
 		// Freezes the bar's drawing during the power-up; OnSpecialFinish turns it back on.
 		progressBar.updatesProgress = false;
 		activatedFromPowerUp = true;
@@ -170,15 +173,15 @@ public class SpecialManager : MonoBehaviour
 		}
 
 		progress = 0;
-		OnSpecialStart();
+		OnSpecialStart(actualDuration);
 	}
 
-	void OnSpecialStart ()
+	void OnSpecialStart (float duration)
 	{
 		AudioSource source = AudioManager.Instance.GetSource(AudioManager.SPECIAL);
 		source.time = 0;
 		// Stretches the clip over the special, e.g. a 14 s clip over 7 s plays at pitch 2.
-		source.pitch = source.clip.length / SpecialDuration;
+		source.pitch = source.clip.length / duration;
 		source.Play();
 
 		activationCount++;

@@ -292,4 +292,40 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Play(() => Bonus.PerfectScore == 0, _ => true, decided, 5, 0.12f); // early again: no longer perfect
         Assert.Empty(Player.Exceptions);
     }
+
+    [Fact]
+    public void TheSuperSpecialRunsInItsColoursGivesTheFullBarBackAndIsNotFiredFromTheLoseScreen()
+    {
+        PowerUpActive super = null;
+        EnterLevel(1, () =>
+        {
+            super = PowerUpsManager.Instance.GetActive("super_special");
+            (super.UseCount, super.activeDuration) = (2, 3);
+            PowerUpsManager.Instance.ValidatePowerUp(super, true);
+        });
+        var special = SpecialManager.Instance;
+        Play(() => special.progressBar.isCompleted, _ => true);
+        GamePowerUpsManager.Instance.leftSlot.GetComponent<AnimatedButton>().Click();
+        Player.SetKey(KeyCode.Space, true); Player.SetKey(KeyCode.Space, false); // Jump during it changes nothing
+        PlayFor(0.5f);
+        var background = special.powerUpBackground;
+        Assert.True(background.top.color == super.CustomSpecialBackgroundTop && background.bottom.color == super.CustomSpecialBackgroundBottom, "not its colours");
+        Play(() => !special.isSpecialActivated, _ => true, 4);
+        Assert.Equal(1f, special.progressBar.Progress);
+
+        // Tapped while the lose screen shows, the super special does not run; the next special burns out on its own.
+        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        var first = Level;
+        Tap(Level.pauseMenu.transform, "Restart");
+        Assert.True(Player.RunUntil(() => Level != null && Level != first && !Level.IsInputLocked && AdsManager.Instance.IsRewardedReady, 20), "the level did not restart");
+        Play(() => Level.IsGameOver, _ => false);
+        GamePowerUpsManager.Instance.leftSlot.GetComponent<AnimatedButton>().Click();
+        Level.gameOverLose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
+        special = SpecialManager.Instance;
+        Play(() => special.progressBar.isCompleted, _ => true);
+        special.button.GetComponent<AnimatedButton>().Click();
+        Play(() => !special.isSpecialActivated, _ => true, 9);
+        Assert.Empty(Player.Exceptions);
+    }
 }
