@@ -30,8 +30,8 @@ public class GameColumns2D : MonoBehaviour
         // Each enabled margin adds an empty slot, e.g. 4 children with both margins gives 6 slots
         // and 5 gaps.
         int totalCount = childCount + (rightMargin && leftMargin ? 2 : leftMargin || rightMargin ? 1 : 0);
-        // With a single slot this divides by zero.
-        float distance = columnsWidth / (totalCount - 1f);
+        // A single slot spans the whole width rather than dividing by zero.
+        float distance = columnsWidth / Mathf.Max(totalCount - 1f, 1f);
         float scaleFactor = distance / PadsManager.Instance.referencePadSize;
 
         childDistance = distance;

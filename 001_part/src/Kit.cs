@@ -456,7 +456,7 @@ public class Kit
             TileData coin = null;
 
             // Generate a beat
-            int beat = (int)Mathf.Lerp(minBeat, maxBeat / 2, Random.value) * 2;
+            int beat = (int)Mathf.Lerp(minBeat / 2, maxBeat / 2, Random.value) * 2;
             for (int i = 0; coin == null && i < maxGenerationTries; ++i) {
                 int generatedColumn = Random.Range(0, 3);
                 // Coins always take position 0.
