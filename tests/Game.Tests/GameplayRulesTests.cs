@@ -186,6 +186,13 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(wallet + 5 * coins, WalletManager.Instance.Coins);
         Assert.Equal((5 * coins).ToString(), win.coinsLabel.text);
         Assert.False(win.doubleCoins.activeSelf);
+        Assert.Equal(0, win.coinsIcon.childCount); // the flown coins are gone, not left faded out
+
+        // Hidden again (as its context menu does), the back button and the action buttons leave.
+        win.Hide();
+        Player.Run(1);
+        Assert.Equal(1f, win.backButton.pivot.y);
+        Assert.All(win.buttons, b => Assert.Equal(Vector3.zero, b.transform.localScale));
 
         // Back goes to the kit's preview, with no interstitial once the ad was watched.
         int calls = MoPubManager.StandInCalls.Count;
@@ -215,12 +222,17 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         var lose = Level.gameOverLose;
         Assert.False(Level.IsGameOverSuccess);
         Assert.True(lose.continueContainer.activeSelf, "no continue offer");
+        var row = (RectTransform)lose.coinsRow.transform;
+        Player.Run(3);
+        float rowY = row.anchoredPosition.y;
 
         lose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
         Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
         Assert.True(Level.IsContinuing && !Level.CanContinue);
         Play(() => Level.IsGameOver, _ => false);
         Assert.False(lose.continueContainer.activeSelf);
+        Player.Run(3);
+        Assert.Equal(rowY, row.anchoredPosition.y); // shown again, the coins row rests where it did
 
         AdsManager.Instance.minInterstitialInterval = 0;
         Assert.True(Player.RunUntil(() => AdsManager.Instance.IsInterstitialReady, 5));
@@ -278,6 +290,42 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         PlayFor(4);
         Assert.Null(PowerUpsManager.Instance.GetPowerUpAt(PowerUpsManager.SlotPosition.Right));
         Play(() => Bonus.PerfectScore == 0, _ => true, decided, 5, 0.12f); // early again: no longer perfect
+        Assert.Empty(Player.Exceptions);
+    }
+
+    [Fact]
+    public void TheSuperSpecialRunsInItsColoursGivesTheFullBarBackAndIsNotFiredFromTheLoseScreen()
+    {
+        PowerUpActive super = null;
+        EnterLevel(1, () =>
+        {
+            super = PowerUpsManager.Instance.GetActive("super_special");
+            (super.UseCount, super.activeDuration) = (2, 3);
+            PowerUpsManager.Instance.ValidatePowerUp(super, true);
+        });
+        var special = SpecialManager.Instance;
+        Play(() => special.progressBar.isCompleted, _ => true);
+        GamePowerUpsManager.Instance.leftSlot.GetComponent<AnimatedButton>().Click();
+        Player.SetKey(KeyCode.Space, true); Player.SetKey(KeyCode.Space, false); // Jump during it changes nothing
+        PlayFor(0.5f);
+        var background = special.powerUpBackground;
+        Assert.True(background.top.color == super.CustomSpecialBackgroundTop && background.bottom.color == super.CustomSpecialBackgroundBottom, "not its colours");
+        Play(() => !special.isSpecialActivated, _ => true, 4);
+        Assert.Equal(1f, special.progressBar.Progress);
+
+        // Tapped while the lose screen shows, the super special does not run; the next special burns out on its own.
+        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        var first = Level;
+        Tap(Level.pauseMenu.transform, "Restart");
+        Assert.True(Player.RunUntil(() => Level != null && Level != first && !Level.IsInputLocked && AdsManager.Instance.IsRewardedReady, 20), "the level did not restart");
+        Play(() => Level.IsGameOver, _ => false);
+        GamePowerUpsManager.Instance.leftSlot.GetComponent<AnimatedButton>().Click();
+        Level.gameOverLose.continueContainer.GetComponentInChildren<AnimatedButton>().Click();
+        Assert.True(Player.RunUntil(() => !Level.IsGameOver, 5), "the level did not go on");
+        special = SpecialManager.Instance;
+        Play(() => special.progressBar.isCompleted, _ => true);
+        special.button.GetComponent<AnimatedButton>().Click();
+        Play(() => !special.isSpecialActivated, _ => true, 9);
         Assert.Empty(Player.Exceptions);
     }
 }
