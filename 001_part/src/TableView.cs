@@ -419,9 +419,9 @@ public class TableView : MonoBehaviour
 
         var halfViewHeight = scrollRect.viewport.rect.height * 0.5f;
         // Centres the row in the viewport, clamped so the content never scrolls past its top or
-        // bottom. For example, with a 400 high view and a row centred at -1000, the target is -800
+        // bottom. For example, with a 400 high view and a row centred at -1000, the target is 800
         // before clamping.
-        var endPosY = Mathf.Clamp(halfViewHeight + center, 0, scrollRect.content.rect.height - scrollRect.viewport.rect.height);
+        var endPosY = Mathf.Clamp(-center - halfViewHeight, 0, scrollRect.content.rect.height - scrollRect.viewport.rect.height);
 
         if (animated)
         {
@@ -453,7 +453,10 @@ public class TableView : MonoBehaviour
             ClearVisibleRows();
         }
 
+        var oldRowCount = rowCount;
         RecalculateRows();
+        // Rows past a shrunk end are in no range UpdateVisibleRows disables, so they go here.
+        DisableRowsInRange(new RangeInt(rowCount, oldRowCount - rowCount));
         UpdateVisibleRows();
     }
 }

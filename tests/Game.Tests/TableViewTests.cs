@@ -59,5 +59,26 @@ public class TableViewRowsTests : GameTest
         Assert.Equal(new[] { 100, 101, 102 }, table.VisibleRows.Select(r => r.index));
         int cards = Object.FindObjectsOfType<TableViewRow>().Count(r => r.IsReusable);
         Assert.True(cards <= 5, cards + " card rows were made for at most 4 on screen");
+
+        // A row far down is centred in the viewport.
+        table.ScrollToRowAt(120, animated: false);
+        Assert.Equal(119 * 237 + 60 + 237 / 2f - 200, scroll.content.anchoredPosition.y);
+
+        // Reloaded in place with fewer rows, those past the new end leave the screen.
+        var source = new Rows { table = table, count = 150 };
+        table.SetDataSource(source);
+        Assert.Equal(new[] { 118, 119, 120 }, table.VisibleRows.Select(r => r.index));
+        source.count = 119;
+        table.ReloadData(clearRows: false);
+        Assert.Equal(new[] { 118 }, table.VisibleRows.Select(r => r.index));
+    }
+
+    class Rows : ITableViewDataSource
+    {
+        public TableView table;
+        public int count;
+        public TableViewRow CreateRow(int index) => table.GetReusableCell("card");
+        public int GetRowCount() => count;
+        public int GetRowHeight(int index) => 237;
     }
 }
