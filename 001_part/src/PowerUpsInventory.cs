@@ -172,11 +172,11 @@ public class PowerUpsInventory : MonoBehaviour {
 
         var viewPortRt = scrollRect.transform as RectTransform;
 
-        // Offset of item i from the left, measured from half the viewport; it is normalized
-        // against the scrollable width and inverted for the scroll position.
-        float targetX = (viewPortRt.sizeDelta.x * 0.5f) + ContentMargin + (ItemWidth) - ((ItemSpacing + ItemWidth) * i);
+        // Offset of item i's centre from the left, less half the viewport; it is normalized
+        // against the scrollable width for the scroll position.
+        float targetX = GetItemPosition(i).x - (viewPortRt.sizeDelta.x * 0.5f);
 
-        float normalizedX = 1 - Mathf.Clamp01(targetX / (scrollRect.content.sizeDelta.x - viewPortRt.sizeDelta.x));
+        float normalizedX = Mathf.Clamp01(targetX / (scrollRect.content.sizeDelta.x - viewPortRt.sizeDelta.x));
 
         if (onEnfatizeItem != null) {
             onEnfatizeItem.Invoke(targetItem);

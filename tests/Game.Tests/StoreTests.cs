@@ -146,6 +146,13 @@ public class StoreTests : GameTest, IClassFixture<ServerFixture>
         var item = (PowerUpsInventoryItemPassive)strip[3];
         Assert.StartsWith("23H 59M", item.countLabel.text);
         Assert.InRange(item.progress.fillAmount, 0.99f, 1f);
+        // A middle power-up whose count changes is scrolled to the strip's centre.
+        actives[1].UseCount = 4;
+        manager.ValidatePowerUp(actives[1], true);
+        Player.Run(1);
+        var scroll = Store.storeController.inventory.scrollRect;
+        float width = scroll.viewport.rect.width;
+        Assert.Equal(((RectTransform)strip[1].transform).anchoredPosition.x, scroll.horizontalNormalizedPosition * (scroll.content.sizeDelta.x - width) + width / 2, 1);
         Tap(item);
         Assert.Contains(". Active for 23h 59m", Open<AlertMessage>().messageLabel.text);
         Tap(Open<AlertMessage>(), "OK");
