@@ -135,9 +135,11 @@ public class LoginOptionsPopup : MonoBehaviour {
         WWW www = new WWW("file://" + path);
         yield return www;
 
-        Texture2D image = www.texture;
+        Texture2D image = new Texture2D(2, 2);
+        bool loaded = string.IsNullOrEmpty(www.error) && image.LoadImage(www.bytes);
+        www.Dispose();
 
-        if (image == null) {
+        if (!loaded) {
             AlertManager.Instance.HideLoading();
             AlertManager.Instance.ShowMessageOK(LanguageManager.GetText("app_request_picture_error_title"), LanguageManager.GetText("app_request_picture_error_message"));
             yield break;

@@ -81,8 +81,8 @@ public class RegisterCanvas : CanvasToggler
         WWW www = new WWW("file://" + path);
         yield return www;
 
-        Texture2D image = www.texture;
-        if (image == null)
+        Texture2D image = new Texture2D(2, 2);
+        if (!string.IsNullOrEmpty(www.error) || !image.LoadImage(www.bytes))
         {
             AlertManager.Instance.ShowMessageOK(LanguageManager.GetText("app_request_picture_error_title"), LanguageManager.GetText("app_request_picture_error_message"));
             yield break;

@@ -105,6 +105,15 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         LoginCanvas.Instance.Present();
         LoginController.Instance.registerButton.Click();
         var register = RegisterCanvas.Instance;
+        // A picked file that is no picture is refused and not shown.
+        string notes = Path.Combine(DataRoot, "notes.png");
+        File.WriteAllText(notes, "not a picture");
+        Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", notes);
+        register.pictureButton.Click();
+        Assert.True(Player.RunUntil(() => TopTitle == "app_request_picture_error_title".Text(), 5), "the file was not refused");
+        Assert.Null(register.pictureImage.sprite);
+        TopAlert.OnButtonClose();
+        Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", path);
         register.pictureButton.Click();
         Assert.True(Player.RunUntil(() => register.pictureImage.sprite != null, 5), "the picture was not shown");
         register.nameInput.text = "New Player";
@@ -238,8 +247,19 @@ public class AccountsTests : GameTest, IClassFixture<ServerFixture>
         Assert.True(info.popup.changePictureOption.Interactable);
         Assert.Null(info.picture.Url);
 
+        // A picked file that is no picture is refused, and nothing is uploaded.
+        string notes = Path.Combine(DataRoot, "notes.png");
+        File.WriteAllText(notes, "not a picture");
+        Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", notes);
         info.popup.Show(false);
         ClearRequests();
+        info.popup.changePictureOption.Click();
+        Assert.True(Player.RunUntil(() => TopTitle == "app_request_picture_error_title".Text(), 5), "the file was not refused");
+        TopAlert.OnButtonClose();
+        Assert.False(Requested("PUT storage.example"));
+        Environment.SetEnvironmentVariable("NATIVEGALLERY_STANDIN_PATH", path);
+
+        info.popup.Show(false);
         info.popup.changePictureOption.Click();
         Assert.False(info.popup.IsVisible);
         Assert.True(Player.RunUntil(() => info.picture.Url != null && info.picture.GetComponent<UnityEngine.UI.Image>().sprite != null, 15), "the new picture was not shown");

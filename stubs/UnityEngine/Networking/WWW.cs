@@ -31,14 +31,15 @@ namespace UnityEngine
         public byte[] bytes => result?.body ?? Array.Empty<byte>();
         public string text => TextAsset.Decode(bytes);
 
-        // A new texture per call, as in Unity; null when the request failed or the bytes are no image.
+        // A new texture per call, as in Unity; null when the request failed, a small placeholder when the bytes are no image.
         public Texture2D texture
         {
             get
             {
                 if (result == null || result.error != null) return null;
                 var t = new Texture2D(2, 2);
-                return t.LoadImage(bytes) ? t : null;
+                t.LoadImage(bytes);
+                return t;
             }
         }
 
