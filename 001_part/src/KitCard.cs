@@ -41,7 +41,10 @@ public class KitCard : TableViewRow
 
     void OnKitsUpdated()
     {
-        UpdateContent();
+        // Like a purchase event, a list update may reach a card that has no kit yet.
+        if (kit != null) {
+            UpdateContent();
+        }
     }
 
     void OnPurchaseKit(Kit kit)

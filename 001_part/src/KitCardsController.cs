@@ -151,7 +151,7 @@ public class KitCardsController : MonoBehaviour
             MainManager.Instance.CurrentKit = kit;
             MusicPreviewCanvas.Instance.Present();
 
-            if (KitCategoriesController.Instance.CurrentCategory.ReloadListOnSelectCard)
+            if (KitCategoriesController.Instance.CurrentCategory?.ReloadListOnSelectCard == true)
                 ReloadList();
 
             yield break;
@@ -213,9 +213,10 @@ public class KitCardsController : MonoBehaviour
             }
         }
 
-        // Category kits keep the order of the category's KitIds; this line reads category.KitIds
-        // even when category is null.
-        categoryKits.Sort((Kit a, Kit b) => Array.IndexOf(category.KitIds, a.Id).CompareTo(Array.IndexOf(category.KitIds, b.Id)));
+        // Category kits keep the order of the category's KitIds; with no category every kit is
+        // listed in the catalogue's order.
+        if (category != null)
+            categoryKits.Sort((Kit a, Kit b) => Array.IndexOf(category.KitIds, a.Id).CompareTo(Array.IndexOf(category.KitIds, b.Id)));
 
         if (isFiltering)
         {
