@@ -51,7 +51,7 @@ public class SearchCardsController : MonoBehaviour
         inputField.ActivateInputField();
 
         // Stops a running collapse so the expand is not overridden.
-        inputField.DOKill();
+        inputField.transform.DOKill();
         inputField.transform.DOScale(1, 0.3f).SetEase(Ease.OutCubic);
 
         cancelSearchButton.gameObject.SetActive(true);
@@ -73,7 +73,7 @@ public class SearchCardsController : MonoBehaviour
         inputField.text = string.Empty;
         inputField.DeactivateInputField();
 
-        inputField.DOKill();
+        inputField.transform.DOKill();
         inputField.transform.DOScale(0, 0.3f).SetEase(Ease.InCubic);
 
         KitCardsController.Instance.FilterByQuery(string.Empty);

@@ -55,9 +55,14 @@ public class SettingsLoginController : MonoBehaviour
         // Stops a running slide so the last Show or Hide wins.
         rect.DOKill();
 
-        rect
-            .DOAnchorPosY(defaultPosition, 0.4f)
-            .SetEase(Ease.OutBack);
+        if (animated) {
+            rect
+                .DOAnchorPosY(defaultPosition, 0.4f)
+                .SetEase(Ease.OutBack);
+        }
+        else {
+            rect.anchoredPosition = new Vector2(rect.anchoredPosition.x, defaultPosition);
+        }
 
         foreach (var button in authenticationButtons) {
             button.Show(animated);

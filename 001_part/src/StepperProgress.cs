@@ -84,11 +84,11 @@ public class StepperProgress : MonoBehaviour {
 
         RectTransform rectTransform = GetComponent<RectTransform>();
         float rectWidth = rectTransform.rect.width;
-        // The margins map progress into a smaller range. The right margin sets the minimum and the
-        // left margin sets the maximum. For example, a width of 200 with both margins at 20 maps 0
+        // The margins map progress into a smaller range. The left margin sets the minimum and the
+        // right margin sets the maximum. For example, a width of 200 with both margins at 20 maps 0
         // to 1 onto 0.1 to 0.9.
-        float progressMin = (float)this.rightMargin / rectWidth;
-        float progressMax = 1 - (float)this.leftMargin / rectWidth;
+        float progressMin = (float)this.leftMargin / rectWidth;
+        float progressMax = 1 - (float)this.rightMargin / rectWidth;
         float viewportProgress = Mathf.Lerp(progressMin, progressMax, this.progress);
 
         // Edit mode and OnValidate set the fill directly, because tweens only run while playing.

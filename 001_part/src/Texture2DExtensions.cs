@@ -46,6 +46,7 @@ public static class Texture2DExtensions
 
         newTexture.SetPixels(pixels);
         newTexture.Apply();
+        Object.Destroy(squareTexture);
 
         return newTexture;
     }
