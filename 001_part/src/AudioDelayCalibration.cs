@@ -103,18 +103,16 @@ public class AudioDelayCalibration : MonoBehaviour
 	{
 		var descendant = new List<float>(delays.ToArray());
 
-		// Sorts ascending. The comparer never returns 0, so equal values are still ordered before
-		// trimming.
-		descendant.Sort((a, b) => a > b ? 1 : -1);
+		// Sorts ascending before trimming.
+		descendant.Sort((a, b) => a.CompareTo(b));
 
 		int removeOnEach = (int)(descendant.Count * (1 - samplePercent)) / 2;
 
 		descendant.RemoveRange(descendant.Count - removeOnEach, removeOnEach);
 		descendant.RemoveRange(0, removeOnEach);
 
-		// Average throws on an empty list, which happens if calibration finishes with no taps
-		// recorded.
-		return descendant.Average();
+		// No taps recorded give an average of zero.
+		return descendant.DefaultIfEmpty().Average();
 	}
 
 	/// <summary>

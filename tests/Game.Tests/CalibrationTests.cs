@@ -83,11 +83,16 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Assert.All(GamePowerUpsManager.Instance.GetComponentsInChildren<GamePowerUpSlot>(true), s => Assert.False(s.gameObject.activeSelf));
 
         // The developers' tool beside it, taking its average from three taps on.
-        var tool = new GameObject("AudioDelayCalibration", typeof(RectTransform)).AddComponent<AudioDelayCalibration>();
-        tool.titleLabel = Host.Ui<Text>(tool, "Title");
-        tool.messageLabel = Host.Ui<Text>(tool, "Message");
-        tool.finishButton = Host.Ui<Button>(tool, "Finish");
-        tool.minSamples = 3;
+        AudioDelayCalibration Tool(int minSamples)
+        {
+            var t = new GameObject("AudioDelayCalibration", typeof(RectTransform)).AddComponent<AudioDelayCalibration>();
+            t.titleLabel = Host.Ui<Text>(t, "Title");
+            t.messageLabel = Host.Ui<Text>(t, "Message");
+            t.finishButton = Host.Ui<Button>(t, "Finish");
+            t.minSamples = minSamples;
+            return t;
+        }
+        var tool = Tool(3);
 
         // Holding + for a second before the first pad adds 0.01 s to the default delay.
         var slider = CalibrationSlider.Instance;
@@ -116,7 +121,11 @@ public class CalibrationTests : GameTest, IClassFixture<ServerFixture>
         Assert.InRange(slider.sugestionSlider.value, 0.9f, 0.99f);
         Assert.True(tool.finishButton.gameObject.activeSelf);
 
+        GameplayRulesTests.Play(() => decided.Count == 15, _ => true, decided, early: -0.07f);
+        // One started after the last pad came down has no tap when the music ends: it finishes all the same.
+        var idle = Tool(3);
         GameplayRulesTests.Play(() => tool.messageLabel.text.StartsWith("Average"), _ => true, decided, early: -0.07f);
+        Assert.Equal("Average delay was 0.0000", idle.messageLabel.text);
         // Of 16 taps the two highest and lowest are left out: 9 late, 1 on time, 2 early.
         float average = float.Parse(tool.messageLabel.text.Split(' ').Last(), CultureInfo.InvariantCulture);
         Assert.InRange(average, -0.065f, -0.045f);
