@@ -79,6 +79,7 @@ public class API : APIBase {
 		yield return request.SendWebRequest();
 		
 		result(request.responseCode == 200);
+		request.Dispose();
 	}
 	
 	private static IEnumerator GetPictureUpdateUrl(Action<PictureUpdateUrlResponse> result, Action<APIError> error = null) 
@@ -384,15 +385,22 @@ public class APIBase {
 					error(apiError);
 			}
 
+			www.Dispose();
 			yield break;
 		}
 
 		Debug.LogError("-> Erro na requisição (" + www.responseCode + " - " + www.error + "):\n" + www.downloadHandler.text);
 
-		var errorObj = JsonUtility.FromJson<WrapperAPIError>(www.downloadHandler.text);
+		WrapperAPIError errorObj = null;
+		try {
+			errorObj = JsonUtility.FromJson<WrapperAPIError>(www.downloadHandler.text);
+		} catch (Exception) {
+			// A body that is no JSON (an error page) leaves the error empty.
+		}
 		if (errorObj != null && errorObj.error != null) {
 			errorObj.error.statusCode = www.responseCode;
 		}
+		www.Dispose();
 		
 		if (error != null)
 			error(errorObj == null ? null : errorObj.error);
@@ -424,6 +432,7 @@ public class APIBase {
 		Debug.Log("Upload image to S3 response = " + request.responseCode);
 		
 		var code = request.responseCode;
+		request.Dispose();
 		if (result != null)
 			result(code == 200);
 	}
