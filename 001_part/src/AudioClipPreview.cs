@@ -85,6 +85,11 @@ public class AudioClipPreview : MonoBehaviour {
     void UpdateTexture(float[] samples = null) {
         Texture2D texture = GenerateTexture(samples);
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, width, height), Vector2.one * 0.5f);
+        // The previous waveform, made here too, is destroyed with its texture.
+        if (background.sprite != null) {
+            Destroy(background.sprite.texture);
+            Destroy(background.sprite);
+        }
         background.sprite = sprite;
         foreground.sprite = sprite;
     }
@@ -130,7 +135,7 @@ public class AudioClipPreview : MonoBehaviour {
 
     /// <summary>
     /// Rescales the samples to 0..1 across their own min and max. For example, 0.2 and 0.6 become 0
-    /// and 1. If all samples are equal, range is 0 and every value becomes NaN.
+    /// and 1. If all samples are equal, range is 0 and every value becomes 0.
     /// </summary>
     void NormalizeSamples(float[] samples) {
         float max = 0;
@@ -142,19 +147,19 @@ public class AudioClipPreview : MonoBehaviour {
         }
         float range = max - min;
         for (int i = 0; i < samples.Length; i++) {
-            samples[i] = (samples[i] - min) / range;
+            samples[i] = range > 0 ? (samples[i] - min) / range : 0;
         }
     }
 
     float[] CalculateColumnsData(AudioClip clip) {
 
-        float[] allSamples = new float[clip.samples];
+        float[] allSamples = new float[clip.samples * clip.channels];
         clip.GetData(allSamples, 0);
         float[] columnData = new float[columns];
 
         for (int i = 0; i < columns; i++) {
             float progress = (float) i / columns;
-            int sampleStartIndex = (int) (progress * clip.samples);
+            int sampleStartIndex = (int) (progress * allSamples.Length);
             float sample = CalculateAverageSample(allSamples, sampleStartIndex);
             columnData[i] = sample;
         }

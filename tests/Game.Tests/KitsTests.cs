@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using UnityEngine.SceneManagement;
 using UnityEngine.StandIn;
@@ -30,6 +32,27 @@ public class KitsTests : GameTest, IClassFixture<ServerFixture>
         var level = kit.LoadLevelData();
         Assert.NotEmpty(level.tiles);
         Assert.Equal(60f / level.bpm * (level.tiles[1].beat - 1 + level.tiles[1].position / 8f), level.tiles[1].time, 3);
+
+        // Its music in stereo, sound in the first half and silence in the second: the preview's waveform spans the whole song.
+        kit.UnloadAssetBundle();
+        using (var zip = ZipFile.Open(kit.AssetBundlePath, ZipArchiveMode.Update))
+            foreach (var name in new[] { "back", "front" })
+            {
+                zip.GetEntry(name).Delete();
+                using var w = new BinaryWriter(zip.CreateEntry(name).Open());
+                w.Write("RIFF"u8); w.Write(36 + 4 * 22050); w.Write("WAVEfmt "u8); w.Write(16); w.Write((short)1); w.Write((short)2);
+                w.Write(22050); w.Write(4 * 22050); w.Write((short)4); w.Write((short)16); w.Write("data"u8); w.Write(4 * 22050);
+                for (int i = 0; i < 2 * 22050; i++) w.Write((short)(i < 22050 ? 16000 : 0));
+            }
+        MainManager.Instance.CurrentKit = kit;
+        var wave = MusicPreviewCanvas.Instance.clipPreview;
+        MusicPreviewCanvas.Instance.Present();
+        Assert.True(Player.RunUntil(() => wave.frontSource.clip != null, 10), "the preview did not load");
+        Player.Tick();
+        var texture = wave.background.sprite.texture;
+        int step = wave.columnWidth + wave.columnSpacing;
+        int Bar(int column) => Enumerable.Range(0, texture.height).Count(y => texture.GetPixel(step * column, y).a > 0);
+        Assert.Equal((texture.height, 4), (Bar(0), Bar(texture.width / step - 1)));
     }
 
     [Fact]
