@@ -150,6 +150,7 @@ public class AudioManager : MonoBehaviour {
             // .mp3 is tried first and .wav is the fallback. If both fail, the clip is still
             // created from the failed request.
             if (!string.IsNullOrEmpty(request.error)) {
+                request.Dispose();
                 request = new WWW(path + ".wav");
                 yield return request;
             }

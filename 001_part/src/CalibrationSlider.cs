@@ -24,7 +24,13 @@ public class CalibrationSlider : MonoBehaviour {
 
     public float DefaultDeviceDelay {
         get {
+#if UNITY_EDITOR
+            return editorDefault;
+#elif UNITY_IOS
+            return iOSDefault;
+#else
             return androidDefault;
+#endif
         }
     }
     /// <summary>

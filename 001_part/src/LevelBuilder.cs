@@ -129,7 +129,9 @@ public class LevelBuilder : MonoBehaviour
 			yield return null;
 		}
 
-		audioSource.Stop();
+		// Unless playing or recording started meanwhile.
+		if (!isPlaying)
+			audioSource.Stop();
 		audioSource.volume = 1;
 	}
 

@@ -112,7 +112,8 @@ public class MPRandomizationController : MonoBehaviour
         var soundShouldPlay = Mathf.Abs(p.y - position) >= imageSize.y;
         if (soundShouldPlay)
         {
-            if (playsEffect)
+            // The first placing of the images after Start is no spin: it stays silent.
+            if (playsEffect && randomizationStarted)
             {
                 AudioManager.Instance.ForcePlayEffect(AudioManager.SPIN_WHEEL);
             }
