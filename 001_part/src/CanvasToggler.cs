@@ -178,7 +178,11 @@ public class CanvasToggler : MonoBehaviour
         }
 
         if (backButton != null)
+        {
+            // Stops a slide-out still running from Hide.
+            backButton.DOKill();
             backButton.anchoredPosition = backButtonPosition;
+        }
 
         if (headerController != null)
             headerController.Show(true);
@@ -188,13 +192,14 @@ public class CanvasToggler : MonoBehaviour
         float delay = 0;
         foreach (var item in itemsToAnimate)
         {
+            item.DOKill();
             item.localScale = Vector3.zero;
             item.DOScale(1, 0.4f).SetDelay(delay).SetEase(Ease.OutBack);
             delay += ItemsToAnimateDelay;
         }
 
         // Cleared after the item tweens are started; those scale tweens are not registered in the
-        // list, so they are not killed here.
+        // list, so they are not killed here (a pending Hide's were killed on each item above).
         ClearAnimations();
         StartCoroutine("AnimateShow");
         onShow.Invoke();

@@ -82,6 +82,7 @@ public class NavigationTests : GameTest, IClassFixture<ServerFixture>
             open();
             Player.Run(1);
             Assert.True(Presented<T>(), typeof(T).Name + " was not presented");
+            Assert.Equal(0, Object.FindObjectOfType<T>().backButton.anchoredPosition.x, 1); // back in place though it left just before
             leave();
             Assert.True(Player.RunUntil(() => CanvasNavigation.CurrentCanvas == under && Presented<CanvasToggler>() && !Object.FindObjectOfType<T>().IsVisible, 2), typeof(T).Name + " was not left");
         }

@@ -129,6 +129,12 @@ public class WidgetsTests : GameTest
         Player.Run(1);
         Assert.All(children.transform.Cast<Transform>(), c => Assert.Equal(0, c.localScale.x, 2));
 
+        // A screen shown again just after it was hidden pops its items back in whole.
+        var screen = Inactive<CanvasToggler>(root, "Screen", c => c.itemsToAnimate = new[] { Rect(c, "Item") });
+        screen.Show(); Player.Run(1);
+        screen.Hide(); screen.Show(); Player.Run(1);
+        Assert.Equal(1, screen.itemsToAnimate[0].localScale.x, 2);
+
         // A grid designed on a 720-wide canvas, shown on a 1080-wide one.
         var small = Root("Small");
         small.GetComponent<CanvasScaler>().referenceResolution = new Vector2(720, 1280);
