@@ -62,6 +62,8 @@ public class ScrollHeaderController : MonoBehaviour
 			if (!button.gameObject.activeSelf)
 				continue;
 
+			// Drops the calls still queued by the other direction.
+			button.CancelInvoke();
 			if (visible)
 			{
 				button.Invoke("Show", delay);
@@ -101,6 +103,7 @@ public class ScrollHeaderController : MonoBehaviour
 
 			foreach (AnimatedButton button in buttonsToShow)
 			{
+				button.CancelInvoke();
 				button.Hide(false);
 			}
 		}

@@ -90,6 +90,9 @@ public class WidgetsTests : GameTest
         var rect = (RectTransform)header.transform;
         Assert.Equal(270, rect.anchoredPosition.y);
         Assert.All(header.buttonsToShow, b => Assert.Equal(Vector3.zero, b.transform.localScale));
+        header.Show(); header.Hide(); // hidden again before its buttons came in: they stay out
+        Player.Run(1);
+        Assert.All(header.buttonsToShow, b => Assert.Equal(0, b.transform.localScale.x, 2));
         header.Show();
         Player.Run(1);
         Assert.Equal(0, rect.anchoredPosition.y, 1);
