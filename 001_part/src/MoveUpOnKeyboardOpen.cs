@@ -52,8 +52,8 @@ public class MoveUpOnKeyboardOpen : MonoBehaviour
         Bounds bounds = RectTransformUtility.CalculateRelativeRectTransformBounds(transform, item);
 
         float inputMinimumY = bounds.min.y;
-        // Bottom of the input in this transform's space, shifted by the keyboard height.
-        float newInputMinimumY = inputMinimumY + height;
+        // Bottom of the input in this transform's space, measured from the keyboard's top.
+        float newInputMinimumY = inputMinimumY - height;
 
         CanvasScaler scaler = GetComponentInParent<CanvasScaler>();
         float marginToKeyboard = scaler.referenceResolution.y * 0.25f;

@@ -164,7 +164,7 @@ public class WidgetsTests : GameTest
         Assert.Equal(0.821f, podium.transform.localScale.y, 3);
         Assert.Equal(1, podium.transform.localScale.z);
 
-        // A focused input near the bottom lifts the form above the keyboard by a quarter of the reference height.
+        // A focused input near the bottom lifts the form above a 600-high keyboard, plus a quarter of the reference height.
         (Player.ScreenWidth, Player.ScreenHeight) = (1080, 1920);
         var form = Inactive<MoveUpOnKeyboardOpen>(root, "Form", m =>
         {
@@ -173,11 +173,12 @@ public class WidgetsTests : GameTest
             ((RectTransform)input.transform).anchoredPosition = new Vector2(0, -800);
             m.inputs = new[] { input };
         });
+        Player.KeyboardArea = new Rect(0, 0, 1080, 600);
         form.inputs[0].ActivateInputField();
         Player.Run(0.6f);
         var content = (RectTransform)form.container;
-        Assert.Equal(850 + 480, content.offsetMax.y, 1);
-        Assert.Equal(850 + 480, content.offsetMin.y, 1);
+        Assert.Equal(850 + 600 + 480, content.offsetMax.y, 1);
+        Assert.Equal(850 + 600 + 480, content.offsetMin.y, 1);
         form.inputs[0].DeactivateInputField();
         Player.Run(0.6f);
         Assert.Equal(0, content.offsetMin.y, 1);

@@ -209,6 +209,6 @@ namespace UnityEngine
 
     public static class TouchScreenKeyboard
     {
-        public static Rect area => Rect.zero;
+        public static Rect area => Player.KeyboardArea;
     }
 }

@@ -31,6 +31,7 @@ namespace UnityEngine.StandIn
         public static string Version { get; set; } = "1.0";
         public static int ScreenWidth { get; set; } = 1080;
         public static int ScreenHeight { get; set; } = 1920;
+        public static Rect KeyboardArea { get; set; } // the on-screen keyboard's area, in screen pixels
         public static List<string> OpenedUrls { get; } = new List<string>();
         public static bool QuitRequested { get; set; }
         public static List<Exception> Exceptions { get; } = new List<Exception>();
@@ -151,6 +152,7 @@ namespace UnityEngine.StandIn
             Time.Reset(); Input.Reset();
             OpenedUrls.Clear(); QuitRequested = false; quitSent = false; ScreenWidth = 1080; ScreenHeight = 1920;
             lock (Exceptions) Exceptions.Clear();
+            KeyboardArea = default;
             AsyncOperation.undone = 0;
         }
 
