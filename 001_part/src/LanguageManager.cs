@@ -54,8 +54,7 @@ public class LanguageManager : MonoBehaviour
             LoadLanguage(config.DefaultLanguage);
         }
 
-        // The table is dropped after loading, so calling LoadLanguage again would throw; Setup
-        // must run again first.
+        // The table is dropped after loading; a later LoadLanguage reads it again.
         rawCSV = null;
     }
 
@@ -86,6 +85,8 @@ public class LanguageManager : MonoBehaviour
 
     public bool LoadLanguage(SystemLanguage language)
     {
+        if (rawCSV == null)
+            LoadRawCSV();
         int languageIdx = -1;
         for (int i = 0; i < rawCSV[0].Length; i++) 
         {

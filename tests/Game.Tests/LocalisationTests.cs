@@ -39,12 +39,15 @@ public class LocalisationTests : GameTest
         Assert.Equal("um\ndois", LanguageManager.GetText("lines"));
 
         Assert.Equal(SystemLanguage.Portuguese, LanguageManager.Instance.CurrentLanguage);
+        Assert.All(new[] { CultureHelper.GetCurrentCulture(), CultureHelper.GetCurrentCulture() }, c => Assert.StartsWith("Portuguese", c.EnglishName));
         Assert.Equal("Missing", LanguageManager.GetText("nope", "Missing"));
         Assert.Equal("Translation key not found!", LanguageManager.GetText("nope"));
 
         Player.SystemLanguage = SystemLanguage.English; // the device's language changes and the table is read again
         LanguageManager.Instance.Setup();
         Assert.Equal("HELLO, Ana", text.text);
+        Assert.True(LanguageManager.Instance.LoadLanguage(SystemLanguage.Portuguese)); // chosen in the settings
+        Assert.Equal("OLÁ, Ana", text.text);
     }
 
     [Fact]
