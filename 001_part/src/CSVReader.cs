@@ -66,9 +66,9 @@ public static class CSVReader {
                     } else {
                         column_list.Add(column_builder.ToString());
                         column_builder.Length = 0;
-                        // A comma that is the last character also ends the row; e.g. "a,b," gives
-                        // a, b and an empty field.
-                        if (ch == '\n' || read_index == content_length) {
+                        // A comma that is the last character leaves the row to the flush below, which
+                        // adds its empty last field; e.g. "a,b," gives a, b and an empty field.
+                        if (ch == '\n' || (read_index == content_length && ch != ',')) {
                             // column_list is cleared right after the callback, so callers must
                             // copy it, as Read does with ToArray.
                             line_reader(line_idex++, column_list);

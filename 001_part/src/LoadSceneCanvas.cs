@@ -51,8 +51,8 @@ public class LoadSceneCanvas : CanvasToggler
 	private void AnimateLoadingLabel()
 	{
 		var sequence = DOTween.Sequence();
-		sequence.Append(loadingIndicator.DOScale(1.1f, .8f)).SetEase(Ease.OutSine);
-		sequence.Append(loadingIndicator.DOScale(1f, .8f)).SetEase(Ease.InSine);
+		sequence.Append(loadingIndicator.DOScale(1.1f, .8f).SetEase(Ease.OutSine));
+		sequence.Append(loadingIndicator.DOScale(1f, .8f).SetEase(Ease.InSine));
 		// Loops forever until killed in FinishTransition.
 		sequence.SetLoops(-1);
 		sequence.Play();

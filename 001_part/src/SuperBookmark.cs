@@ -37,6 +37,7 @@ public class SuperBookmark : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
         shine.enabled = false;
 
         mainAnimations.Reset();
+        childAnimations.Reset();
 
         childAnimations.Add
         (
@@ -60,7 +61,8 @@ public class SuperBookmark : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
     }
 
     /// <summary>
-    /// Loops forever and is not stored in mainAnimations, so Reset or Hide do not stop it.
+    /// Loops until the next Show or Hide resets childAnimations; not in mainAnimations, so a drag
+    /// does not stop it.
     /// </summary>
     void AnimateShineLoop()
     {
@@ -70,6 +72,7 @@ public class SuperBookmark : MonoBehaviour, IPointerDownHandler, IPointerUpHandl
         seq.AppendInterval(0.5f);
         seq.SetLoops(-1);
         seq.Play();
+        childAnimations.Add(seq);
     }
 
     [ContextMenu("Hide")]
