@@ -90,6 +90,9 @@ public class WidgetsTests : GameTest
         var rect = (RectTransform)header.transform;
         Assert.Equal(270, rect.anchoredPosition.y);
         Assert.All(header.buttonsToShow, b => Assert.Equal(Vector3.zero, b.transform.localScale));
+        header.Show(); header.Hide(); // hidden again before its buttons came in: they stay out
+        Player.Run(1);
+        Assert.All(header.buttonsToShow, b => Assert.Equal(0, b.transform.localScale.x, 2));
         header.Show();
         Player.Run(1);
         Assert.Equal(0, rect.anchoredPosition.y, 1);
@@ -129,6 +132,12 @@ public class WidgetsTests : GameTest
         Player.Run(1);
         Assert.All(children.transform.Cast<Transform>(), c => Assert.Equal(0, c.localScale.x, 2));
 
+        // A screen shown again just after it was hidden pops its items back in whole.
+        var screen = Inactive<CanvasToggler>(root, "Screen", c => c.itemsToAnimate = new[] { Rect(c, "Item") });
+        screen.Show(); Player.Run(1);
+        screen.Hide(); screen.Show(); Player.Run(1);
+        Assert.Equal(1, screen.itemsToAnimate[0].localScale.x, 2);
+
         // A grid designed on a 720-wide canvas, shown on a 1080-wide one.
         var small = Root("Small");
         small.GetComponent<CanvasScaler>().referenceResolution = new Vector2(720, 1280);
@@ -155,7 +164,7 @@ public class WidgetsTests : GameTest
         Assert.Equal(0.821f, podium.transform.localScale.y, 3);
         Assert.Equal(1, podium.transform.localScale.z);
 
-        // A focused input near the bottom lifts the form above the keyboard by a quarter of the reference height.
+        // A focused input near the bottom lifts the form above a 600-high keyboard, plus a quarter of the reference height.
         (Player.ScreenWidth, Player.ScreenHeight) = (1080, 1920);
         var form = Inactive<MoveUpOnKeyboardOpen>(root, "Form", m =>
         {
@@ -164,11 +173,12 @@ public class WidgetsTests : GameTest
             ((RectTransform)input.transform).anchoredPosition = new Vector2(0, -800);
             m.inputs = new[] { input };
         });
+        Player.KeyboardArea = new Rect(0, 0, 1080, 600);
         form.inputs[0].ActivateInputField();
         Player.Run(0.6f);
         var content = (RectTransform)form.container;
-        Assert.Equal(850 + 480, content.offsetMax.y, 1);
-        Assert.Equal(850 + 480, content.offsetMin.y, 1);
+        Assert.Equal(850 + 600 + 480, content.offsetMax.y, 1);
+        Assert.Equal(850 + 600 + 480, content.offsetMin.y, 1);
         form.inputs[0].DeactivateInputField();
         Player.Run(0.6f);
         Assert.Equal(0, content.offsetMin.y, 1);
