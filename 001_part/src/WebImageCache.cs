@@ -84,8 +84,8 @@ public static class WebImageCache
             yield break;
         }
 
-        Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
-        if (texture == null)
+        Texture2D texture = new Texture2D(2, 2);
+        if (!string.IsNullOrEmpty(www.error) || !texture.LoadImage(www.bytes))
         {
             result(null);
             yield break;
