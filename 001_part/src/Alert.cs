@@ -128,9 +128,9 @@ public class Alert : MonoBehaviour {
         // Only as many labels as both arrays have are filled; extra labels keep their text.
         int count = Mathf.Min(buttonLabels.Length, Data.buttons.Length);
         for (int i = 0; i < count; i++) {
-            var b = buttonLabels[i];
+            var label = buttonLabels[i];
             string title = Data.buttons[i].title;
-            b.text = uppercaseButtonTitles ? title.ToUpper() : title;
+            label.text = uppercaseButtonTitles ? title.ToUpper() : title;
         }
     }
 
@@ -216,9 +216,9 @@ public class Alert : MonoBehaviour {
         sequence.Append(window.DOLocalRotate(Vector3.zero, 0.08f));
         sequence.Play();
 
-        Sequence sequence2 = DOTween.Sequence();
-        sequence2.Append(window.DOScale(1.05f, 0.1f)).SetEase(Ease.InOutCubic);
-        sequence2.Append(window.DOScale(1, 0.35f)).SetEase(Ease.InOutCubic);
-        sequence2.Play();
+        Sequence scaleSequence = DOTween.Sequence();
+        scaleSequence.Append(window.DOScale(1.05f, 0.1f)).SetEase(Ease.InOutCubic);
+        scaleSequence.Append(window.DOScale(1, 0.35f)).SetEase(Ease.InOutCubic);
+        scaleSequence.Play();
     }
 }
