@@ -26,11 +26,11 @@ public class AlertWindow : MonoBehaviour, IDragHandler, IBeginDragHandler, IEndD
 
     public void OnDrag(PointerEventData eventData) {
         Vector2 dragDiff = eventData.position - startDragPosition;
-        float dragMax = dragDiff.magnitude;
-        // Log base dragMax of 2 shrinks with distance: a 16 px drag gives 0.25 and a 4 px offset.
+        float dragDistance = dragDiff.magnitude;
+        // Log base dragDistance of 2 shrinks with distance: a 16 px drag gives 0.25 and a 4 px offset.
         // The base is kept at 2 or more, so a drag under 2 px is followed as it is.
-        float m = Mathf.Log(2f, Mathf.Max(dragMax, 2f));
-        float length = dragMax * m;
+        float factor = Mathf.Log(2f, Mathf.Max(dragDistance, 2f));
+        float length = dragDistance * factor;
 
         rectTransform.anchoredPosition = defaultPosition + dragDiff.normalized * length;
     }
