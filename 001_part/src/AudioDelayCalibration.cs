@@ -101,18 +101,18 @@ public class AudioDelayCalibration : MonoBehaviour
 	/// </summary>
 	float CalculateAverageDelay()
 	{
-		var descendant = new List<float>(delays.ToArray());
+		var sortedDelays = new List<float>(delays.ToArray());
 
 		// Sorts ascending before trimming.
-		descendant.Sort((a, b) => a.CompareTo(b));
+		sortedDelays.Sort((a, b) => a.CompareTo(b));
 
-		int removeOnEach = (int)(descendant.Count * (1 - samplePercent)) / 2;
+		int removeOnEach = (int)(sortedDelays.Count * (1 - samplePercent)) / 2;
 
-		descendant.RemoveRange(descendant.Count - removeOnEach, removeOnEach);
-		descendant.RemoveRange(0, removeOnEach);
+		sortedDelays.RemoveRange(sortedDelays.Count - removeOnEach, removeOnEach);
+		sortedDelays.RemoveRange(0, removeOnEach);
 
 		// No taps recorded give an average of zero.
-		return descendant.DefaultIfEmpty().Average();
+		return sortedDelays.DefaultIfEmpty().Average();
 	}
 
 	/// <summary>
