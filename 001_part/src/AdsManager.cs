@@ -139,7 +139,7 @@ public class AdsManager : MonoBehaviour {
             HideBanner();
     }
 
-    private void OnSdkInitialized(string x)
+    private void OnSdkInitialized(string adUnitId)
     {
         Debug.Log("AD: SDK Initialized.");
         SetupBanner();
