@@ -194,10 +194,10 @@ public class AudioClipPreview : MonoBehaviour {
         return (float) sum;
     }
 
-    void DrawLine(Color[] colors, int x, int height) {
+    void DrawLine(Color[] colors, int x, int columnHeight) {
         // Bars are centered vertically, so odd heights lose one pixel to the integer halving.
-        int lineStart = this.height/2 - height/2;
-        int lineEnd = this.height/2 + height/2;
+        int lineStart = this.height/2 - columnHeight/2;
+        int lineEnd = this.height/2 + columnHeight/2;
         for (int i = 0; i < columnWidth; i++) {
             for (int j = lineStart; j < lineEnd; j++) {
                 colors[x + i + j * width] = waveColor;
