@@ -80,9 +80,7 @@ public class CanvasContainer : MonoBehaviour
         get
 		{
 			// Evaluates to false whenever AdsManager is absent, which happens in edit mode.
-			var hasAd = AdsManager.Instance != null && AdsManager.Instance.WantsBanner && !ignoresBanner;
-
-			return hasAd;
+			return AdsManager.Instance != null && AdsManager.Instance.WantsBanner && !ignoresBanner;
 		}
     }
 
@@ -135,18 +133,14 @@ public class CanvasContainer : MonoBehaviour
 
     static Vector2 ScreenSizeInPoints()
     {
-        var size = new Vector2(750, 1334) * 0.5f;
-
-        return size;
+        return new Vector2(750, 1334) * 0.5f;
     }
 
     private float CalculateScaleY()
     {
         var canvasScaler = GetComponentInParent<CanvasScaler>();
 
-        float h = Screen.height / canvasScaler.referenceResolution.y;
-
-        return h;
+        return Screen.height / canvasScaler.referenceResolution.y;
     }
 
     private void UpdateTopOffset()
@@ -200,7 +194,7 @@ public class CanvasContainer : MonoBehaviour
 	{
 		var rect = (RectTransform)transform;
 
-		var o = rect.offsetMax;
+		var offsetMax = rect.offsetMax;
 
 		// moveUpOffset shifts the whole area up, which shrinks the top inset and grows the bottom
 		// inset by the same amount.
@@ -208,7 +202,7 @@ public class CanvasContainer : MonoBehaviour
 
 		// The assignment is skipped when the value hasn't changed, to avoid dirtying the layout
 		// every frame.
-		if (!Mathf.Approximately(trueOffset, o.y))
+		if (!Mathf.Approximately(trueOffset, offsetMax.y))
 		{
 			// A positive inset gives a negative offsetMax.y, pulling the top edge down.
 			rect.offsetMax = -Vector3.up * trueOffset;
