@@ -44,14 +44,14 @@ public class ComboMultiplier : MonoBehaviour
 
     public void UpdateSprite()
     {
-        var index = BonusManager.Instance.Multiplier;
+        var multiplier = BonusManager.Instance.Multiplier;
 
         // A multiplier of 1 leaves the previous text and scale untouched.
-        if (index != 1)
+        if (multiplier != 1)
         {
             // Resetting the floor lets the scale restart at 0.8 for the new multiplier step.
             minScale = 0;
-            label.text = $"{index}X";
+            label.text = $"{multiplier}X";
 
             UpdateScale();
         }
@@ -59,10 +59,10 @@ public class ComboMultiplier : MonoBehaviour
 
     public void UpdateScale()
     {
-        var self = BonusManager.Instance;
+        var bonusManager = BonusManager.Instance;
         // Progress within the current step, 0 to 1; with scoreToIncreaseMultiplier 10 and
         // PerfectScore 23, lerp is 3/9 ≈ 0.33 and scale ≈ 0.87.
-        var lerp = (self.PerfectScore % self.scoreToIncreaseMultiplier) / ((float) self.scoreToIncreaseMultiplier - 1);
+        var lerp = (bonusManager.PerfectScore % bonusManager.scoreToIncreaseMultiplier) / ((float) bonusManager.scoreToIncreaseMultiplier - 1);
 
         var s = 1f;
         if (!BonusManager.Instance.IsMultiplierMax)
