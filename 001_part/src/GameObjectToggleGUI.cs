@@ -15,11 +15,11 @@ public class GameObjectToggleGUI : MonoBehaviour
         style.fontStyle = FontStyle.Bold;
         style.fixedHeight = 100f;
 
-        foreach (GameObjectItem go in gameObjects)
+        foreach (GameObjectItem item in gameObjects)
         {
-            if (GUILayout.Button(go.Description, style))
+            if (GUILayout.Button(item.Description, style))
             {
-                go.Toggle();
+                item.Toggle();
             }
         }
     }
