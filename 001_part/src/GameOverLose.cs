@@ -68,7 +68,7 @@ public class GameOverLose : GameOverUI
     /// <summary>
     /// Only indexes 0 to 3 have target heights; any extra tile stays at 0.
     /// </summary>
-    float GetBackgroundTileY(int index)
+    float GetForegroundTileY(int index)
     {
         switch (index)
         {
@@ -91,7 +91,7 @@ public class GameOverLose : GameOverUI
         int index = 0;
         foreach (RectTransform tile in foregroundTiles)
         {
-            float y = GetBackgroundTileY(index);
+            float y = GetForegroundTileY(index);
             // Lower targets take longer, e.g. -570 gives 1.95s and -401 gives about 1.67s.
             tile.DOAnchorPosY(y, 1f - y / 600f).SetEase(Ease.OutCubic).SetDelay(0.8f);
             index += 1;
