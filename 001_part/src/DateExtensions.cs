@@ -8,8 +8,7 @@ public static class DateExtensions
     /// </summary>
     public static DateTime FromTimestamp(this long timestamp) {
         DateTime posixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-        DateTime dateTime = posixEpoch.AddSeconds(timestamp);
-        return dateTime;
+        return posixEpoch.AddSeconds(timestamp);
     }
     /// <summary>
     /// The fraction is cut off; Local or Unspecified dates are subtracted as they are, without
