@@ -31,8 +31,7 @@ public class DifficultyIndicator : MonoBehaviour
             break;
     }
     // Unknown difficulty values fall back to their own text key and never leave the label empty.
-    string texto = LanguageManager.GetText(key, null).ToUpper();
-    text.text = texto;
+    text.text = LanguageManager.GetText(key, null).ToUpper();
   }
 
   public void OpenDifficultyModal() {
