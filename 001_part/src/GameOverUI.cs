@@ -215,8 +215,7 @@ public abstract class GameOverUI : MonoBehaviour
 
 	private void ShowHits()
 	{
-        string s = string.Format("<font=\"Uni Sans Heavy SDF\">{0}</font> / {1}", LevelController.Instance.HitCount, LevelController.Instance.MaxHitCount);
-        hitsLabel.text = s;
+        hitsLabel.text = string.Format("<font=\"Uni Sans Heavy SDF\">{0}</font> / {1}", LevelController.Instance.HitCount, LevelController.Instance.MaxHitCount);
     }
 
 	private void ShowCoins()
