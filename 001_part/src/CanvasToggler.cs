@@ -125,7 +125,6 @@ public class CanvasToggler : MonoBehaviour
     /// </summary>
     public void Dismiss()
     {
-        var current = CanvasNavigation.CurrentCanvas;
         onDismiss.Invoke();
         onDismiss.RemoveAllListeners();
         CanvasNavigation.Pop();
