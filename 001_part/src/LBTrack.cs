@@ -235,11 +235,11 @@ public class LBTrack : MonoBehaviour {
 	}
 
 	void InstantiateBeatSeparators() {
-		int lineCount = BeatCount;
+		int beatCount = BeatCount;
 		// Separators sit half a gap below every eighth row.
-		float d = (padSize.y + padsSpacing) * 8;
-		for (int i = 0; i < lineCount; i++) {
-			InstantiateBeatSeparator((padsSpacing * -0.5f) + (d * i));
+		float beatHeight = (padSize.y + padsSpacing) * 8;
+		for (int i = 0; i < beatCount; i++) {
+			InstantiateBeatSeparator((padsSpacing * -0.5f) + (beatHeight * i));
 		}
 	}
 
@@ -259,7 +259,7 @@ public class LBTrack : MonoBehaviour {
 		clone.transform.parent = padsContainer;
 		clone.transform.localRotation = Quaternion.identity;
 		clone.transform.localScale = Vector3.one;
-		clone.transform.localPosition = (Vector2)origin + new Vector2((padSize.x + padsSpacing) * column, (padSize.y + padsSpacing) * line);
+		clone.transform.localPosition = origin + new Vector2((padSize.x + padsSpacing) * column, (padSize.y + padsSpacing) * line);
 		LBPad pad = clone.GetComponent<LBPad>();
 		pad.line = line;
 		pad.column = column;
