@@ -180,7 +180,7 @@ public class KitCardsController : MonoBehaviour
         {
             // With no query every kit matches; with one, a kit matches if its name, author or
             // music title matches.
-            bool contais = !isFiltering;
+            bool matchesQuery = !isFiltering;
 
             if (isFiltering)
             {
@@ -189,7 +189,7 @@ public class KitCardsController : MonoBehaviour
                 {
                     if (property.SearchCompare(filterQuery))
                     {
-                        contais = true;
+                        matchesQuery = true;
                         break;
                     }
                 }
@@ -202,7 +202,7 @@ public class KitCardsController : MonoBehaviour
             {
                 categoryKits.Add(kit);
             }
-            else if (contais)
+            else if (matchesQuery)
             {
                 // Non-category kits appear only while searching or when the category asks for
                 // other cards.
