@@ -121,12 +121,12 @@ public class KitCard : TableViewRow
         // Leaves along a line 3 degrees off horizontal, moving to the left and slightly down.
         const float gradToRad = Mathf.PI / 180f;
         float angle = 3f * gradToRad;
-        Vector2 vector = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
+        Vector2 direction = new Vector2(Mathf.Cos(angle), Mathf.Sin(angle));
 
         animations.Add(
             DOTween.Sequence()
                 .AppendInterval(delay)
-                .Append(content.DOAnchorPos(vector * -1000f, 0.4f)
+                .Append(content.DOAnchorPos(direction * -1000f, 0.4f)
                                .SetEase(Ease.InCubic)).Play());
     }
 
