@@ -107,9 +107,9 @@ public class LanguageManager : MonoBehaviour
         currentLanguage = language;
 
         // Column 0 of each row is the key; the header row is stored too.
-        foreach(string[] array in rawCSV) 
+        foreach(string[] row in rawCSV) 
         {
-            dictionary[array[0]] = array[languageIdx];
+            dictionary[row[0]] = row[languageIdx];
         }
         
         LanguageDidChange();
