@@ -145,7 +145,7 @@ public class LevelBuilder : MonoBehaviour
 		var scaler = FindObjectOfType<CanvasScaler>();
 
 		// get the scaling factor
-		var normalScale = (float)scaler.referenceResolution.x / scaler.referenceResolution.y;
+		var normalScale = scaler.referenceResolution.x / scaler.referenceResolution.y;
 		var localScreenHeightRes = Screen.height * normalScale;
 		var scaleFactor = (float)Screen.width / localScreenHeightRes;
 
@@ -209,9 +209,8 @@ public class LevelBuilder : MonoBehaviour
 		var beatDuration = LBTrack.Instance.BeatDuration;
 		var lineDuration = beatDuration / 8;
 		var line = Mathf.RoundToInt(time / lineDuration);
-		var clampedLine = Mathf.Clamp(line, 0, LBTrack.Instance.LineCount - 1);
 
-		return clampedLine;
+		return Mathf.Clamp(line, 0, LBTrack.Instance.LineCount - 1);
 	}
 
 	private void Update()
@@ -414,7 +413,7 @@ public class LevelBuilder : MonoBehaviour
 		request.CannedACL = S3CannedACL.Private;
 
 		// Runs when the upload finishes; the loading alert stays up until then.
-		var rp = new AmazonServiceCallback<PutObjectRequest, PutObjectResponse>((response) => {
+		var callback = new AmazonServiceCallback<PutObjectRequest, PutObjectResponse>((response) => {
 			AlertManager.Instance.HideLoading ();
 
 			if (response.Exception == null) {
@@ -424,7 +423,7 @@ public class LevelBuilder : MonoBehaviour
 			}
 		});
 
-		client.PutObjectAsync (request, rp);
+		client.PutObjectAsync (request, callback);
 	}
 
 	private void OnDestroy()
