@@ -370,7 +370,6 @@ public class Kit
     {
         float newSpeed = 1f;
         float tilesTimeDistance = 0;
-        List<TileData> filteredTiles;
         var sortedBeats = tiles;
         var excludedBeats = new List<TileData>();
         var tileStarts = new List<float>();
@@ -422,9 +421,8 @@ public class Kit
         }
 
         Speed = newSpeed;
-        filteredTiles = sortedBeats;
 
-        return filteredTiles;
+        return sortedBeats;
     }
 
     /// <summary>
