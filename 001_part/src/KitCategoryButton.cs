@@ -64,8 +64,7 @@ public class KitCategoryButton : MonoBehaviour
 		// Example: a category named "Hip-Hop" looks up "app_category_hiphop" and falls back to the
 		// raw name.
 		var key = "app_category_" + category.Name.ToLower().Replace("-", string.Empty);
-		var text = LanguageManager.GetText(key, category.Name);
-		label.text = text;
+		label.text = LanguageManager.GetText(key, category.Name);
 	}
 	#endregion ////////////////////////////////////////////////////////////////////
 
@@ -103,8 +102,7 @@ public class KitCategoryButton : MonoBehaviour
 	void OnButtonClick()
 	{
 		// Assumes Category has been assigned; a null category throws here.
-		var controller = KitCategoriesController.Instance;
-		controller.SelectCategory(category.Id);
+		KitCategoriesController.Instance.SelectCategory(category.Id);
 	}
 
 	private void UpdateContent()
