@@ -4,10 +4,10 @@ public static class LongExtensions
     /// Takes milliseconds, not seconds; e.g. 90061000 gives "(1d 1h 1m)", and seconds are dropped.
     /// </summary>
     public static string GetFormattedRankingDuration(this long timestamp) {
-        long dH = 1000 * 60 * 60 * 24, hH = 1000 * 60 * 60, mH = 1000 * 60;
-        long d = timestamp / dH;
-        long h = (timestamp - (d * dH)) / hH;
-        long m = (timestamp - (d * dH) - (h * hH)) / mH;
+        long msPerDay = 1000 * 60 * 60 * 24, msPerHour = 1000 * 60 * 60, msPerMinute = 1000 * 60;
+        long d = timestamp / msPerDay;
+        long h = (timestamp - (d * msPerDay)) / msPerHour;
+        long m = (timestamp - (d * msPerDay) - (h * msPerHour)) / msPerMinute;
         return "(" + d + "d " + h + "h " + m + "m)";
     }
     /// <summary>
