@@ -282,20 +282,20 @@ public class MPTransitionController : CanvasToggler
 		Vector3 rotation = Vector3.forward * 360 * 2;
 		versusImage.transform.localEulerAngles = -rotation;
 
-		float delay = 1.0f;
+		float duration = 1.0f;
 
-		versusImage.transform.DOScale(1, delay).SetEase(Ease.InOutQuart);
-		versusImage.transform.DOBlendableRotateBy(rotation, delay, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart);
+		versusImage.transform.DOScale(1, duration).SetEase(Ease.InOutQuart);
+		versusImage.transform.DOBlendableRotateBy(rotation, duration, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart);
 	}
 	
 	private void HideVersus()
 	{
 		Vector3 rotation = Vector3.forward * 360 * -2;
 		
-		float delay = 0.6f;
+		float duration = 0.6f;
 		
-		versusImage.transform.DOScale(0, delay).SetEase(Ease.InOutQuart);
-		versusImage.transform.DOBlendableRotateBy(rotation, delay, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart);
+		versusImage.transform.DOScale(0, duration).SetEase(Ease.InOutQuart);
+		versusImage.transform.DOBlendableRotateBy(rotation, duration, RotateMode.FastBeyond360).SetEase(Ease.InOutQuart);
 	}
 	
 	#endregion
