@@ -134,7 +134,7 @@ public class NotificationsManager : MonoBehaviour
 	private void SaveSubscribedTopics()
 	{
 		// A topic name containing a comma would be split into two on restore.
-		string topics = string.Join(",", subscribedTopics.ToArray() as string[]);
+		string topics = string.Join(",", subscribedTopics.ToArray());
 		UserPreferences.SetString(subscribedTopicsKey, topics);
 	}
 	
