@@ -146,8 +146,7 @@ public class MPGameController : MonoBehaviour
             {
                 // IndexOf gives each object its own slot, so tied scores get different positions,
                 // ordered by the stable sort (local player first).
-                int pos = (1 + scores.IndexOf(item));
-                item.position = pos;
+                item.position = 1 + scores.IndexOf(item);
             }
             
             return scores.ToArray();
