@@ -20,9 +20,9 @@ public class PowerUpsInventoryItemActive : PowerUpsInventoryItem {
     {
         var aboutText = LanguageManager.GetText("app_store_active_about_modal");
         // The format text receives the count with an X suffix, for example "3X".
-        var useCount = string.Format(aboutText, ActivePowerUp.UseCount + "X");
+        var aboutMessage = string.Format(aboutText, ActivePowerUp.UseCount + "X");
 
-        AlertManager.Instance.ShowMessage(PowerUp.LocalizedName, PowerUp.LocalizedDescription + ". " + useCount);
+        AlertManager.Instance.ShowMessage(PowerUp.LocalizedName, PowerUp.LocalizedDescription + ". " + aboutMessage);
     }
 
     public override void UpdateInterface() 

@@ -30,9 +30,9 @@ public class PowerUpsInventoryItemPassive : PowerUpsInventoryItem {
     {
         var aboutText = LanguageManager.GetText("app_store_passive_about_modal");
         var time = PassivePowerUp.SecondsToExpire.GetElapsedTime(true);
-        var useCount = string.Format(aboutText, time);
+        var aboutMessage = string.Format(aboutText, time);
 
-        AlertManager.Instance.ShowMessage(PowerUp.LocalizedName, PowerUp.LocalizedDescription + ". " + useCount);
+        AlertManager.Instance.ShowMessage(PowerUp.LocalizedName, PowerUp.LocalizedDescription + ". " + aboutMessage);
     }
 
     /// <summary>
