@@ -93,11 +93,11 @@ public class SeasonRankController : RankContentController
         this.page = clampedPage;
 
         // Example: currentSeason 12 and page 3 gives season 10.
-        int pageNumber = currentSeason - this.page + 1;
+        int seasonNumber = currentSeason - this.page + 1;
 
-        seasonLabel.arguments = new string[] { pageNumber.ToString()};
+        seasonLabel.arguments = new string[] { seasonNumber.ToString()};
         seasonLabel.UpdateText();
-        currentSeasonCount.arguments[0] = pageNumber.ToString();
+        currentSeasonCount.arguments[0] = seasonNumber.ToString();
         currentSeasonCount.UpdateText();
 
         // The plate is cleared until the new response fills it in.
