@@ -5,8 +5,8 @@ public class ScrollView : MonoBehaviour, IDragHandler
 {
 	void IDragHandler.OnDrag(PointerEventData eventData)
 	{
-		RectTransform currentSelectedRectTransform = transform as RectTransform;
+		RectTransform rectTransform = transform as RectTransform;
 		// Only the vertical drag delta moves the rect; horizontal movement is ignored.
-		currentSelectedRectTransform.anchoredPosition += Vector2.up * eventData.delta.y;
+		rectTransform.anchoredPosition += Vector2.up * eventData.delta.y;
 	}
 }
