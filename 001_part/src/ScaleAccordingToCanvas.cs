@@ -34,10 +34,10 @@ public class ScaleAccordingToCanvas : MonoBehaviour
 
         var aspect = Screen.width / (float) Screen.height;
 
-        var x = canvasSize.y * aspect;
-        var y = canvasSize.x;
+        var fittedWidth = canvasSize.y * aspect;
+        var referenceWidth = canvasSize.x;
         
-        var scaleFactor = x / y;
+        var scaleFactor = fittedWidth / referenceWidth;
         var proportionalScale = scaleFactor * scaleMultiplier;
         
         // Clamped so very wide or tall screens stay within minScale and maxScale.
