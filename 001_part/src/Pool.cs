@@ -25,7 +25,7 @@ public class Pool : MonoBehaviour {
 	}
 
 	void InstantiateItem() {
-		var go = Instantiate(prefab) as GameObject;
+		var go = Instantiate(prefab);
 		// Names are numbered by current pool size, so items created on demand later can repeat an
 		// earlier number.
 		go.name = prefab.name + '-' + (pool.Count + 1);
