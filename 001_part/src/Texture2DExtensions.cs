@@ -12,13 +12,12 @@ public static class Texture2DExtensions
         int startX = (texture.width - size) / 2;
         int startY = (texture.height - size) / 2;
 
-        Color[] pixels = new Color[(int) size * size];
+        Color[] pixels = new Color[size * size];
         for (int i = 0; i < size * size; i++)  {
             // Row-major walk over the square, with rows counted from the bottom as in GetPixel.
             int x = startX + i % size;
             int y = startY + i / size;
-            Color pixel = texture.GetPixel(x, y);
-            pixels[i] = pixel;
+            pixels[i] = texture.GetPixel(x, y);
         }
 
         Texture2D newTexture = new Texture2D(size, size);
