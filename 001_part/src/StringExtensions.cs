@@ -36,9 +36,9 @@ public static class StringExtensions
             return true;
         }
 
-        string s1 = text.SearchNormalize();
-        string s2 = query.SearchNormalize();
-        return s1.Contains(s2);
+        string normalizedText = text.SearchNormalize();
+        string normalizedQuery = query.SearchNormalize();
+        return normalizedText.Contains(normalizedQuery);
     }
 
     /// <summary>
