@@ -26,9 +26,7 @@ public class TableViewTests : MonoBehaviour, ITableViewDataSource
             return tableView.CreateEmptyRow();
         }
 
-        var row = tableView.GetReusableCell("card");
-
-        return row;
+        return tableView.GetReusableCell("card");
     }
 
     public int GetRowHeight(int index)
