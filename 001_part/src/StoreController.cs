@@ -281,9 +281,9 @@ public class StoreController : MonoBehaviour
 
         // The 200 and 0 are ints but referenceResolution.y is a float, so this is float division
         // and does not truncate to 0.
-        var normalizedOffsetX = 1 - ((offset ? 200 : 0) / scaler.referenceResolution.y);
+        var anchorMaxY = 1 - ((offset ? 200 : 0) / scaler.referenceResolution.y);
 
-        Vector2 newAnchorMax = new Vector2(1, normalizedOffsetX);
+        Vector2 newAnchorMax = new Vector2(1, anchorMaxY);
 
         viewportAnim.Reset();
 
@@ -320,10 +320,10 @@ public class StoreController : MonoBehaviour
             return;
         }
 
-        // Despite the name, this is the raw anchored y in content units, not a 0–1 value.
-        float normalizedPosition = scrollRect.content.anchoredPosition.y;
+        // This is the raw anchored y in content units, not a 0–1 value.
+        float contentPositionY = scrollRect.content.anchoredPosition.y;
 
-        if(normalizedPosition > 70 && offsetY <= 0)
+        if(contentPositionY > 70 && offsetY <= 0)
         {
             HideInventory();
         }
