@@ -78,7 +78,7 @@ public class TableView : MonoBehaviour
 
         var content = scrollRect.content;
 
-        var scaledSize = content.lossyScale.x;
+        var scale = content.lossyScale.x;
 
         int count = visibleRange.length;
 
@@ -91,10 +91,10 @@ public class TableView : MonoBehaviour
 
             var rowRect = indexToRowsRect[index];
 
-            var pos = content.transform.position + new Vector3(rowRect.center.x, rowRect.center.y) * scaledSize;
+            var pos = content.transform.position + new Vector3(rowRect.center.x, rowRect.center.y) * scale;
 
             Gizmos.color = Color.Lerp(Color.blue, Color.green, t).WithAlpha(0.4f);
-            Gizmos.DrawCube(pos, new Vector3(rowRect.width * scaledSize, rowRect.height * scaledSize, 1));
+            Gizmos.DrawCube(pos, new Vector3(rowRect.width * scale, rowRect.height * scale, 1));
         }
     }
 
@@ -184,18 +184,18 @@ public class TableView : MonoBehaviour
 
         // Rows from the old start up to the new start scrolled out above. The length is zero or
         // negative when the range moved up, and then nothing is disabled.
-        RangeInt a = new RangeInt(oldVisibleRange.start, visibleRange.start - oldVisibleRange.start);
+        RangeInt scrolledOutAbove = new RangeInt(oldVisibleRange.start, visibleRange.start - oldVisibleRange.start);
         // Rows from the new end up to the old end scrolled out below. For the -1/0 range set by
         // ReloadData both lengths are zero or less, so nothing is removed here.
-        RangeInt b = new RangeInt(visibleRange.end, oldVisibleRange.end - visibleRange.end);
+        RangeInt scrolledOutBelow = new RangeInt(visibleRange.end, oldVisibleRange.end - visibleRange.end);
 
-        if (a.length >= 1)
+        if (scrolledOutAbove.length >= 1)
         {
-            DisableRowsInRange(a);
+            DisableRowsInRange(scrolledOutAbove);
         }
-        if (b.length >= 1)
+        if (scrolledOutBelow.length >= 1)
         {
-            DisableRowsInRange(b);
+            DisableRowsInRange(scrolledOutBelow);
         }
 
         CreateRowsIfNeeded(visibleRange);
