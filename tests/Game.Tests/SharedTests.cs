@@ -193,7 +193,7 @@ public class SharedTests : GameTest, IClassFixture<ServerFixture>
         Tap(SettingsCanvas.Instance, "Calibrate");
         Assert.True(MainManager.Instance.NeedsCalibration);
         Assert.Null(MainManager.Instance.CurrentKit);
-        Assert.True(Player.RunUntil(() => Active == "Game", 5), "calibration was not opened");
+        Assert.True(Player.RunUntil(() => Active == "Game" && LevelController.Instance?.IsInputLocked == false, 20), "calibration was not opened");
         // Played through, the calibration goes back to the menu (the kit left null) with no exception.
         GameplayRulesTests.Play(() => Active == "Main", _ => true, new System.Collections.Generic.HashSet<TileData>());
         AtMenu();
