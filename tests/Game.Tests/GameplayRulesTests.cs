@@ -126,7 +126,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(0f, SpecialShadow.Instance.shadow.color.a);
 
         // Pause and resume by the HUD's buttons: the music, the clock and the special's burn stand still.
-        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        Tap("Pause");
         Assert.True(Level.IsPaused && Level.pauseMenu.activeSelf);
         Assert.DoesNotContain(music, m => m.isPlaying);
         float time = Level.MusicTime, burn = special.progressBar.Progress;
@@ -314,7 +314,7 @@ public class GameplayRulesTests : GameTest, IClassFixture<ServerFixture>
         Assert.Equal(1f, special.progressBar.Progress);
 
         // Tapped while the lose screen shows, the super special does not run; the next special burns out on its own.
-        Object.FindObjectsOfType<AnimatedButton>().First(b => b.name == "Pause").Click();
+        Tap("Pause");
         var first = Level;
         Tap(Level.pauseMenu.transform, "Restart");
         Assert.True(Player.RunUntil(() => Level != null && Level != first && !Level.IsInputLocked && AdsManager.Instance.IsRewardedReady, 20), "the level did not restart");

@@ -225,7 +225,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         // The catalogue is fetched again for the new difficulty: the kings are those of Hard.
         Assert.True(Player.RunUntil(() => UserPreferences.GetInt("kits_difficulty") == (int)GameDifficulty.Hard, 10));
         Assert.Equal(neon.KingScore.ToString("N0") + " PTS", Cards[0].kingInfo.scoreLabel.text);
-        alert.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "Close").Click();
+        Tap(alert, "Close");
         Player.Run(1);
         Assert.True(alert == null);
 
@@ -238,7 +238,7 @@ public class KitsScreensTests : GameTest, IClassFixture<ServerFixture>
         sheetGroup.easyButton.Click();
         Assert.Equal(GameDifficulty.Easy, MainManager.Instance.Difficulty);
         Assert.Equal("EASY", label.text);
-        sheet.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "Done").Click();
+        Tap(sheet, "Done");
         Player.Run(0.5f);
         Assert.False(sheet.gameObject.activeSelf);
         Assert.Equal(GameDifficulty.Easy, MainManager.Instance.Difficulty);

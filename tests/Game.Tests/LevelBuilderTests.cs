@@ -34,7 +34,7 @@ public class LevelBuilderTests : GameTest, IClassFixture<ServerFixture>
         StartAtMenu();
         SettingsCanvas.Instance.Present();
         Player.Tick();
-        SettingsCanvas.Instance.GetComponentsInChildren<AnimatedButton>().First(b => b.name == "ShowLevelBuilder").Click();
+        Tap(SettingsCanvas.Instance, "ShowLevelBuilder");
         Assert.True(Player.RunUntil(() => SceneManager.GetActiveScene().name == "LevelBuilder" && Object.FindObjectsOfType<LBTrackDownloaderRow>().Length == 4, 10), "the track list did not show");
         Pick(kit);
     }
